@@ -15,7 +15,7 @@ namespace TeltaZa.Shared.Models
 		public List<int> TagIDs { get; set; } = new List<int>();
 		public string PriceType { get; set; } = "WHSL";
 		public List<string> Warehouse { get; set; } = new List<string>();
-		public ProductAvailability Availability { get; set; } = ProductAvailability.None;
+		public ProductAvailability Availability { get; set; } = ProductAvailability.Noset;
 		public List<string> CustomerTypes { get; set; } = new List<string>();
 
 		private decimal? _minPrice;

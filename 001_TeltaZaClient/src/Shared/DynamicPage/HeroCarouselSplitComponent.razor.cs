@@ -114,7 +114,7 @@ namespace TeltaZa.Client.Shared.DynamicPage
         protected override async Task OnInitializedAsync()
         {
             // Any container type other than ImageLeft gets the reversed order.
-            OrderCss = container.ContainerType == PageItemContainerType.ImageLeft ? "" : "reverse";
+            OrderCss = container.ContainerType == PageItemContainerType.HeroCarouselSplitLeft ? "" : "reverse";
 
             // Unlike the plain carousel, the timer starts here with no delay, so the first ticks
             // can run before the module is loaded; the null check in Rotate skips them, though the
