@@ -21,7 +21,6 @@ using Microsoft.JSInterop;
 using Blazored.Toast.Services;
 using Blazored.Modal;
 using Blazored.Modal.Services;
-using BlazorPanzoom;
 using TeltaZa.Shared;
 using System.Web;
 using FluentValidation;
