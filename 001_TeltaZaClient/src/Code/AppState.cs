@@ -1,13 +1,9 @@
 using Blazored.LocalStorage;
 using Blazored.Toast.Services;
-using TeltaZa.Client.Services.Api.Product;
 using TeltaZa.Client.Services.Auth;
 using TeltaZa.Shared;
-using TeltaZa.Shared.Models.ERP;
 using TeltaZa.Shared.Models.General;
 using TeltaZa.Shared.Models.Logos;
-using TeltaZa.Shared.Models.ProductModels;
-using TeltaZa.Shared.Models.UserModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using System.Net.Http.Headers;
@@ -76,7 +72,8 @@ namespace TeltaZa.Client.Code
                         AuthenticationStateProvider authenticationStateProvider,
                         HttpClient httpClient,
                         IAuthorizationService authorizationService,
-                        IToastService toastService)
+                        IToastService toastService,
+                        CreditAppState creditAppState)
         {
             _localStorage = localStorageService;
             _authenticationStateProvider = authenticationStateProvider;
@@ -86,6 +83,7 @@ namespace TeltaZa.Client.Code
             MenuState = new MenusState(localStorageService, httpClient, authenticationStateProvider, this);
             CartState = new CartState(localStorageService, httpClient, _authenticationStateProvider, _authService, toastService, this);
             SearchState = new SearchState(localStorageService, httpClient, this);
+            CreditAppState = creditAppState;
 
         }
 

@@ -1,3 +1,5 @@
+using TeltaZa.Shared.Models.Logos;
+
 namespace TeltaZa.Shared.Models.Cart;
 
 /// <summary>
@@ -13,4 +15,11 @@ public class CartDisplay
     /// <summary>Quantity per size.</summary>
     public Dictionary<string, int> QtyTable { get; set; } = new();
     public List<LineLogo> Logos { get; set; } = new();
+    /// <summary>Quantity per size and plant, each entry "{materialcolor}_{size}_{plant}_{qty}".</summary>
+    public List<string> NewQtyTable { get; set; } = new();
+    public List<LogoDevelopmentForm> LogoDevelopmentForms { get; set; } = new();
+    public List<LogoLinkForm> LogoLinkForms { get; set; } = new();
+    /// <summary>Unit price.</summary>
+    public decimal Price { get; set; }
+    public int TotalUnits => QtyTable.Values.Sum();
 }

@@ -81,7 +81,7 @@ namespace TeltaZa.Client.Pages.RepSupport.Accounts
                 __builder2.AddAttribute(15, "class", "row");
                 __builder2.OpenComponent<Table<SAPAccountSearchResult>>(16);
                 __builder2.AddAttribute(17, "Class", "mb-0");
-                __builder2.AddAttribute(18, "TableData", Result.Data);
+                __builder2.AddAttribute(18, "Items", Result.Data);
                 __builder2.AddAttribute(19, "Columns", Columns);
                 __builder2.AddAttribute(20, "ShowTableSpinner", false);
                 __builder2.AddAttribute(21, "IsCompact", true);
@@ -476,7 +476,7 @@ namespace TeltaZa.Client.Pages.RepSupport.Accounts
                 __builder3.AddAttribute(22, "class", "accordion-body p-0");
                 __builder3.OpenComponent<Table<SAPChildAccount>>(23);
                 __builder3.AddAttribute(24, "Class", "mb-0 border-1");
-                __builder3.AddAttribute(25, "TableData", subtableData);
+                __builder3.AddAttribute(25, "Items", subtableData);
                 __builder3.AddAttribute(26, "Columns", childColumns);
                 __builder3.AddAttribute(27, "RowProps", RowProps);
                 __builder3.AddAttribute(28, "IsCompact", true);

@@ -126,15 +126,15 @@ namespace TeltaZa.Client.Pages.RepSupport.DailyOrderReport
             {
                 builder.AddMarkupContent(22, "<label for=\"account-select\" class=\"form-label fw-bold\"><small>Account for Report</small></label>");
                 builder.OpenComponent<SelectSearch<RepAccount>>(23);
-                builder.AddAttribute(24, "Name", "Account");
-                builder.AddAttribute(25, "Items", RepAccounts);
+                builder.AddAttribute(24, "Title", "Account");
+                builder.AddAttribute(25, "Options", RepAccounts);
                 // Both selectors tolerate null items and return null instead of throwing.
-                builder.AddAttribute(26, "TextSelector", (Func<RepAccount, string>)(account => account?.RepName));
-                builder.AddAttribute(27, "ValueSelector", (Func<RepAccount, string>)(account => account?.SAPAccountNumber));
-                builder.AddAttribute(28, "Value", Form.Account);
+                builder.AddAttribute(26, "GetDisplayAttribute", (Func<RepAccount, string>)(account => account?.RepName));
+                builder.AddAttribute(27, "GetIdAttribute", (Func<RepAccount, string>)(account => account?.SAPAccountNumber));
+                builder.AddAttribute(28, "SelectedOption", Form.Account);
                 // The selected account is written to the form only. The report is unchanged until
                 // the form is submitted.
-                builder.AddAttribute(29, "ValueChanged", EventCallback.Factory.Create<RepAccount>(this, value => Form.Account = value));
+                builder.AddAttribute(29, "SelectedOptionChanged", EventCallback.Factory.Create<RepAccount>(this, value => Form.Account = value));
                 builder.CloseComponent();
             }
             builder.CloseElement();
