@@ -1,0 +1,50 @@
+// Global functions the client calls through IJSRuntime.
+
+function MyDOMGetBoundingClientRect(element) {
+    return element.getBoundingClientRect().toJSON();
+}
+
+function isChildFocused(element) {
+    return !!element && element.contains(document.activeElement);
+}
+
+function isElementVisible(element) {
+    if (!element) return false;
+    const rect = element.getBoundingClientRect();
+    return rect.width > 0 && rect.height > 0 && rect.bottom > 0 && rect.right > 0 &&
+        rect.top < window.innerHeight && rect.left < window.innerWidth;
+}
+
+// Saves a file from a URL or data: URI under the given name.
+function DownloadFile(fileName, url) {
+    const link = document.createElement("a");
+    link.href = url;
+    link.download = fileName;
+    document.body.appendChild(link);
+    link.click();
+    link.remove();
+}
+
+function scrollToElementId(id) {
+    document.getElementById(id)?.scrollIntoView();
+}
+
+// Tells BrowserResizeService (one per app) the window was resized, at most every 200 ms.
+window.browserResize = {
+    register(dotNetReference) {
+        this.unregister();
+        let timer;
+        this.handler = () => {
+            clearTimeout(timer);
+            timer = setTimeout(() => dotNetReference.invokeMethodAsync("OnBrowserResize"), 200);
+        };
+        window.addEventListener("resize", this.handler);
+    },
+    unregister() {
+        if (this.handler) window.removeEventListener("resize", this.handler);
+        this.handler = null;
+    },
+    getInnerWidth() {
+        return window.innerWidth;
+    }
+};
