@@ -15,15 +15,15 @@ public class SearchForm
     public SAPCategory? SAPCategory { get; set; }
     public SizeSegment? SizeSegment { get; set; }
     public string Country { get; set; } = "US";
-    public bool ShowRenton { get; set; }
-    public bool ShowHebron { get; set; }
+    public bool ShowRenton { get; set; } = true;
+    public bool ShowHebron { get; set; } = true;
     public bool ShowToronto { get; set; }
     public bool ShowFutures { get; set; }
-    public bool IncludeCore { get; set; }
-    public bool IncludeFashion { get; set; }
+    public bool IncludeCore { get; set; } = true;
+    public bool IncludeFashion { get; set; } = true;
     public bool ExpandPriceRows { get; set; }
     public bool ShowDiscount { get; set; }
-    public bool ShowNonDiscount { get; set; }
+    public bool ShowNonDiscount { get; set; } = true;
     public bool ShowTotalRows { get; set; }
     public bool GroupByPlant { get; set; }
     public bool GroupByStatus { get; set; }

@@ -8,4 +8,6 @@ public class StylePrice
     public string Style { get; set; } = string.Empty;
     public string Size { get; set; } = string.Empty;
     public decimal Price { get; set; }
+    /// <summary>True for the discounted (sale) price, false for the list price.</summary>
+    public bool Discounted { get; set; }
 }
