@@ -27,7 +27,7 @@ public class CreditAppState
         _httpClient = httpClient;
     }
 
-    public CreditObject creditObject { get; private set; } = new();
+    public CreditObject creditObject { get; set; } = new();
 
     /// <summary>The card-entry page for the current request, or empty.</summary>
     public string VerifyUrl { get; private set; } = string.Empty;

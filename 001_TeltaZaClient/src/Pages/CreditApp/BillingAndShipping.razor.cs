@@ -55,7 +55,7 @@ namespace TeltaZa.Client.Pages.CreditApp
             // is reformatted.
             var reg = new Regex(@"(^[ABCEGHJKLMNPRSTVXY]{1}\d{1}[A-Z]{1}[ ]\d{1}[A-Z]{1}\d{1}$)");
 
-            if (creditAppState.creditObject.billing_zip.Length > 0 && !reg.Match(creditAppState.creditObject.billing_zip).Success)
+            if (creditAppState.creditObject.billing_zip?.Length > 0 && !reg.Match(creditAppState.creditObject.billing_zip).Success)
             {
                 creditAppState.creditObject.billing_zip = creditAppState.creditObject.billing_zip.Replace(" ", "");
                 if (creditAppState.creditObject.billing_zip.Length >= 3)
@@ -67,7 +67,7 @@ namespace TeltaZa.Client.Pages.CreditApp
                 }
             }
 
-            if (creditAppState.creditObject.shipping_zip.Length > 0 && !reg.Match(creditAppState.creditObject.shipping_zip).Success)
+            if (creditAppState.creditObject.shipping_zip?.Length > 0 && !reg.Match(creditAppState.creditObject.shipping_zip).Success)
             {
                 creditAppState.creditObject.shipping_zip = creditAppState.creditObject.shipping_zip.Replace(" ", "");
                 if (creditAppState.creditObject.shipping_zip.Length >= 3)
@@ -86,7 +86,7 @@ namespace TeltaZa.Client.Pages.CreditApp
 
             var reg = new Regex(@"(^[ABCEGHJKLMNPRSTVXY]{1}\d{1}[A-Z]{1}[ ]\d{1}[A-Z]{1}\d{1}$)");
 
-            if (creditAppState.creditObject.shipping_zip.Length > 0 && !reg.Match(creditAppState.creditObject.shipping_zip).Success)
+            if (creditAppState.creditObject.shipping_zip?.Length > 0 && !reg.Match(creditAppState.creditObject.shipping_zip).Success)
             {
                 creditAppState.creditObject.shipping_zip = creditAppState.creditObject.shipping_zip.Replace(" ", "");
                 if (creditAppState.creditObject.shipping_zip.Length >= 3)

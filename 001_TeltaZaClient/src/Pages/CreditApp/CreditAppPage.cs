@@ -503,8 +503,8 @@ namespace TeltaZa.Client.Pages.CreditApp
 
         /// <summary>
         /// Packs type, group and sales office as "type,group,office". For example, "116,20,S1" sets
-        /// type 116, group 20, bank statement "C" and office S1. The setter throws unless there are
-        /// at least three parts and the group is a key in AccountStatementDictionary.
+        /// type 116, group 20, bank statement "C" and office S1. A value of fewer than three parts
+        /// ("Select Option") clears the choice; the group must be a key in AccountStatementDictionary.
         /// </summary>
         public string CustomerTypeAndGroup
         {
@@ -515,10 +515,14 @@ namespace TeltaZa.Client.Pages.CreditApp
             set
             {
                 string[] parts = value.Split(',');
+                if (parts.Length < 3)
+                {
+                    parts = new[] { "", "", "" };
+                }
                 creditAppState.creditObject.country_customerType = parts[0];
                 creditAppState.creditObject.country_customerGroup = parts[1];
                 // Groups 50 and 56 share statement code R.
-                creditAppState.creditObject.additional_bankStatement = AccountStatementDictionary[parts[1]];
+                creditAppState.creditObject.additional_bankStatement = AccountStatementDictionary.GetValueOrDefault(parts[1], "");
                 creditAppState.creditObject.additional_salesOffice = parts[2];
             }
         }

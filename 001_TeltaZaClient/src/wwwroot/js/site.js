@@ -48,3 +48,23 @@ window.browserResize = {
         return window.innerWidth;
     }
 };
+
+// Renders the captcha widget into the element with this id and reports to the page's
+// CallbackOnSuccess(token) / CallbackOnExpired(). The provider's script (captcha/api.js, served by
+// the server) is loaded on first use; returns the widget id.
+async function googleRecaptcha(dotNetObject, selector, sitekey) {
+    if (!window.grecaptcha) {
+        await new Promise((resolve, reject) => {
+            const script = document.createElement("script");
+            script.src = "captcha/api.js";
+            script.onload = resolve;
+            script.onerror = reject;
+            document.head.appendChild(script);
+        });
+    }
+    return grecaptcha.render(selector, {
+        sitekey: sitekey,
+        callback: token => dotNetObject.invokeMethodAsync("CallbackOnSuccess", token),
+        "expired-callback": () => dotNetObject.invokeMethodAsync("CallbackOnExpired")
+    });
+}
