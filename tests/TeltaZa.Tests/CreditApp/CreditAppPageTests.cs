@@ -1,0 +1,119 @@
+using System.Text.Json;
+using ApiServer.Store;
+using Blazored.Modal;
+using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
+using TeltaZa.Client.Pages.CreditApp;
+using TeltaZa.Shared.Models.Credit;
+using TeltaZa.Tests.Client;
+
+namespace TeltaZa.Tests.CreditApp;
+
+/// <summary>
+/// The credit application page, signed out, resuming a form saved in local storage with both
+/// agreements accepted; the captcha is solved with a token of the server's captcha stand-in.
+/// </summary>
+public class CreditAppPageTests
+{
+    internal static CreditObject Complete() => new()
+    {
+        country_customerType = "101", country_customerGroup = "20", additional_salesOffice = "S1",
+        billing_companyName = "Acme Tees", billing_addressOne = "1 Main St", billing_city = "Austin",
+        billing_state = "TX", billing_zip = "78701", billing_phone = "(512)555-0100", shipping_sameAsBilling = true,
+        shipping_companyName = "Acme Tees", shipping_addressOne = "1 Main St", shipping_city = "Austin", shipping_zip = "78701", shipping_country = "US",
+        contacts_buyer_nameFirst = "Ann", contacts_buyer_nameLast = "Buyer", contacts_buyer_phone = "(512)555-0101",
+        contacts_buyer_email = "ann@acme.example", contacts_accounts_nameFirst = "Bob", contacts_accounts_nameLast = "Payable",
+        contacts_accounts_phone = "(512)555-0102", contacts_accounts_email = "ap@acme.example",
+        contacts_invoice_email = "invoices@acme.example", tax_Exempt = "0", tax_resaleTaxCert = "RC-1",
+        applicant_name = "Ann Buyer", applicant_email = "ann@acme.example", applicant_agreesToTerms = "yes",
+    };
+
+    private static async Task<(ClientHarness, IRenderedComponent<CascadingBlazoredModal>)> OpenAsync(CreditObject saved)
+    {
+        var ctx = await ClientHarness.CreateAsync();
+        ctx.JSInterop.Setup<string>("localStorage.getItem", "AppLanguage").SetResult("en-US");
+        ctx.JSInterop.Setup<string>("localStorage.getItem", "CreditAppObject").SetResult(JsonSerializer.Serialize(saved));
+        ctx.JSInterop.Setup<string>("localStorage.getItem", "CreditAppTerms_CBTC").SetResult("true");
+        ctx.JSInterop.Setup<string>("localStorage.getItem", "CreditAppTerms_AuthorizedInternetReseller").SetResult("true");
+        var cut = ctx.RenderPage<CreditAppPage>();
+        cut.WaitForElement("button[type=submit]", TimeSpan.FromSeconds(10));
+        var token = await (await ctx.Server.CreateClient().PostAsync("/captcha/token", null)).Content.ReadAsStringAsync();
+        var page = cut.FindComponent<CreditAppPage>();
+        await cut.InvokeAsync(() => page.Instance.CallbackOnSuccess(token));
+        return (ctx, cut);
+    }
+
+    [Fact]
+    public async Task CompleteUsApplicationIsStoredAndItsIdShown()
+    {
+        var (ctx, cut) = await OpenAsync(Complete());
+        await using var _ = ctx;
+        cut.Find("form").Submit();
+
+        var store = ctx.Server.Get<CreditAppStore>();
+        cut.WaitForAssertion(() => Assert.Single(store.Applications), TimeSpan.FromSeconds(10));
+        var stored = JsonSerializer.Deserialize<CreditObject>(store.Applications[0].CreditObject!, SeedFile.Options)!;
+        Assert.Equal(("Acme Tees", "TX", "78701", "0010", "USD"), (stored.shipping_companyName, stored.shipping_state, stored.shipping_zip, stored.country_salesOrg, stored.additional_currency));
+        Assert.Equal(("0", "RC-1", "ann@acme.example"), (stored.tax_Exempt, stored.tax_resaleTaxCert, stored.applicant_email));
+        Assert.True(store.Applications[0].OptIn);
+        cut.WaitForAssertion(() => Assert.Contains("reference number is: " + stored.credit_AppID, cut.Find(".modal").TextContent));
+    }
+
+    [Fact]
+    public async Task MissingRequiredFieldShowsItsMessageAndDoesNotSubmit()
+    {
+        var (ctx, cut) = await OpenAsync(Complete());
+        await using var _ = ctx;
+        cut.FindComponents<InputText>().First(i => i.Instance.Value == "Austin").Find("input").Change("");
+        Assert.Contains("This field is required.", cut.Find(".validation-message").TextContent);
+
+        cut.Find("form").Submit();
+        await Task.Delay(500);
+        Assert.Empty(ctx.Server.Get<CreditAppStore>().Applications);
+        Assert.Empty(cut.FindAll(".modal"));
+    }
+
+    [Fact]
+    public async Task CanadianApplicationTakesCanadianRulesAndPostalCode()
+    {
+        var saved = Complete();
+        saved.tax_Exempt = "1";
+        (saved.billing_state, saved.shipping_zip) = (null, null);
+        var (ctx, cut) = await OpenAsync(saved);
+        await using var _ = ctx;
+        cut.FindAll("input[name=countryRadio]")[1].Click();
+        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("#billto select option"), o => o.TextContent == "Ontario"));
+        Assert.DoesNotContain(cut.FindAll("#deliveryOptions option"), o => o.TextContent == "Mail");
+        var state = cut.FindAll("#billto select").First(s => s.QuerySelector("option[value=ON]") is not null);
+        state.Change("ON");
+        var zip = cut.FindAll("input[data-mask]").First(i => i.GetAttribute("value") == "78701");
+        zip.Input("M5V2T6");
+        zip.Blur();
+
+        cut.Find("form").Submit();
+        var store = ctx.Server.Get<CreditAppStore>();
+        cut.WaitForAssertion(() => Assert.Single(store.Applications), TimeSpan.FromSeconds(10));
+        var stored = JsonSerializer.Deserialize<CreditObject>(store.Applications[0].CreditObject!, SeedFile.Options)!;
+        Assert.Equal(("1010", "CA", "CAD", "CTXJ", "0"), (stored.country_salesOrg, stored.shipping_country, stored.additional_currency, stored.tax_Cat, stored.tax_Exempt));
+        Assert.Equal(("M5V 2T6", "ON"), (stored.shipping_zip, stored.shipping_state));
+    }
+
+    [Fact]
+    public async Task TaxCertificateIsUploadedAndRemoved()
+    {
+        var (ctx, cut) = await OpenAsync(Complete());
+        await using var _ = ctx;
+        cut.FindAll("button.taxCertButtons")[1].Click();
+        cut.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary("%PDF-1"u8.ToArray(), "Scan.PDF", contentType: "application/pdf"));
+        cut.Find(".modal button.btn-cb-primary").Click();
+
+        var store = ctx.Server.Get<CreditAppStore>();
+        cut.WaitForAssertion(() => Assert.Single(store.TaxCerts), TimeSpan.FromSeconds(10));
+        Assert.EndsWith("_taxCert.pdf", store.TaxCerts.Keys.Single());
+        cut.WaitForAssertion(() => Assert.DoesNotContain("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
+
+        cut.Find("#ca_btnDeleteCert_te").Click();
+        cut.WaitForAssertion(() => Assert.Empty(store.TaxCerts));
+        cut.WaitForAssertion(() => Assert.Contains("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
+    }
+}
