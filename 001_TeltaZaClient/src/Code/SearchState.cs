@@ -27,6 +27,7 @@ public class SearchState
     public event Action? OnSearchStateChanged;
     public event Action? OnSearchShouldOccur;
     public event Action? OnCollapseFilterClassChange;
+    public event Action? OnSortStateChanged;
 
     public SearchState(ILocalStorageService localStorage, HttpClient httpClient, AppState appState)
     {
@@ -48,6 +49,19 @@ public class SearchState
         {
             _filtersCollapseClass = value;
             OnCollapseFilterClassChange?.Invoke();
+        }
+    }
+
+    private SortType _sortState = SortType.Category;
+
+    /// <summary>The order the results are shown in; setting it tells OnSortStateChanged.</summary>
+    public SortType SortState
+    {
+        get => _sortState;
+        set
+        {
+            _sortState = value;
+            OnSortStateChanged?.Invoke();
         }
     }
 
@@ -125,6 +139,7 @@ public class SearchState
         if (!p.RegularPrice) Add("RegularPrice", false);
         if (p.SizeRun > 0) Add("SizeRun", p.SizeRun);
         if (p.PartnerStylesOnly) Add("PartnerStylesOnly", true);
+        if (p.PriceType != new ProductSearchParameters().PriceType) Add("PriceType", p.PriceType);
         return query.Count == 0 ? string.Empty : "?" + string.Join("&", query);
     }
 
@@ -146,6 +161,7 @@ public class SearchState
             RegularPrice = One("RegularPrice") != "False",
             SizeRun = int.TryParse(One("SizeRun"), out var sizeRun) ? sizeRun : 0,
             PartnerStylesOnly = One("PartnerStylesOnly") == "True",
+            PriceType = One("PriceType") ?? new ProductSearchParameters().PriceType,
         };
         _parameters = p;
         SetCustomerAccountInfo();

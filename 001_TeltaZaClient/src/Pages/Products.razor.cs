@@ -7,12 +7,12 @@ using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.WebUtilities;
 using System.Text.Encodings.Web;
+using System.Net.Http.Json;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Shared.Filters;
 using TeltaZa.Client.Shared.Nav;
 using TeltaZa.Client.Shared.Products;
 using TeltaZa.Shared;
-using Microsoft.AspNetCore.Http;
 using FluentValidation.Results;
 using Microsoft.FeatureManagement;
 using Task = System.Threading.Tasks.Task;
@@ -163,7 +163,7 @@ namespace TeltaZa.Client.Pages
             };
             // Produces a query string such as "?Site=a&SiteID=b&Channel=c", with each value
             // URL-encoded.
-            return QueryString.Create(queryParamDict).ToUriComponent();
+            return QueryHelpers.AddQueryString(string.Empty, queryParamDict);
         }
 
         public async Task InitiateSearch()

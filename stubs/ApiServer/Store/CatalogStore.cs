@@ -19,7 +19,7 @@ public class CatalogStore
     public List<Color> BaseColors { get; set; } = new();
     public List<SAPCategory> SAPCategories { get; set; } = new();
     public List<SizeSegment> SizeSegments { get; set; } = new();
-    /// <summary>Filter tags; TagClass names the filter section (Brands, Styles, Features, Seasons).</summary>
+    /// <summary>Filter tags; TagClass names the filter section (Brands, Styles, Features, Seasons, Gender, Colors).</summary>
     public List<TETag> Tags { get; set; } = new();
     public List<CatalogStyle> Styles { get; set; } = new();
 

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Shared.General;
+using TeltaZa.Client.Shared.Misc;
 
 namespace TeltaZa.Client.Pages.WhyC_B
 {

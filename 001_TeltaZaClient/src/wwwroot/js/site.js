@@ -48,3 +48,25 @@ window.browserResize = {
         return window.innerWidth;
     }
 };
+
+// ZoomableImage: the overlay shows the image enlarged (background-size) under the pointer; the
+// wheel changes the enlargement between 150% and 600%.
+window.onZoomableImageLoad = function (event) {
+    const overlay = event.target.nextElementSibling;
+    if (overlay) overlay.style.backgroundImage = `url('${event.target.currentSrc || event.target.src}')`;
+};
+
+window.onZoomableImageOverlayMouseMove = function (event) {
+    const overlay = event.currentTarget;
+    const rect = overlay.getBoundingClientRect();
+    const x = Math.min(Math.max((event.clientX - rect.left) / rect.width, 0), 1) * 100;
+    const y = Math.min(Math.max((event.clientY - rect.top) / rect.height, 0), 1) * 100;
+    overlay.style.backgroundPosition = `${x}% ${y}%`;
+};
+
+window.onZoomableImageOverlayScroll = function (event) {
+    event.preventDefault();
+    const overlay = event.currentTarget;
+    const size = parseInt(overlay.style.backgroundSize) || 300;
+    overlay.style.backgroundSize = Math.min(Math.max(size - Math.sign(event.deltaY) * 50, 150), 600) + "%";
+};
