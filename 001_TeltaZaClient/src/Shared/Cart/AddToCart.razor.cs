@@ -852,12 +852,12 @@ namespace TeltaZa.Client.Shared.Cart
         public void SetLogos(IEnumerable<LogoAddition> logos)
         {
             cartDisplay.Logos = logos
-                .Where(x => x.AdditionType == LogoAdditionType.Logo)
+                .Where(x => x.AdditionType == LogoAdditionType.AccountLogo)
                 .Select(x => x.AccountBoundLogo)
                 .ToList();
 
             cartDisplay.LogoDevelopmentForms = logos
-                .Where(x => x.AdditionType == LogoAdditionType.LogoDevelopment)
+                .Where(x => x.AdditionType == LogoAdditionType.NewLogoDevelopment)
                 .Select(x => x.NewLogoDevelopment)
                 .ToList();
 
@@ -979,7 +979,7 @@ namespace TeltaZa.Client.Shared.Cart
             previousVersionOfCartDisplay = cartDisplay.DeepCopy();
             if (blazoredModal is not null)
             {
-                await blazoredModal.CancelAsync(ModalResult.Ok());
+                await blazoredModal.CloseAsync(ModalResult.Ok());
             }
             OnClose?.Invoke(cartDisplay.Material + cartDisplay.Color);
             isSaving = false;

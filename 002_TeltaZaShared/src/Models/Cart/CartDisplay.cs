@@ -21,5 +21,27 @@ public class CartDisplay
     public List<LogoLinkForm> LogoLinkForms { get; set; } = new();
     /// <summary>Unit price.</summary>
     public decimal Price { get; set; }
-    public int TotalUnits => QtyTable.Values.Sum();
+    /// <summary>Units over all sizes and plants; the server sets it, the add-to-cart form refreshes it.</summary>
+    public int TotalUnits { get; set; }
+
+    public CartDisplay() { }
+
+    /// <summary>A copy whose tables and lists can be edited without touching the source.</summary>
+    public CartDisplay(CartDisplay source)
+    {
+        CartDisplayID = source.CartDisplayID;
+        Material = source.Material;
+        Color = source.Color;
+        MaterialDescription = source.MaterialDescription;
+        Image = source.Image;
+        QtyTable = new Dictionary<string, int>(source.QtyTable);
+        Logos = source.Logos.ToList();
+        NewQtyTable = source.NewQtyTable.ToList();
+        LogoDevelopmentForms = source.LogoDevelopmentForms.ToList();
+        LogoLinkForms = source.LogoLinkForms.ToList();
+        Price = source.Price;
+        TotalUnits = source.TotalUnits;
+    }
+
+    public CartDisplay DeepCopy() => new(this);
 }
