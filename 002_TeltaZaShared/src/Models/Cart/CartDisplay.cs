@@ -23,6 +23,8 @@ public class CartDisplay
     public decimal Price { get; set; }
     /// <summary>Units over all sizes and plants; the server sets it, the add-to-cart form refreshes it.</summary>
     public int TotalUnits { get; set; }
+    /// <summary>A fan-shop line: a product card added it with its team logo (note "… : FanShop").</summary>
+    public bool IsFanshopProduct => Logos.Any(l => l.Notes?.EndsWith(": FanShop") == true);
 
     public CartDisplay() { }
 
