@@ -1,0 +1,160 @@
+using System.Net.Http.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using TeltaZa.Client.Code;
+using TeltaZa.Client.Pages;
+using TeltaZa.Client.Pages.ImageLibrary;
+using TeltaZa.Shared.Models;
+using TeltaZa.Shared.Models.Products;
+using TeltaZa.Tests.Client;
+using TeltaZa.Tests.Server;
+
+namespace TeltaZa.Tests.Products;
+
+public class ProductsTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private static async Task<(ClientHarness ctx, IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page)> ProductsAt(string url)
+    {
+        var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(url);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Products>();
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".product-card")), Wait);
+        return (ctx, page);
+    }
+
+    private static List<string> Styles(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page) =>
+        page.FindAll(".product-identifier").Select(e => e.TextContent).ToList();
+
+    [Fact]
+    public async Task KeywordsAndATagTypedInTheFilterShowOnlyTheMatchingCards()
+    {
+        var (ctx, page) = await ProductsAt("/products");
+        await using var _ = ctx;
+        page.WaitForElement("input[placeholder='Search products']", Wait).Change("polo");
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "MCD10010", "LCD10010" }, Styles(page)), Wait);
+
+        page.WaitForAssertion(() => Assert.Single(page.FindAll("label.filter-label"), l => l.TextContent.Contains("Women")), Wait);
+        page.FindAll("label.filter-label").Single(l => l.TextContent.Contains("Women")).QuerySelector("input")!.Click();
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "LCD10010" }, Styles(page)), Wait);
+        Assert.EndsWith("/products?Keywords=polo&TagIDs=41", navigation.Uri);
+        Assert.Contains("1 result", page.Find(".result-count").TextContent);
+
+        page.FindAll("button").Single(b => b.TextContent == "Clear All Filters").Click();
+        page.WaitForAssertion(() => Assert.Equal(6, Styles(page).Count), Wait);
+        Assert.EndsWith("/products", navigation.Uri);
+        Assert.Empty(page.FindAll("label.filter-label input[checked]"));
+    }
+
+    [Fact]
+    public async Task SortByPriceRanksEachFamilyByItsDearestColour()
+    {
+        var (ctx, page) = await ProductsAt("/products");
+        await using var _ = ctx;
+        page.Find(".sort-select").Change(nameof(SortType.PriceAscending));
+        // Sale prices count: the quarter-zip's $36 sale puts it below the $42 hoodie.
+        page.WaitForAssertion(() => Assert.Equal(new[] { "MRK01000", "MCD10010", "LCD10010", "MQK20020", "UOH40040", "MAJ30030" }, Styles(page)));
+        page.Find(".sort-select").Change(nameof(SortType.PriceDescending));
+        page.WaitForAssertion(() => Assert.Equal("MAJ30030", Styles(page)[0]));
+    }
+
+    [Fact]
+    public async Task AColourChipSwitchesTheCardsColourPriceAndLink()
+    {
+        var (ctx, page) = await ProductsAt("/products?Keywords=quarter-zip");
+        await using var _ = ctx;
+        var card = () => page.Find(".product-card");
+        Assert.Equal("/product/MQK20020/", card().QuerySelector(".product-name a")!.GetAttribute("href"));
+        Assert.Equal("$36.00", card().QuerySelector(".sale-price")!.TextContent);
+
+        card().QuerySelectorAll(".color-chip").First(c => c.InnerHtml.Contains("Navy")).Click();
+        page.WaitForAssertion(() => Assert.Equal("Navy", card().QuerySelector(".selected-color")!.TextContent));
+        Assert.Equal("/product/MQK20020NVY/", card().QuerySelector(".product-name a")!.GetAttribute("href"));
+        Assert.Contains("MQK20020_NVY", card().QuerySelector("img.img")!.GetAttribute("src"));
+    }
+
+    [Fact]
+    public async Task ProductPageShowsTheStyleWithTheLinkedColourAndItsPrice()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
+        var page = ctx.RenderPage<ProductPage>(new Dictionary<string, object?> { ["Product"] = "MQK20020NVY" });
+        page.WaitForAssertion(() => Assert.Equal("Brightway Trail Quarter-Zip", page.Find(".product-name").TextContent), Wait);
+        Assert.Contains("Navy (NVY)", page.Find(".selected-color").TextContent);
+        Assert.Equal("$36.00", page.Find(".sale-price").TextContent);
+        Assert.Equal("$48.00", page.Find(".original-price").TextContent);
+        Assert.Equal(new[] { "Heather Grey", "Navy" }, page.FindAll(".product-colors button").Select(b => b.TextContent));
+        page.WaitForAssertion(() => Assert.Contains("Add To Cart", page.Find(".cart-btn").TextContent));
+    }
+
+    [Fact]
+    public async Task ImageLibrarySearchAfterThePolicyFindsTheStylesAssets()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
+        var page = ctx.RenderPage<ImageLibrarySearch>();
+        page.WaitForElement("#acceptButton", Wait).Click();
+        page.Find("input[type=text]").Change("polo");
+        page.Find("input[type=checkbox]").Change(true);
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Equal(new[] { "MCD10010_LFS_01", "LCD10010_LFS_01" },
+            page.FindAll(".image-library-asset img").Select(i => i.GetAttribute("alt"))), Wait);
+
+        var style = ctx.RenderPage<ImageLibrary>(new Dictionary<string, object?> { ["Style"] = "MAJ30030" });
+        style.WaitForAssertion(() => Assert.Equal(3, style.FindAll(".image-library-asset").Count), Wait);
+        Assert.Empty(style.FindAll(".download-selected"));
+    }
+
+    [Fact]
+    public async Task SearchStateRoundTripsTheSearchThroughTheUrl()
+    {
+        await using var ctx = await ClientHarness.CreateAsync();
+        var state = ctx.Services.GetRequiredService<AppState>().SearchState!;
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        var p = state.GetSearchParameters();
+        p.Keywords = "harbor polo&more";
+        p.TagIDs = new() { 1, 40 };
+        p.MinPrice = 10.5m;
+        p.MaxPrice = 50m;
+        p.Warehouse = new() { "0010", "0040" };
+        p.SalesPrice = false;
+        p.SizeRun = 12;
+        p.PartnerStylesOnly = true;
+        p.PriceType = "MSRP";
+        p.AvailableBy = new DateTime(2030, 5, 1);
+
+        navigation.NavigateTo("/products" + state.GetQueryParametersAsUri());
+        state.SetParametersFromUrl(navigation);
+        var back = state.GetSearchParameters();
+
+        Assert.NotSame(p, back);
+        Assert.Equal(System.Text.Json.JsonSerializer.Serialize(p), System.Text.Json.JsonSerializer.Serialize(back));
+        navigation.NavigateTo("/products");
+        state.SetParametersFromUrl(navigation);
+        Assert.Equal(System.Text.Json.JsonSerializer.Serialize(new ProductSearchParameters()), System.Text.Json.JsonSerializer.Serialize(state.GetSearchParameters()));
+    }
+
+    [Fact]
+    public async Task SearchEndpointPricesForTheCallerAndAppliesTheFilterRules()
+    {
+        using var server = new ServerFactory();
+        async Task<List<ProductSearchResultFamily>> Search(HttpClient client, object criteria) =>
+            (await (await client.PostAsJsonAsync("/apis/product/products/search", criteria)).Content.ReadFromJsonAsync<List<ProductSearchResultFamily>>())!;
+        string Style(ProductSearchResultFamily f) => f.Products[0].StyleNumber;
+
+        var guest = await Search(server.SignedOutClient(), new { Keywords = "polo" });
+        Assert.All(guest.SelectMany(f => f.Products), p => Assert.Equal("Login for pricing", p.PriceText));
+
+        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
+        // Two brands are alternatives; a style tag narrows them.
+        Assert.Equal(new[] { "MCD10010", "LCD10010", "UOH40040" }, (await Search(customer, new { TagIDs = new[] { 1, 3, 10, 13 } })).Select(Style));
+        Assert.Equal(new[] { "MQK20020" }, (await Search(customer, new { Discount = "Any" })).Select(Style));
+        Assert.Equal(new[] { "MQK20020", "UOH40040" }, (await Search(customer, new { MinPrice = 30, MaxPrice = 50 })).Select(Style));
+        // Twelve of every size in stock now at Toronto: only the hoodie, in both colours.
+        var toronto = await Search(customer, new { Availability = "Availabile", Warehouse = new[] { "0040" }, SizeRuns = "12" });
+        Assert.Equal(new[] { "UOH40040" }, toronto.Select(Style));
+        Assert.Equal(new[] { "HGY", "BLK" }, toronto[0].Colors.Select(c => c.ColorKey));
+    }
+}
