@@ -17,6 +17,7 @@ using TeltaZa.Shared.Models.Account;
 using TeltaZa.Shared.Models.General;
 using TeltaZa.Shared.Models.IdeaBoard;
 using TeltaZa.Shared.Models.Menus;
+using TeltaZa.Shared.Models.Shared;
 
 namespace TeltaZa.Client.Pages.Ideaboards
 {
