@@ -70,3 +70,23 @@ window.onZoomableImageOverlayScroll = function (event) {
     const size = parseInt(overlay.style.backgroundSize) || 300;
     overlay.style.backgroundSize = Math.min(Math.max(size - Math.sign(event.deltaY) * 50, 150), 600) + "%";
 };
+
+// Renders the captcha widget into the element with this id and reports to the page's
+// CallbackOnSuccess(token) / CallbackOnExpired(). The provider's script (captcha/api.js, served by
+// the server) is loaded on first use; returns the widget id.
+async function googleRecaptcha(dotNetObject, selector, sitekey) {
+    if (!window.grecaptcha) {
+        await new Promise((resolve, reject) => {
+            const script = document.createElement("script");
+            script.src = "captcha/api.js";
+            script.onload = resolve;
+            script.onerror = reject;
+            document.head.appendChild(script);
+        });
+    }
+    return grecaptcha.render(selector, {
+        sitekey: sitekey,
+        callback: token => dotNetObject.invokeMethodAsync("CallbackOnSuccess", token),
+        "expired-callback": () => dotNetObject.invokeMethodAsync("CallbackOnExpired")
+    });
+}
