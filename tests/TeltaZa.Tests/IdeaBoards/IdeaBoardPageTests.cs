@@ -135,7 +135,7 @@ public class IdeaBoardPageTests
     public async Task ProductAddedFromACardIsListedOnTheBoardPage()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
-        var products = ctx.RenderPage<Products>();
+        var products = ctx.RenderPage<TeltaZa.Client.Pages.Products>();
         On(products, ".ib-btn", e => e.Click());
         On(products, ".ib-new-name", e => e.Change("From Products"));
         On(products, ".ib-add", e => e.Click());
