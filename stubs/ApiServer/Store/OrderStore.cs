@@ -18,8 +18,9 @@ namespace ApiServer.Store;
 public class OrderStore
 {
     public List<SapOrder> SapOrders { get; set; } = new();
-    /// <summary>Submitted carts. Seeded from the SAP orders that carry a web reference and CartId;
-    /// the web reference is "WX" + OrderHeader.ExtranetOrderReferenceNo.</summary>
+    /// <summary>Submitted carts. Seeded from the SAP orders that carry a web reference and CartId
+    /// (OrderStatus 200, processed), after those in orders.json not yet sent to SAP (100); the web
+    /// reference is "WX" + OrderHeader.ExtranetOrderReferenceNo.</summary>
     public List<OrderDetail> WebOrders { get; set; } = new();
     public List<AccountSales> Sales { get; set; } = new();
     public List<OrderReason> OrderReasons { get; set; } = new();
@@ -171,7 +172,9 @@ public class OrderStore
             OrderHeader = new ExtranetOrderHeader
             {
                 ExtranetOrderReferenceNo = decimal.Parse(new string(o.WebReference.Where(char.IsDigit).ToArray())), SapOrderDocument = o.OrderNumber,
-                CartID = cartId, AccountID = o.AccountId, SiteID = "ex_cus", DateSubmitted = o.EntryDate, OrderStatus = o.Status,
+                CartID = cartId, AccountID = o.AccountId, SiteID = "ex_cus", DateSubmitted = o.EntryDate, OrderStatus = 200,
+                ShipCustomerReference = o.WebReference, CustomerStartDate = o.EntryDate.AddDays(1).ToString("yyyyMMdd"),
+                CustomerCompleteDate = o.EntryDate.AddDays(14).ToString("yyyyMMdd"),
                 PaymentTerms = "NT30", OrderType = "ZOR", SoldTo = o.SoldTo, ShipTo = o.ShipTo, PurchaseOrderNumber = o.PONumber,
                 OrderSubTotal = o.Lines.Sum(l => l.Amount).ToString("0.00"), LineCount = o.Lines.Sum(l => l.Qty.Count),
             },

@@ -2,7 +2,6 @@ using Blazored.Modal;
 using Blazored.Modal.Services;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Pages.Manage.Shared.DynamicPage;
-using TeltaZa.Client.Pages.Manage.Shared.Menu;
 using TeltaZa.Client.Shared.DynamicPage;
 using TeltaZa.Shared.Models.DynamicPage;
 using TeltaZa.Shared.Models.General;
@@ -113,7 +112,7 @@ namespace TeltaZa.Client.Pages.Manage
         }
         private async Task SaveContainer(PageItemContainer pageItemContainer)
         {
-            var result = await httpClient.PostAsJsonAsync("/api/PageItemContainer", pageItemContainer);
+            var result = await httpClient.PostAsJsonAsync($"/api/PageItemContainer?pageId={PageId}", pageItemContainer);
             if (!result.IsSuccessStatusCode)
             {
                 throw new HttpRequestException($"Error status code received when saving container: {result.StatusCode}");

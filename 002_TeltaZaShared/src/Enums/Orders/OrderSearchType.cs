@@ -5,9 +5,9 @@ namespace TeltaZa.Shared.Enums.Orders
     /// </summary>
     public enum OrderSearchType
     {
-        All = 0,
-        WRN = 1,
-        PO = 2,
+        None = 0,
+        ExtranetOrderReferenceNo = 1,
+        OriginatingOrderNo = 2,
         SoldTo = 3,
         CartID = 4,
         AccountID = 5

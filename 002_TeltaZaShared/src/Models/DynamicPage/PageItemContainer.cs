@@ -22,5 +22,9 @@ namespace TeltaZa.Shared.Models.DynamicPage
         public virtual List<int>? customerTypes { get; set; } = new List<int>();
         public virtual List<string>? SalesOrgs { get; set; } = new List<string>();
         public virtual List<int>? MenuUserTypes { get; set; } = new List<int>();
+
+        /// <summary>A deep copy: its items and audience lists are copies too.</summary>
+        public PageItemContainer Clone() =>
+            System.Text.Json.JsonSerializer.Deserialize<PageItemContainer>(System.Text.Json.JsonSerializer.Serialize(this))!;
     }
 }
