@@ -15,6 +15,10 @@ public class CoreStore
     public List<UserLogin> Logins { get; set; } = new();
     /// <summary>SAP sold-to and ship-to accounts; a ship-to names its sold-to in BaseAccount.</summary>
     public List<SAPAccount> SAPAccounts { get; set; } = new();
+    /// <summary>SAP accounts blocked from order entry everywhere.</summary>
+    public List<GlobalOEBlock> GlobalOEBlocks { get; set; } = new();
+    /// <summary>Password resets started; each stands for the reset mail sent to the login's email.</summary>
+    public List<ExtranetAccountResetPasswordRequests> PasswordResets { get; set; } = new();
 
     public static CoreStore Load() => SeedFile.Load<CoreStore>("seed.json");
 
@@ -41,4 +45,21 @@ public class UserLogin
     public string RepSAPNumber { get; set; } = string.Empty;
     /// <summary>The customer accounts (sold-tos) the login orders for.</summary>
     public List<CustomerAccount> CustomerAccounts { get; set; } = new();
+    public string FirstName { get; set; } = string.Empty;
+    public string LastName { get; set; } = string.Empty;
+    public string Contact { get; set; } = string.Empty;
+    public string Phone { get; set; } = string.Empty;
+    public string Fax { get; set; } = string.Empty;
+    public string Cell { get; set; } = string.Empty;
+    public string Address1 { get; set; } = string.Empty;
+    public string Address2 { get; set; } = string.Empty;
+    public string Address3 { get; set; } = string.Empty;
+    public string City { get; set; } = string.Empty;
+    public string State { get; set; } = string.Empty;
+    public string Zip { get; set; } = string.Empty;
+    public string NTLogin { get; set; } = string.Empty;
+    /// <summary>A deactivated login (the account editor's active flag).</summary>
+    public bool Disabled { get; set; }
+    /// <summary>The account's change log, oldest first.</summary>
+    public List<AccountChangeLog> ChangeLog { get; set; } = new();
 }

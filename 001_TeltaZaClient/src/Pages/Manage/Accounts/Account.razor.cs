@@ -22,7 +22,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
         public List<ExtranetSAPAccountNumber>? SAPAccounts { get; set; }
 
         [Parameter]
-        public UserType EditingUserType { get; set; } = UserType.User;
+        public UserType EditingUserType { get; set; } = UserType.Customer;
 
         public List<AccountWithValidation> SAPCartValidations { get; set; } = new List<AccountWithValidation>();
 
@@ -45,11 +45,12 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
                 AccountForm.SAPAccounts = SAPAccounts ?? new List<ExtranetSAPAccountNumber>();
             }
             else { await FetchAccountDetailsAsync(); }
-            
+            // An account that could not be loaded (unknown, or not the caller's to see) shows nothing.
+            if (AccountForm == null) { return; }
 
-            // For RepMaster, the SAP account name passed in replaces the name on both copies, so
+            // For a sales representative, the SAP account name passed in replaces the name on both copies, so
             // display and form agree.
-            if(EditingUserType == UserType.RepMaster && !string.IsNullOrEmpty(SAPAccountName))
+            if(EditingUserType == UserType.SalesRepresentative && !string.IsNullOrEmpty(SAPAccountName))
             {
                 AccountDetails.Name = SAPAccountName;
                 AccountForm.Name = SAPAccountName;
@@ -84,7 +85,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
             EditActive = IsActive;
             if (IsActive)
             {
-                AccountForm.SAPAccounts = EditingUserType == UserType.RepMaster && AccountID == "0" ?
+                AccountForm.SAPAccounts = EditingUserType == UserType.SalesRepresentative && AccountID == "0" ?
                     SAPAccounts?.ToList() ?? new List<ExtranetSAPAccountNumber>() : AccountDetails.SAPAccounts.ToList();
             }
             else { AccountForm = AccountDetails?.Clone(); }
@@ -127,9 +128,9 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
                     }
                 }
                 //Email Uniqueness Validation
-                if(EditingUserType != UserType.Manage)
+                if(EditingUserType != UserType.Administrator)
                 {
-                    // Manage users skip the email uniqueness check.
+                    // Administrators skip the email uniqueness check.
                     if(!string.IsNullOrEmpty(AccountForm.Email) && AccountForm.Email.Trim() != AccountDetails.Email.Trim()) 
                     {
                         if (!(await EmailIsUniqueAsync()))
@@ -169,7 +170,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
                     var newAccId = await response.Content.ReadFromJsonAsync<int>();
                     // The forced reload restarts the page under the new ID, in the area that
                     // matches the editing user type.
-                    var urlBase = EditingUserType == UserType.Manage ? "Manage" : EditingUserType == UserType.RepMaster ? "RepTools" : "User";
+                    var urlBase = EditingUserType == UserType.Administrator ? "Manage" : EditingUserType == UserType.SalesRepresentative ? "RepTools" : "User";
                     navManager.NavigateTo($"/{urlBase}/Account/{newAccId}", true);
                 }
                 else { PageErrors.Add("An error occured with account creation."); }
@@ -241,7 +242,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
         private async Task FetchAccountDetailsAsync()
         {
             AccountIsLoading = true;
-            // The user type is sent as its enum name, e.g. UserPageType=Manage.
+            // The user type is sent as its enum name, e.g. UserPageType=Administrator.
             var response = await httpClient.GetAsync($"account/{AccountID}?UserPageType={EditingUserType}");
             if(response.IsSuccessStatusCode)
             {
@@ -249,7 +250,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
                 AccountDetails = acc;
                 AccountForm = AccountDetails?.Clone();
             }
-            await GetCartValidationAsync();
+            if (AccountDetails != null) { await GetCartValidationAsync(); }
             AccountIsLoading = false;
         }
 

@@ -25,7 +25,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
         {
             builder.OpenComponent<Account>(0);
             builder.AddAttribute(1, "AccountID", AccountID);
-            builder.AddAttribute(2, "EditingUserType", UserType.Admin);
+            builder.AddAttribute(2, "EditingUserType", UserType.Administrator);
             builder.CloseComponent();
         }
         }

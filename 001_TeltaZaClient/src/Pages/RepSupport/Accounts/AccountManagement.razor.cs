@@ -79,7 +79,7 @@ namespace TeltaZa.Client.Pages.RepSupport.Accounts
             // back to the account list.
             if ((SAPAccounts == null || !SAPAccounts.Any()) && AccountID == "0")
             {
-                navManager.NavigateTo("/RepTools/Accounts", false);
+                navManager.NavigateTo("/Reptools/Account/Search", false);
             }
         }
 

@@ -2,7 +2,6 @@ using TeltaZa.Client.Code;
 using TeltaZa.Client.Pages.Manage.Accounts.Components;
 using TeltaZa.Client.Shared;
 using TeltaZa.Client.Shared.Table;
-using TeltaZa.Shared.Constants;
 using TeltaZa.Shared.Models.Account;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

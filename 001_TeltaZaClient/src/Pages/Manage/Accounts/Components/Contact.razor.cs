@@ -22,7 +22,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts.Components
         /// Accepted but not read by the rendering here; changing it has no effect on this output.
         /// </summary>
         [Parameter]
-        public UserType EditingUserType { get; set; } = UserType.Demo;
+        public UserType EditingUserType { get; set; } = UserType.Customer;
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {

@@ -16,7 +16,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts.Components
         public List<ExtranetSAPAccountNumber> SAPAccountsToAdd { get; set; } = new List<ExtranetSAPAccountNumber>();
 
         [Parameter]
-        public UserType EditingUserType { get; set; } = UserType.Employee;
+        public UserType EditingUserType { get; set; } = UserType.Administrator;
 
         [Parameter]
         public List<AccountWithValidation> SAPCartValidations { get; set; } = new List<AccountWithValidation>();
@@ -30,11 +30,11 @@ namespace TeltaZa.Client.Pages.Manage.Accounts.Components
 
         private void RemoveSAPAccount(ExtranetSAPAccountNumber SAPAccount)
         {
-            // Filter both lists by record ID, because the table iterates SAPCartValidations.
-            // Dropping a number from only one list would leave its row on screen or keep it saved
-            // after it looks removed.
-            this.Account.SAPAccounts = this.Account.SAPAccounts.Where(x => x.SAPAccountNumRecID != SAPAccount.SAPAccountNumRecID).ToList();
-            this.SAPCartValidations = this.SAPCartValidations.Where(x => x.Account.SAPAccountNumRecID != SAPAccount.SAPAccountNumRecID).ToList();
+            // Filter both lists by the entry itself (unsaved rows all have record ID 0), because the
+            // table iterates SAPCartValidations. Dropping a number from only one list would leave
+            // its row on screen or keep it saved after it looks removed.
+            this.Account.SAPAccounts = this.Account.SAPAccounts.Where(x => x != SAPAccount).ToList();
+            this.SAPCartValidations = this.SAPCartValidations.Where(x => x.Account != SAPAccount).ToList();
             this.StateHasChanged();
         }
 
