@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using ApiServer.Store;
 using TeltaZa.Shared.Models.Credit;
+using Bunit;
 using TeltaZa.Tests.Server;
 
 namespace TeltaZa.Tests.CreditApp;
@@ -58,5 +59,15 @@ public class CreditAppEndpointTests
         var rows = csv.Trim().Split("\r\n");
         Assert.Equal(2, rows.Length);
         Assert.Contains("Opted In,Ann Buyer,ann@acme.example", rows[1]);
+    }
+
+    [Fact]
+    public async Task AdministratorOpensTheOptInDownloadFromTheManagePage()
+    {
+        await using var ctx = await TeltaZa.Tests.Client.ClientHarness.CreateAsync(ServerFactory.Admin);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.Index>();
+        page.WaitForElement("button.btn-outline-primary", TimeSpan.FromSeconds(10)).Click();
+        var link = page.WaitForElement(".modal a[href*='PromoOptInData']", TimeSpan.FromSeconds(10));
+        Assert.Contains("startDate=", link.GetAttribute("href"));
     }
 }

@@ -11,6 +11,7 @@ using TeltaZa.Client.Code;
 using TeltaZa.Shared.Models.General;
 using System.Net.Http.Json;
 using TeltaZa.Client.Models;
+using Blazored.Modal.Services;
 
 
 
@@ -26,6 +27,12 @@ public partial class Index
 
     [Inject]
     private HttpClient httpClient { get; set; }
+
+    [CascadingParameter]
+    public IModalService Modal { get; set; }
+
+    /// <summary>Opens the credit applications' opt-in download (two dates, then the file).</summary>
+    private void ShowOptInDownload() => Modal.Show<CreditApp.OptInDetailsDownloadComponent>("Marketing opt-in download");
 
 
     /// <summary>
