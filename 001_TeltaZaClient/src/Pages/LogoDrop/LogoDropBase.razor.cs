@@ -581,7 +581,7 @@ namespace TeltaZa.Client.Pages.LogoDrop
             }
             catch (Exception)
             {
-                return new TeltaZa.Shared.Models.General.ApiResponseResult<string>() { Success = false, Message = "Image invalid for upload. " + (maxFileSize > File.Size ? $"Maximum file size is {maxFileSize} bytes. Your file was {File.Size} bytes." : ""), Result = null };
+                return new TeltaZa.Shared.Models.General.ApiResponseResult<string>() { Success = false, Message = "Image invalid for upload. " + (File.Size > maxFileSize ? $"Maximum file size is {maxFileSize} bytes. Your file was {File.Size} bytes." : ""), Result = null };
             }
 
             var customLogoHttpRequest = new HttpRequestMessage(HttpMethod.Post, "apis/logo/CustomLogo");
