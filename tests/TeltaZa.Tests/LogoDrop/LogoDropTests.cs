@@ -1,0 +1,159 @@
+using System.Net;
+using System.Net.Http.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using TeltaZa.Client.Pages.LogoDrop;
+using TeltaZa.Client.Pages.LogoDrop.Canvas;
+using TeltaZa.Shared.Models.Logos;
+using TeltaZa.Tests.Client;
+using TeltaZa.Tests.Server;
+using ApiServer.Store;
+
+namespace TeltaZa.Tests.LogoDrop;
+
+public class LogoDropTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private static async Task<(ClientHarness, IRenderedComponent<Blazored.Modal.CascadingBlazoredModal>)> OpenAsync(string login, string? material = null)
+    {
+        var ctx = await ClientHarness.CreateAsync(login);
+        var page = ctx.RenderPage<LogoDropBase>(material is null ? null : new Dictionary<string, object?> { ["Material"] = material });
+        page.WaitForElement("#style-search", Wait);
+        return (ctx, page);
+    }
+
+    /// <summary>Looks a style up and picks a colour, as the user does.</summary>
+    private static void ChooseStyle(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string style, string material)
+    {
+        page.Find("#style-search").Change(style);
+        page.Find("#style-search").Closest("form")!.Submit();
+        page.WaitForAssertion(() => page.Find("label:contains('Color') ~ select").Change(material), Wait);
+    }
+
+    private static string LogoNumber(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page) =>
+        page.Find("#material-and-logo-choices .col-lg-6.me-2 b").TextContent;
+
+    [Fact]
+    public async Task CustomerPutsALogoOnFileOnAStyleSwapsItsColourUpAndScalesIt()
+    {
+        var (ctx, page) = await OpenAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        Assert.Contains("Please choose a style", page.Markup);
+        ChooseStyle(page, "MCD10010", "MCD10010BLK");
+
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("#logo-color-ups-body img").Count), Wait);
+        Assert.Equal("400102", LogoNumber(page));
+        Assert.Equal(new[] { "Northwind anchor crest", "Northwind Screen Works wordmark" },
+            page.FindAll("label:contains('Logos') ~ select option").Skip(1).Select(o => o.TextContent));
+        Assert.Equal(3, page.FindAll("#material-color-list button").Count);
+        var canvas = page.FindComponent<CanvasComponent>().Instance;
+        Assert.Equal("MCD10010BLK", canvas.MaterialColorForRender!.MaterialNumber);
+
+        // The logo on a black garment is drawn in the colour-up meant for black; the other one swaps it.
+        var onBlack = canvas.LogoImageBase64;
+        page.InvokeAsync(() => page.FindAll("#logo-color-ups-body button")[1].Click());
+        page.WaitForAssertion(() => Assert.NotEqual(onBlack, page.FindComponent<CanvasComponent>().Instance.LogoImageBase64), Wait);
+        Assert.Equal(page.FindComponent<CanvasComponent>().Instance.LogoImageBase64, page.Find("#material-and-logo-choices .p-1 img").GetAttribute("src"));
+
+        page.Find("button:contains('+5%')").Click();
+        page.Find("button:contains('-1%')").Click();
+        Assert.Equal(104m, page.FindComponent<CanvasComponent>().Instance.LogoScalePercentage);
+        for (var i = 0; i < 21; i++) page.Find("button:contains('-5%')").Click();
+        Assert.Equal(4m, page.FindComponent<CanvasComponent>().Instance.LogoScalePercentage);
+    }
+
+    [Fact]
+    public async Task SalesRepArrivesWithAMaterialAndPicksAccountThenLogo()
+    {
+        var (ctx, page) = await OpenAsync(ServerFactory.SalesRep, "MCD10010NVY");
+        await using var _ = ctx;
+
+        page.WaitForAssertion(() => Assert.Equal("400201", LogoNumber(page)), Wait);
+        Assert.Equal("MCD10010NVY", page.Find("#style-search").GetAttribute("value"));
+        Assert.Equal("Riley Rep", page.Find("label:contains('Representative') ~ select option[selected]").TextContent);
+        Assert.Equal(new[] { "0000200200", "0000100100" },
+            page.FindAll("label:contains('SAP Account') ~ select option").Skip(1).Select(o => o.GetAttribute("value")));
+
+        page.InvokeAsync(() => page.Find("label:contains('SAP Account') ~ select").Change("0000100100"));
+        page.WaitForAssertion(() => Assert.Equal("400102", LogoNumber(page)), Wait);
+        page.InvokeAsync(() => page.Find("label:contains('Logos') ~ select").Change("400101"));
+        page.WaitForAssertion(() => Assert.Equal("Northwind Screen Works wordmark", page.Find("#material-and-logo-choices .col-lg-6.me-2 small:nth-of-type(2)").TextContent), Wait);
+    }
+
+    [Fact]
+    public async Task SearchNeedsThreeCharactersAndShowsTheFirstLogoFound()
+    {
+        var (ctx, page) = await OpenAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        ChooseStyle(page, "LCD10010", "LCD10010WHT");
+        page.WaitForAssertion(() => Assert.Equal("400102", LogoNumber(page)), Wait);
+
+        page.Find("#on-file-search-radio").Input("on");
+        page.WaitForElement("input[placeholder='Logo Number...']", Wait).Change("40");
+        page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit();
+        page.WaitForAssertion(() => Assert.Contains("Please enter at least 3 characters.", page.Find(".validation-errors").TextContent), Wait);
+
+        page.Find("input[placeholder='Logo Number...']").Change("script");
+        page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit();
+        page.WaitForAssertion(() => Assert.Equal("400202", LogoNumber(page)), Wait);
+    }
+
+    [Fact]
+    public async Task UploadedLogoIsKeptAndShownAndAnOversizedFileIsRefused()
+    {
+        var (ctx, page) = await OpenAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        ChooseStyle(page, "MCD10010", "MCD10010RED");
+        page.Find("#upload-radio").Input("on");
+        page.WaitForElement("#logo-upload-file", Wait);
+
+        var png = PlaceholderPng.Solid("#FF8800", 30, 20);
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(png, "ours.png", contentType: "image/png"));
+        page.Find("#logo-upload-knockout").Change(true);
+        page.Find("#logo-upload-button").Click();
+
+        page.WaitForAssertion(() => Assert.Equal("000000", LogoNumber(page)), Wait);
+        Assert.Contains("Logo uploaded.", page.Markup);
+        Assert.Contains("ours.png", page.Find("#material-and-logo-choices .col-lg-6.me-2").TextContent);
+        Assert.Equal(png, ctx.Server.Get<LogoStore>().CustomLogos.Values.Single());
+        Assert.Equal("data:image/png;base64, " + Convert.ToBase64String(png), page.FindComponent<CanvasComponent>().Instance.LogoImageBase64);
+
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[1024001], "big.png", contentType: "image/png"));
+        page.Find("#logo-upload-button").Click();
+        page.WaitForAssertion(() => Assert.Contains("Maximum file size is 1024000 bytes. Your file was 1024001 bytes.", page.Find(".text-danger").TextContent), Wait);
+        Assert.Single(ctx.Server.Get<LogoStore>().CustomLogos);
+    }
+
+    [Fact]
+    public async Task SignedOutVisitorIsSentHome()
+    {
+        await using var ctx = await ClientHarness.CreateAsync();
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        navigation.NavigateTo("/logodrop");
+        var page = ctx.RenderPage<LogoDropBase>();
+        page.WaitForAssertion(() => Assert.Equal("http://localhost/", navigation.Uri), Wait);
+    }
+
+    [Fact]
+    public async Task LogoImagesFollowTheColourUpAndShipTosHaveTheirSoldTosLogos()
+    {
+        await using var server = new ServerFactory();
+        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
+        Task<byte[]> Bytes(string url) => client.GetByteArrayAsync(url);
+
+        // 400101: colour-up 1 is meant for black garments, 2 for white ones.
+        Assert.Equal(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=1"), await Bytes("/apis/logo/LogoImage?LogoNumber=400101&ColorCode=BLK"));
+        Assert.Equal(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=2"), await Bytes("/apis/logo/LogoImage?LogoNumber=400101&ColorCode=WHT"));
+        Assert.NotEqual(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=1"), await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=2"));
+        var colorUps = await client.GetFromJsonAsync<LogoColorUps>("/apis/logo/GetColorUps?LogoNumber=400101&MaterialColor=MCD10010BLK");
+        Assert.Equal(new[] { 1, 2 }, colorUps!.ColorUps.Select(c => c.Id));
+
+        var shipTo = await client.GetFromJsonAsync<List<StoredLogo>>("/apis/logo/LogosOnFile_SAP?AccountId=0000100101");
+        Assert.Equal(new[] { "400101", "400102" }, shipTo!.Select(l => l.MaterialNumber));
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/apis/logo/LogoImage?LogoNumber=999999&ColorCode=BLK")).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await server.SignedOutClient().GetAsync("/apis/logo/LogosOnFile?AccountId=1003")).StatusCode);
+    }
+}
