@@ -28,10 +28,14 @@ public class LogoDropTests
     /// <summary>Looks a style up and picks a colour, as the user does.</summary>
     private static void ChooseStyle(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string style, string material)
     {
-        page.Find("#style-search").Change(style);
-        page.Find("#style-search").Closest("form")!.Submit();
-        page.WaitForAssertion(() => page.Find("label:contains('Color') ~ select").Change(material), Wait);
+        Act(page, () => page.Find("#style-search").Change(style));
+        Act(page, () => page.Find("#style-search").Closest("form")!.Submit());
+        page.WaitForAssertion(() => Act(page, () => page.Find("label:contains('Color') ~ select").Change(material)), Wait);
     }
+
+    /// <summary>Finds and triggers on the renderer's thread, so no background render lands in between.</summary>
+    private static void Act(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, Action action) =>
+        page.InvokeAsync(action).GetAwaiter().GetResult();
 
     private static string LogoNumber(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page) =>
         page.Find("#material-and-logo-choices .col-lg-6.me-2 b").TextContent;
@@ -54,14 +58,14 @@ public class LogoDropTests
 
         // The logo on a black garment is drawn in the colour-up meant for black; the other one swaps it.
         var onBlack = canvas.LogoImageBase64;
-        page.InvokeAsync(() => page.FindAll("#logo-color-ups-body button")[1].Click());
+        Act(page, () => page.FindAll("#logo-color-ups-body button")[1].Click());
         page.WaitForAssertion(() => Assert.NotEqual(onBlack, page.FindComponent<CanvasComponent>().Instance.LogoImageBase64), Wait);
         Assert.Equal(page.FindComponent<CanvasComponent>().Instance.LogoImageBase64, page.Find("#material-and-logo-choices .p-1 img").GetAttribute("src"));
 
-        page.Find("button:contains('+5%')").Click();
-        page.Find("button:contains('-1%')").Click();
+        Act(page, () => page.Find("button:contains('+5%')").Click());
+        Act(page, () => page.Find("button:contains('-1%')").Click());
         Assert.Equal(104m, page.FindComponent<CanvasComponent>().Instance.LogoScalePercentage);
-        for (var i = 0; i < 21; i++) page.Find("button:contains('-5%')").Click();
+        for (var i = 0; i < 21; i++) Act(page, () => page.Find("button:contains('-5%')").Click());
         Assert.Equal(4m, page.FindComponent<CanvasComponent>().Instance.LogoScalePercentage);
     }
 
@@ -77,9 +81,9 @@ public class LogoDropTests
         Assert.Equal(new[] { "0000200200", "0000100100" },
             page.FindAll("label:contains('SAP Account') ~ select option").Skip(1).Select(o => o.GetAttribute("value")));
 
-        page.InvokeAsync(() => page.Find("label:contains('SAP Account') ~ select").Change("0000100100"));
+        Act(page, () => page.Find("label:contains('SAP Account') ~ select").Change("0000100100"));
         page.WaitForAssertion(() => Assert.Equal("400102", LogoNumber(page)), Wait);
-        page.InvokeAsync(() => page.Find("label:contains('Logos') ~ select").Change("400101"));
+        Act(page, () => page.Find("label:contains('Logos') ~ select").Change("400101"));
         page.WaitForAssertion(() => Assert.Equal("Northwind Screen Works wordmark", page.Find("#material-and-logo-choices .col-lg-6.me-2 small:nth-of-type(2)").TextContent), Wait);
     }
 
@@ -91,13 +95,14 @@ public class LogoDropTests
         ChooseStyle(page, "LCD10010", "LCD10010WHT");
         page.WaitForAssertion(() => Assert.Equal("400102", LogoNumber(page)), Wait);
 
-        page.Find("#on-file-search-radio").Input("on");
-        page.WaitForElement("input[placeholder='Logo Number...']", Wait).Change("40");
-        page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit();
+        Act(page, () => page.Find("#on-file-search-radio").Input("on"));
+        page.WaitForElement("input[placeholder='Logo Number...']", Wait);
+        Act(page, () => page.Find("input[placeholder='Logo Number...']").Change("40"));
+        Act(page, () => page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit());
         page.WaitForAssertion(() => Assert.Contains("Please enter at least 3 characters.", page.Find(".validation-errors").TextContent), Wait);
 
-        page.Find("input[placeholder='Logo Number...']").Change("script");
-        page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit();
+        Act(page, () => page.Find("input[placeholder='Logo Number...']").Change("script"));
+        Act(page, () => page.Find("input[placeholder='Logo Number...']").Closest("form")!.Submit());
         page.WaitForAssertion(() => Assert.Equal("400202", LogoNumber(page)), Wait);
     }
 
@@ -107,13 +112,13 @@ public class LogoDropTests
         var (ctx, page) = await OpenAsync(ServerFactory.Customer);
         await using var _ = ctx;
         ChooseStyle(page, "MCD10010", "MCD10010RED");
-        page.Find("#upload-radio").Input("on");
+        Act(page, () => page.Find("#upload-radio").Input("on"));
         page.WaitForElement("#logo-upload-file", Wait);
 
         var png = PlaceholderPng.Solid("#FF8800", 30, 20);
-        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(png, "ours.png", contentType: "image/png"));
-        page.Find("#logo-upload-knockout").Change(true);
-        page.Find("#logo-upload-button").Click();
+        Act(page, () => page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(png, "ours.png", contentType: "image/png")));
+        Act(page, () => page.Find("#logo-upload-knockout").Change(true));
+        Act(page, () => page.Find("#logo-upload-button").Click());
 
         page.WaitForAssertion(() => Assert.Equal("000000", LogoNumber(page)), Wait);
         Assert.Contains("Logo uploaded.", page.Markup);
@@ -121,8 +126,8 @@ public class LogoDropTests
         Assert.Equal(png, ctx.Server.Get<LogoStore>().CustomLogos.Values.Single());
         Assert.Equal("data:image/png;base64, " + Convert.ToBase64String(png), page.FindComponent<CanvasComponent>().Instance.LogoImageBase64);
 
-        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[1024001], "big.png", contentType: "image/png"));
-        page.Find("#logo-upload-button").Click();
+        Act(page, () => page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[1024001], "big.png", contentType: "image/png")));
+        Act(page, () => page.Find("#logo-upload-button").Click());
         page.WaitForAssertion(() => Assert.Contains("Maximum file size is 1024000 bytes. Your file was 1024001 bytes.", page.Find(".text-danger").TextContent), Wait);
         Assert.Single(ctx.Server.Get<LogoStore>().CustomLogos);
     }
