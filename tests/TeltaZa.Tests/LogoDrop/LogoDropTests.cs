@@ -120,8 +120,8 @@ public class LogoDropTests
         Act(page, () => page.Find("#logo-upload-knockout").Change(true));
         Act(page, () => page.Find("#logo-upload-button").Click());
 
+        page.WaitForAssertion(() => Assert.Contains("Logo uploaded.", page.Markup), Wait);
         page.WaitForAssertion(() => Assert.Equal("000000", LogoNumber(page)), Wait);
-        Assert.Contains("Logo uploaded.", page.Markup);
         Assert.Contains("ours.png", page.Find("#material-and-logo-choices .col-lg-6.me-2").TextContent);
         Assert.Equal(png, ctx.Server.Get<LogoStore>().CustomLogos.Values.Single());
         Assert.Equal("data:image/png;base64, " + Convert.ToBase64String(png), page.FindComponent<CanvasComponent>().Instance.LogoImageBase64);
