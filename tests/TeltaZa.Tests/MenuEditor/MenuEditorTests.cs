@@ -1,0 +1,88 @@
+using System.Net;
+using System.Net.Http.Json;
+using Bunit;
+using TeltaZa.Client.Pages.Manage;
+using TeltaZa.Shared.Models.Menus;
+using TeltaZa.Tests.Client;
+using TeltaZa.Tests.Server;
+
+namespace TeltaZa.Tests.MenuEditor;
+
+// One class: the menu editor's context menu is found by a process-wide id.
+public class MenuEditorTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private static async Task<List<string>> CustomerMenu(HttpClient customer)
+    {
+        var menus = await customer.GetFromJsonAsync<List<MenuNode>>("/api/Menu/User");
+        return menus!.SelectMany(m => m.ChildNodes.Prepend(m)).Select(m => m.NodeTitle).ToList();
+    }
+
+    private static void OpenNodeMenu(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string title, string item)
+    {
+        // Renders arrive as the server answers, so the whole gesture is retried until it lands.
+        page.WaitForAssertion(() =>
+        {
+            page.FindAll(".menu-node-title").First(s => s.TextContent == title).ParentElement!.ContextMenu();
+            page.FindAll(".dropdown-item").First(b => b.TextContent == item).Click();
+        }, Wait);
+    }
+
+    [Fact]
+    public async Task ChildAddedForAdminsReachesTheCustomerOnceItsParentsAudienceIsCascaded()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        var customer = await ctx.Server.SignedInClientAsync(ServerFactory.Customer);
+        Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/api/Menu")).StatusCode);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
+
+        page.WaitForAssertion(() => page.FindAll("li.menu-node").First(li => li.TextContent.StartsWith("My Account")).QuerySelector("i")!.Click(), Wait);
+        OpenNodeMenu(page, "My Account", "Add Child Node");
+        page.WaitForAssertion(() => Assert.Equal(4, page.FindAll(".permissions-box")[3].QuerySelectorAll("option").Length), Wait);
+        page.WaitForAssertion(() => page.Find(".modal form input.form-control").Change("Invoices"), Wait);
+        page.WaitForAssertion(() => page.FindAll(".permissions-box select")[3].Change(new[] { "4" }), Wait);
+        page.Find(".modal form").Submit();
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".menu-node-title"), s => s.TextContent == "Invoices"), Wait);
+        Assert.DoesNotContain("Invoices", await CustomerMenu(customer));
+
+        OpenNodeMenu(page, "My Account", "Edit Node");
+        page.WaitForElement("button.btn-info", Wait).Click();
+        var child = ctx.Server.Get<ApiServer.Store.FrameStore>().Menus.Single(m => m.MenuNodeID == 3).ChildNodes.Single(c => c.NodeTitle == "Invoices");
+        page.WaitForAssertion(() => Assert.Equal(new[] { 2, 3, 4 }, child.MenuUserTypes), Wait);
+        Assert.Contains("Invoices", await CustomerMenu(customer));
+    }
+
+    [Fact]
+    public async Task DeletingANodeAfterConfirmingDropsItFromTheTree()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        ctx.JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
+
+        OpenNodeMenu(page, "Rep Tools", "Delete Node");
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Products", "Become a Reseller", "My Account", "Manage" },
+            page.FindAll(".menu-node-title").Select(s => s.TextContent)), Wait);
+        Assert.DoesNotContain(ctx.Server.Get<ApiServer.Store.FrameStore>().Menus, m => m.NodeTitle == "Rep Tools");
+    }
+
+    [Fact]
+    public async Task SalesOrgFormRefusesAnEmptyCodeAndSavesAComplete()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
+        page.WaitForAssertion(() => page.FindAll("button.nav-link").First(b => b.TextContent == "Sales Organizations").Click(), Wait);
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tbody tr").Count), Wait);
+
+        page.Find("input[placeholder='Description']").Change("Mexico");
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Contains("Please enter a sales org code.", page.Markup), Wait);
+        Assert.Equal(2, ctx.Server.Get<ApiServer.Store.CoreStore>().SalesOrgs.Count);
+
+        page.Find("input[placeholder='Sales Org Number']").Change("2010");
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll("tbody tr").Count), Wait);
+        Assert.Contains(page.FindAll("tbody td"), td => td.TextContent == "2010");
+    }
+}
