@@ -6,16 +6,12 @@ using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Configuration;
 using Blazored.LocalStorage;
 using System;
-using TeltaZa.Shared.Models.Logon;
-using TeltaZa.Client.Code.Authentication;
 using Microsoft.JSInterop;
 using TeltaZa.Client.Code;
-using TeltaZa.Client.Code.Services;
-using TeltaZa.Shared.Models.General.Request;
-using TeltaZa.Shared.Models.General.Response;
 using TeltaZa.Shared.Models.General;
 using System.Net.Http.Json;
 using TeltaZa.Client.Models;
+using Blazored.Modal.Services;
 
 
 
@@ -31,6 +27,12 @@ public partial class Index
 
     [Inject]
     private HttpClient httpClient { get; set; }
+
+    [CascadingParameter]
+    public IModalService Modal { get; set; }
+
+    /// <summary>Opens the credit applications' opt-in download (two dates, then the file).</summary>
+    private void ShowOptInDownload() => Modal.Show<CreditApp.OptInDetailsDownloadComponent>("Marketing opt-in download");
 
 
     /// <summary>
