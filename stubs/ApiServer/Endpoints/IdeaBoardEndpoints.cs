@@ -23,7 +23,7 @@ public static class IdeaBoardEndpoints
         app.MapGet("/api/MenuUserType", (HttpContext context, CoreStore core) =>
         {
             var role = context.CurrentUser()?.Role ?? "Guest";
-            var type = core.MenuUserTypes.FirstOrDefault(t => t.UserType == role);
+            var type = core.MenuUserTypes.FirstOrDefault(t => t.Description == role);
             return Results.Ok(new ApiResponseResult<MenuUserType> { Success = type is not null, Result = type });
         });
 

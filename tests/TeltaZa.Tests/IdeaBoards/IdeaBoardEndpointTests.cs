@@ -49,10 +49,10 @@ public class IdeaBoardEndpointTests
         using var server = new ServerFactory();
         var customer = await server.SignedInClientAsync(ServerFactory.Customer);
         var type = await customer.GetFromJsonAsync<ApiResponseResult<MenuUserType>>("/api/MenuUserType");
-        Assert.Equal("Customer", type!.Result!.UserType);
+        Assert.Equal("2", type!.Result!.UserType);
 
-        Assert.Single((await customer.GetFromJsonAsync<List<IdeaBoard>>("/apis/ideaboard/userSuggested?SalesOrg=0010&MenuUserType=Customer"))!);
-        Assert.Empty((await customer.GetFromJsonAsync<List<IdeaBoard>>("/apis/ideaboard/userSuggested?SalesOrg=1010&MenuUserType=Customer"))!);
+        Assert.Single((await customer.GetFromJsonAsync<List<IdeaBoard>>("/apis/ideaboard/userSuggested?SalesOrg=0010&MenuUserType=2"))!);
+        Assert.Empty((await customer.GetFromJsonAsync<List<IdeaBoard>>("/apis/ideaboard/userSuggested?SalesOrg=1010&MenuUserType=2"))!);
         Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/apis/ideaboard/suggested?SalesOrg=0010")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await customer.PutAsJsonAsync("/apis/ideaboard/ideaboard", new IdeaBoard { BoardId = 1, Archive = true })).StatusCode);
 
