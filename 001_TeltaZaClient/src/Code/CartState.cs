@@ -240,7 +240,7 @@ namespace TeltaZa.Client.Code
 
         public CartDisplay? GetCartDisplay(int CartDisplayID) => _cartDisplays.FirstOrDefault(x => x.CartDisplayID == CartDisplayID)!;
 
-        public async Task<CartDisplay> GetNewCartDisplay(string MaterialColor, string Logo)
+        public async Task<CartDisplay> GetNewCartDisplay(string MaterialColor, string Logo = "")
         {
             NewCartDisplayParameters parms = new()
             {

@@ -17,8 +17,11 @@ using TeltaZa.Shared.Models.Addresses;
 using TeltaZa.Client.Shared.Cart.Logo;
 using TeltaZa.Shared.Models.General;
 using TeltaZa.Client.Shared.General;
+using TeltaZa.Client.Shared.Ordering;
 using System.Globalization;
 using System.Text.Json;
+using System.Net.Http.Json;
+using TeltaZa.Client.Shared;
 
 namespace TeltaZa.Client.Pages
 {
@@ -597,7 +600,7 @@ namespace TeltaZa.Client.Pages
 				_appState.CartState.CartHeader.DropShip = DropShipAddress?.IsDrop;
 				// cartHeader is re-read after the save, and the freight options are refreshed for
 				// the new address.
-				await _appState.CartState.UpdateCartHeader(addClone: false);
+				await _appState.CartState.UpdateCartHeader();
 				cartHeader = _appState.CartState.CartHeader;
 				await freightComp.CartChangeHandler();
 			}
@@ -645,7 +648,7 @@ namespace TeltaZa.Client.Pages
 				}
 				// The header is saved again here even if UpdateCartAddress has already saved it
 				// above.
-				await _appState.CartState.UpdateCartHeader(addClone: false);
+				await _appState.CartState.UpdateCartHeader();
 				cartHeader = _appState.CartState.CartHeader;
 			}
 
@@ -745,8 +748,8 @@ namespace TeltaZa.Client.Pages
 					{
 						// A new instance is built so that later edits to updateAddress do not
 						// reach DropShipAddress. Only the listed fields are carried over. Any
-						// other Address member, such as IsSAPAddress or Classification, takes its
-						// default on the new instance.
+						// other Address member, such as IsSAPAddress, takes its default on the
+						// new instance.
 						DropShipAddress = new()
 						{
 
@@ -760,7 +763,8 @@ namespace TeltaZa.Client.Pages
 							Zip = updateAddress?.Zip,
 							IsDrop = updateAddress?.IsDrop,
 							IsShareShip = updateAddress?.IsShareShip,
-							Verified = updateAddress?.Verified
+							Verified = updateAddress?.Verified ?? false,
+							Classification = updateAddress?.Classification
 						};
 						updateCartFromDrop = true;
 					}
@@ -1441,7 +1445,7 @@ namespace TeltaZa.Client.Pages
 					shippingBuilder.AddAttribute(489, "class", "d-flex flex-column col-12 col-sm-6");
 					shippingBuilder.OpenElement(490, "div");
 					shippingBuilder.OpenComponent<FreightOptionComponent>(491);
-					shippingBuilder.AddAttribute(492, "AddressClassification", DropShipAddress.Classification);
+					shippingBuilder.AddAttribute(492, "AddressClassification", string.IsNullOrEmpty(DropShipAddress.Classification) ? AddressClassification : DropShipAddress.Classification);
 					shippingBuilder.AddAttribute(493, "OnEditCompleted", (Action<FreightOptionRecord, ShipAcct>)FreightChangeHandler);
 					shippingBuilder.AddAttribute(494, "FreightDesc", freightDesc);
 					shippingBuilder.AddAttribute(495, "FreightDescChanged", EventCallback.Factory.Create<string>(this, value => freightDesc = value));

@@ -215,7 +215,7 @@ namespace TeltaZa.Client.Shared.Cart
 			// gives "a@x;", and an empty account email gives a leading ';'.
 			string emails = AccountEmail + ";" + String.Join(';', this.OCEmails.ToArray());
 			this._appState.CartState.CartHeader.ConfirmationEmails = emails;
-			this._appState.CartState.UpdateCartHeader(reload: false);
+			this._appState.CartState.UpdateCartHeader();
 		}
 
 		public async Task ShowAddEmail()

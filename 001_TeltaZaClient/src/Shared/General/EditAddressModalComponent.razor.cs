@@ -1,6 +1,5 @@
 using TeltaZa.Client.Code;
 using TeltaZa.Shared.Models.Addresses;
-using TeltaZa.Shared.Models.Authorization.Privileges;
 using TeltaZa.Shared.Models.General;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

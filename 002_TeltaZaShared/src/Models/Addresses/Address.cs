@@ -28,4 +28,8 @@ public class Address
 
     public override string ToString() =>
         string.Join(", ", new[] { NameOne, NameTwo, AddressOne, AddressTwo, City, State, Zip, Country }.Where(x => !string.IsNullOrWhiteSpace(x)));
+
+    /// <summary>The address text without the names, to tell whether the address itself changed.</summary>
+    public string ToNoNameString() =>
+        string.Join(", ", new[] { AddressOne, AddressTwo, City, State, Zip, Country }.Where(x => !string.IsNullOrWhiteSpace(x)));
 }

@@ -5,5 +5,6 @@ namespace TeltaZa.Shared.Models.Cart;
 /// </summary>
 public class CartDisplayComponents
 {
+    public int CartDisplayID { get; set; }
     public List<ExtranetCartLine> CartLines { get; set; } = new();
 }

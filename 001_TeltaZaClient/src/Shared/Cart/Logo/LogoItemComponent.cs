@@ -46,7 +46,7 @@ namespace TeltaZa.Client.Shared.Cart.Logo
                     __builder2.AddMarkupContent(14, "<label class=\"fw-bold\" b-691f9qdzvm>Logo Image</label>");
                     if (LogoImageIsLoading)
                     {
-                        __builder2.OpenComponent<global::TeltaZa.Client.Shared.Cart.Logo.LoadingSpinner>(15);
+                        __builder2.OpenComponent<global::TeltaZa.Client.Shared.LoadingSpinner>(15);
                         __builder2.AddAttribute(16, "Text", "Loading Logo...");
                         __builder2.CloseComponent();
                     }
@@ -181,7 +181,7 @@ namespace TeltaZa.Client.Shared.Cart.Logo
                 __builder.AddAttribute(105, "b-691f9qdzvm");
                 if (LogoImageIsLoading)
                 {
-                    __builder.OpenComponent<global::TeltaZa.Client.Shared.Cart.Logo.LoadingSpinner>(106);
+                    __builder.OpenComponent<global::TeltaZa.Client.Shared.LoadingSpinner>(106);
                     __builder.AddAttribute(107, "Text", "Loading Logo...");
                     __builder.CloseComponent();
                 }
@@ -385,7 +385,7 @@ namespace TeltaZa.Client.Shared.Cart.Logo
     {
         if (Form.LogoField2 == null) { return null; };
 
-        if (LogoColorUps.TryGetValue(Form.LogoField2, out var LogoColorUp))
+        if (global::TeltaZa.Shared.Extensions.LogoColorUps.TryGetValue(Form.LogoField2, out var LogoColorUp))
         {
             return LogoColorUp;
         }
@@ -398,7 +398,7 @@ namespace TeltaZa.Client.Shared.Cart.Logo
     /// </summary>
     private async Task HandleColorInstructionChange(LogoColorInstruction? ColorUp)
     {
-        Form.LogoField2 = LogoColorUps.Where(x => x.Value == ColorUp).FirstOrDefault().Key;
+        Form.LogoField2 = global::TeltaZa.Shared.Extensions.LogoColorUps.Where(x => x.Value == ColorUp).FirstOrDefault().Key;
 
         StateHasChanged();
     }
