@@ -2,18 +2,13 @@ using ApexCharts;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using TeltaZa.Client.Shared.Table;
-using TeltaZa.Client.Shared.Select;
 using ApexCharts;
 using TeltaZa.Shared.Models.Account;
-using TeltaZa.Shared.Models.Address;
-using TeltaZa.Shared.Models.Material;
-using TeltaZa.Shared.ViewModels.Account;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using BlazorInputMask;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
-using TeltaZa.Shared.Models.RepSupport;
 using System.Text.Json;
 using System.Net.Http.Json;
 

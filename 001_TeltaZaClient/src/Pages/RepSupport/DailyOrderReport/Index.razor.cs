@@ -249,7 +249,7 @@ namespace TeltaZa.Client.Pages.RepSupport.DailyOrderReport
             if (response.IsSuccessStatusCode)
             {
                 var jsonString = await response.Content.ReadAsStringAsync();
-                await jsRuntime.InvokeAsync<object>(
+                await jsRuntime.InvokeVoidAsync(
                     "open",
                     new object[] { jsonString, "_blank" });
             }
