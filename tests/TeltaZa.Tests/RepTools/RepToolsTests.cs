@@ -1,0 +1,157 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text;
+using ApiServer.Store;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using TeltaZa.Client.Pages.RepSupport;
+using TeltaZa.Shared.Models.Account;
+using TeltaZa.Shared.Models.MiscForms;
+using TeltaZa.Tests.Client;
+using TeltaZa.Tests.Server;
+using YoY = TeltaZa.Client.Pages.RepSupport.CustomerSalesReport.Index;
+
+namespace TeltaZa.Tests.RepTools;
+
+/// <summary>The rep tools, signed in as the seeded sales rep (rep SAP number 0000900001).</summary>
+public class RepToolsTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    [Fact]
+    public async Task DailyReportOfASeededDayListsAndSumsThatDaysOrders()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var day = DateTime.Today.AddDays(-75);
+        var expected = ctx.Server.Get<OrderStore>().SapOrders.Where(o => o.EntryDate == day).ToList();
+        var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.DailyOrderReport.Index>();
+        cut.WaitForElement("select.form-select", Wait);
+
+        cut.Find("#report-date-input").Change(day.ToString("yyyy-MM-dd"));
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Contains("Daily Orders Report - Riley Rep (900001)", cut.Markup), Wait);
+        Assert.Equal(expected.Select(o => "/orderdetail/" + o.OrderNumber), cut.FindAll("a[href^='/orderdetail/']").Select(a => a.GetAttribute("href")));
+        Assert.Contains($"{expected.Sum(o => o.Units)} Units | ${expected.Sum(o => o.Lines.Sum(l => l.Amount)):0.##}", cut.Markup);
+    }
+
+    [Fact]
+    public async Task LogoSearchByNumberShowsThatLogo()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.LogoSearch.Index>();
+        cut.WaitForElement(".list-group button", Wait);
+
+        cut.Find("#logo-number-input").Change("400102");
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Contains("Total: 1", cut.Markup), Wait);
+        Assert.Equal("Northwind anchor crest", cut.Find("h6.fw-bold").TextContent);
+        Assert.Equal("/emb_trueviews/400102.png", cut.Find("img[src^='/emb_trueviews/']").GetAttribute("src"));
+        Assert.Contains("Stitch Count: 11850", cut.Markup);
+    }
+
+    [Fact]
+    public async Task InvoiceRequestForAnotherAccountsDocumentIsRefusedAndNotMailed()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var cut = ctx.RenderPage<InvoiceRequest>();
+        cut.WaitForElement("input[placeholder='Customer Number']", Wait).Change("100100");
+        // 0090001004 is an invoice of Maple Promo (0000200200).
+        cut.Find("input[placeholder^='Document']").Change("90001001,90001004");
+        cut.Find("#button-addon2").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("not a valid customer number and billing document number combination", cut.Markup), Wait);
+        Assert.Empty(ctx.Server.Get<RepToolsStore>().DocumentMails);
+    }
+
+    [Fact]
+    public async Task InvoiceRequestMailsTheAccountsDocumentsToItsAddressOnFile()
+    {
+        await using var server = new ServerFactory();
+        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
+
+        Assert.Equal("casey@northwind.test", await client.GetStringAsync("/apis/orderhistory/docs/100101/90001001,90001003"));
+        // Maple Promo's sold-to has no login with an address on file.
+        Assert.Equal("No email", await client.GetStringAsync("/apis/orderhistory/docs/0000200200/0090001004"));
+        var mail = Assert.Single(server.Get<RepToolsStore>().DocumentMails);
+        Assert.Equal(new[] { "0090001001", "0090001003" }, mail.Documents);
+    }
+
+    [Fact]
+    public async Task LookupOfAWebReferenceOpensItsCartsOrderSummary()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var cut = ctx.RenderPage<OrderEntryLookup>();
+        cut.WaitForElement("#order-entry-lookup-input", Wait).Change("WX1001");
+        cut.Find("button.btn-primary").Click();
+
+        var nav = ctx.Services.GetRequiredService<NavigationManager>();
+        cut.WaitForAssertion(() => Assert.EndsWith("/OrderSummary/5001", nav.Uri), Wait);
+    }
+
+    [Fact]
+    public async Task ProgramRequestFailsWithoutRequestorShowingTheContactThenIsRecorded()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.ProgramRequestForm.Index>();
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".select-search option[value='0000200200'], .select-search option[value='0000900001']").Count), Wait);
+        cut.Find("form").Submit();
+        var contact = ctx.Services.GetRequiredService<IConfiguration>()["ProgramRequestContactEmail"];
+        cut.WaitForAssertion(() => Assert.Contains("mailto:" + contact, cut.Markup), Wait);
+
+        cut.Find("#pr-requestor-name-input").Change("Riley Rep");
+        cut.Find("#add-style-input").Input("MCD10010");
+        cut.Find("#add-style-btn").Click();
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Contains("Program Request submitted.", cut.Markup), Wait);
+        var request = Assert.Single(ctx.Server.Get<RepToolsStore>().ProgramRequests);
+        Assert.Equal(("0000900001", "0000200200", "MCD10010"), (request.SalesRep!.SAPAccountNumber, request.SAPAccount!.SAPNumber, Assert.Single(request.Styles)));
+    }
+
+    [Fact]
+    public async Task ProgramRequestWithAShortStyleIsRefused()
+    {
+        await using var server = new ServerFactory();
+        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
+        var request = new ProgramRequest
+        {
+            RequestedBy = "Riley Rep", SalesRep = new RepAccount { RepName = "Riley Rep", SAPAccountNumber = "0000900001" },
+            SAPAccount = new SAPAccount { SAPNumber = "0000100100" }, Styles = { "MCD10010", "MCD10" },
+        };
+
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/api/ProgramRequest", request)).StatusCode);
+        Assert.Empty(server.Get<RepToolsStore>().ProgramRequests);
+    }
+
+    [Fact]
+    public async Task YoYListsTheRepsAccountsAndTheModalShowsTheirYearlyTotalsAndExportsThePdf()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
+        var module = ctx.JSInterop.SetupModule("./Pages/RepSupport/CustomerSalesReport/DetailedGraphModal.razor.js");
+        module.Mode = JSRuntimeMode.Loose;
+        var accounts = ctx.Server.Get<CoreStore>().SAPAccounts.Where(a => a.AccessListKey == "0000900001").Select(a => a.AccountName).Order();
+        var cut = ctx.RenderPage<YoY>();
+
+        cut.WaitForAssertion(() => Assert.Equal(accounts, cut.FindAll("tbody tr td:first-child").Select(td => td.TextContent.Trim())), Wait);
+        cut.FindAll("tbody tr").First(tr => tr.TextContent.Contains("Maple Promo Ltd") && !tr.TextContent.Contains("Store 2")).Click();
+
+        var yearly = ctx.Server.Get<OrderStore>().Cubes("0000200200").GroupBy(c => c.Year).OrderByDescending(g => g.Key)
+            .Select(g => $"{g.Key} {g.Sum(c => c.Subtotal):0} {g.Sum(c => c.Total):0}").ToList();
+        cut.WaitForAssertion(() => Assert.Contains("Net Sales (CAD)", cut.Find(".modal").TextContent), Wait);
+        var rows = cut.Find(".modal").QuerySelectorAll("tbody tr").Select(tr => string.Join(" ", tr.QuerySelectorAll("td").Select(td => td.TextContent.Trim())));
+        Assert.Equal(yearly, rows);
+
+        cut.FindAll(".modal button").Single(b => b.TextContent == "Export to PDF").Click();
+        cut.WaitForAssertion(() => Assert.Single(module.Invocations["saveAsFile"]), Wait);
+        var save = module.Invocations["saveAsFile"].Single();
+        Assert.Equal("Maple Promo Ltd.pdf", save.Arguments[0]);
+        var pdf = Encoding.ASCII.GetString(Convert.FromBase64String((string)save.Arguments[1]!));
+        Assert.StartsWith("%PDF-", pdf);
+        Assert.Contains("(Maple Promo Ltd)", pdf);
+        Assert.Contains($"({DateTime.Today.Year - 1}    ", pdf);
+    }
+}
