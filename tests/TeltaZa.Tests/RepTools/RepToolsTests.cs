@@ -27,10 +27,10 @@ public class RepToolsTests
         var day = DateTime.Today.AddDays(-75);
         var expected = ctx.Server.Get<OrderStore>().SapOrders.Where(o => o.EntryDate == day).ToList();
         var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.DailyOrderReport.Index>();
-        cut.WaitForElement("select.form-select", Wait);
+        cut.WaitForElement(".select-search option[value='0000900001']", Wait);
 
-        cut.Find("#report-date-input").Change(day.ToString("yyyy-MM-dd"));
-        cut.Find("form").Submit();
+        await cut.InvokeAsync(() => cut.Find("#report-date-input").Change(day.ToString("yyyy-MM-dd")));
+        await cut.InvokeAsync(() => cut.Find("form").Submit());
 
         cut.WaitForAssertion(() => Assert.Contains("Daily Orders Report - Riley Rep (900001)", cut.Markup), Wait);
         Assert.Equal(expected.Select(o => "/orderdetail/" + o.OrderNumber), cut.FindAll("a[href^='/orderdetail/']").Select(a => a.GetAttribute("href")));
@@ -98,14 +98,14 @@ public class RepToolsTests
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.ProgramRequestForm.Index>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".select-search option[value='0000200200'], .select-search option[value='0000900001']").Count), Wait);
-        cut.Find("form").Submit();
+        await cut.InvokeAsync(() => cut.Find("form").Submit());
         var contact = ctx.Services.GetRequiredService<IConfiguration>()["ProgramRequestContactEmail"];
         cut.WaitForAssertion(() => Assert.Contains("mailto:" + contact, cut.Markup), Wait);
 
-        cut.Find("#pr-requestor-name-input").Change("Riley Rep");
-        cut.Find("#add-style-input").Input("MCD10010");
-        cut.Find("#add-style-btn").Click();
-        cut.Find("form").Submit();
+        await cut.InvokeAsync(() => cut.Find("#pr-requestor-name-input").Change("Riley Rep"));
+        await cut.InvokeAsync(() => cut.Find("#add-style-input").Input("MCD10010"));
+        await cut.InvokeAsync(() => cut.Find("#add-style-btn").Click());
+        await cut.InvokeAsync(() => cut.Find("form").Submit());
 
         cut.WaitForAssertion(() => Assert.Contains("Program Request submitted.", cut.Markup), Wait);
         var request = Assert.Single(ctx.Server.Get<RepToolsStore>().ProgramRequests);
