@@ -1,7 +1,7 @@
 // Stand-in backend, the credit application: submitting an application (checked again here, with
 // the captcha stand-in's token), tax certificate upload and removal, the CSV of the applications
 // that opted in to marketing, the captcha stand-in's tokens (its script is wwwroot/captcha/api.js)
-// and the card-entry stand-in: request ids, a card-entry page that stores no card, and the stored
+// and the card-entry stand-in: request ids and the stored
 // card of a request (none, i.e. unpaid, unless a test sets one in CreditAppStore.Cards).
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
@@ -75,12 +75,7 @@ public static class CreditAppEndpoints
             return Results.Ok(new ApiResponseResult<SSOResp> { Success = true, Result = new SSOResp { requestid = id, token = id } });
         });
 
-        app.MapGet("/api/Site/PayUrl", () => Results.Text("/apis/SnapAPI/pay/"));
-
-        app.MapGet("/apis/SnapAPI/pay/{req}", (string req) => Results.Content(
-            "<!DOCTYPE html><html><body style=\"font-family:sans-serif\"><h4>Card entry (payment service stand-in)</h4>"
-            + $"<p>Request {System.Net.WebUtility.HtmlEncode(req)}. Cards are not taken here: no card is stored, the request stays unpaid.</p></body></html>",
-            "text/html"));
+        // The card-entry frame's address (/api/Site/PayUrl) is the payment stand-in page of CartEndpoints.
 
         app.MapGet("/apis/SnapAPI/creditapp/details/{req}", (string req, CreditAppStore store) =>
         {
