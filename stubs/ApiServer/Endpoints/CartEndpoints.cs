@@ -91,9 +91,9 @@ public static class CartEndpoints
 
     private static void MapCart(RouteGroupBuilder api)
     {
-        api.MapGet("/apis/cart/cart/cartid/{accountId}/{siteId}", (string accountId, string siteId, HttpContext context, CartStore carts) =>
+        api.MapGet("/apis/cart/cart/cartid/{accountId}/{siteId}", (string accountId, string siteId, HttpContext context, CartStore carts, OrderStore orders) =>
         {
-            lock (carts) return Results.Text(carts.OpenCart(context.CurrentUser()!.AccountID, siteId).Header.CartID.ToString(CultureInfo.InvariantCulture));
+            lock (orders) lock (carts) return Results.Text(carts.OpenCart(context.CurrentUser()!.AccountID, siteId, orders.WebOrders.Select(o => o.OrderHeader.CartID)).Header.CartID.ToString(CultureInfo.InvariantCulture));
         });
 
         api.MapGet("/apis/cart/cart/{cartId:decimal}/CartHeader", (decimal cartId, HttpContext context, CartStore carts) =>

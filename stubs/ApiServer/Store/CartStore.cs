@@ -39,15 +39,16 @@ public class CartStore
 
     public CartRecord? Find(decimal cartId) => Carts.FirstOrDefault(c => c.Header.CartID == cartId);
 
-    /// <summary>The account's open cart for a site, created when it has none.</summary>
-    public CartRecord OpenCart(int accountId, string siteId)
+    /// <summary>The account's open cart for a site, created when it has none with an id above
+    /// every cart id in use (usedIds: those of the web orders).</summary>
+    public CartRecord OpenCart(int accountId, string siteId, IEnumerable<decimal> usedIds)
     {
         var cart = Carts.FirstOrDefault(c => c.AccountId == accountId && c.Header.SiteID == siteId && c.Header.CartStatus == OpenStatus);
         if (cart is not null) return cart;
         cart = new CartRecord
         {
             AccountId = accountId,
-            Header = new ExtranetCartHeader { CartID = 5001 + Carts.Count, CartStatus = OpenStatus, SiteID = siteId, CartLogosJSON = "[]" },
+            Header = new ExtranetCartHeader { CartID = usedIds.Concat(Carts.Select(c => c.Header.CartID)).DefaultIfEmpty(5000).Max() + 1, CartStatus = OpenStatus, SiteID = siteId, CartLogosJSON = "[]" },
         };
         Carts.Add(cart);
         return cart;

@@ -124,7 +124,7 @@ public class CartDisplayComponent : ComponentBase
             MaterialColor = cartDisplay.Material + cartDisplay.Color,
             MaterialDescription = cartDisplay.MaterialDescription,
             SiteID = _appState.CustomerAccountState.GetCurrentCustomerAccount().SiteId,
-            Logos = cartDisplay.Logos.Any() ? JsonSerializer.Serialize(cartDisplay.Logos) : string.Empty,
+            Logos = JsonSerializer.Serialize(cartDisplay.Logos),
             ShowColorDropDown = false,
         });
         await Modal!.Show<AddToCartComponent>("Edit " + cartDisplay.Material + cartDisplay.Color, parameters, new ModalOptions { Size = ModalSize.Large }).Result;
