@@ -5,7 +5,7 @@
 // OrderStore.WebOrders). Two outside services get plain stand-ins here: address validation (valid
 // when complete and the zip fits the country, else a corrected suggestion) and card payment, which
 // is a billing service: it never takes a payment, verify answers unpaid unless a test marked the
-// cart paid (CartStore.MarkPaid), and its iframe shows the plain page at /payment/standin.
+// cart paid (CartStore.MarkPaid), and its iframe shows the payment stand-in's plain page (/api/Site/PayUrl).
 using System.Globalization;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -34,7 +34,7 @@ public static class CartEndpoints
         MapCheckout(api);
         MapAccounts(api);
         MapAddresses(api);
-        MapPayment(app, api);
+        MapPayment(api);
     }
 
     /// <summary>Calls the add-to-cart form makes signed out too: stock, colours, fast-entry search.</summary>
@@ -301,11 +301,6 @@ public static class CartEndpoints
                 .Where(a => accountId == 0 || string.IsNullOrEmpty(a.AccountId) || a.AccountId == accountId.ToString())
                 .Select(a => new ShipTo { ShipToNumber = a.SAPNumber, CustomerName1 = a.AccountName }).ToList()));
 
-        api.MapGet("/apis/crm/RepAccount", (string? id, CoreStore core) =>
-            Results.Ok(core.Logins.Where(l => !string.IsNullOrEmpty(l.RepSAPNumber))
-                .Where(rep => string.IsNullOrEmpty(id) || rep.AccountID.ToString() == id || core.SAPAccounts.Any(a => a.AccessListKey == rep.RepSAPNumber && a.AccountId == id))
-                .Select(rep => new RepAccount { RepName = rep.Name, SAPAccountNumber = rep.RepSAPNumber }).ToList()));
-
         // A sales rep's number gives the sold-tos on the rep's access list; any other account
         // number gives the sold-to it belongs to.
         api.MapGet("/apis/crm/AccountAccess/Accounts", (string? id, CoreStore core) =>
@@ -416,7 +411,7 @@ public static class CartEndpoints
         });
     }
 
-    private static void MapPayment(WebApplication app, RouteGroupBuilder api)
+    private static void MapPayment(RouteGroupBuilder api)
     {
         api.MapGet("/apis/SnapAPI/reqID/{shipTo}/{siteId}/-/{userId}/{cartId:decimal}", (decimal cartId, HttpContext context, CartStore carts) =>
         {
@@ -429,19 +424,13 @@ public static class CartEndpoints
         });
         api.MapGet("/apis/SnapAPI/ssoToken/{accountId}/{siteId}", (string accountId) =>
             Results.Ok(new ApiResponseResult<SSOResp> { Success = true, Result = new SSOResp { token = "SSO" + accountId } }));
-        api.MapGet("/api/Site/PayUrl", () => Results.Text("/payment/standin?requestid="));
-        api.MapGet("/api/Site/PaySSOUrl", () => Results.Text("/payment/standin?token="));
+        // The iframe page is the payment stand-in's plain page (CreditAppEndpoints: /api/Site/PayUrl).
+        api.MapGet("/api/Site/PaySSOUrl", () => Results.Text("/apis/SnapAPI/pay/"));
 
         api.MapPost("/apis/SnapAPI/verify/cart/{cartId:decimal}", (decimal cartId, HttpContext context, CartStore carts) =>
             Mine(carts, cartId, context) is { } cart
                 ? Results.Ok(new ApiResponseResult<PayDetailsResp> { Success = true, Result = new PayDetailsResp { status = cart.Paid ? "Y" : "N" } })
                 : Results.NotFound(new ApiResponseResult<PayDetailsResp> { Message = "No such cart." }));
-
-        app.MapGet("/payment/standin", (string? requestid) => Results.Content(
-            "<!DOCTYPE html><html><body style=\"font-family:sans-serif\"><h3>Card payment (stand-in)</h3>" +
-            "<p>This stand-in for the card payment service takes no payment: the cart stays unpaid.</p>" +
-            $"<p>Request: {System.Net.WebUtility.HtmlEncode(requestid ?? "")}</p>" +
-            "<a href=\"/Cart/VerifyPayment\" target=\"_top\">Return to the cart</a></body></html>", "text/html"));
     }
 
     private static CartRecord? Mine(CartStore carts, decimal cartId, HttpContext context) =>
