@@ -50,7 +50,7 @@ public static class CartEndpoints
             if (style is null) return Results.NotFound();
             return Results.Ok(style.Colors
                 .Where(c => wanted.Count == 0 || wanted.Any(p => Stock(catalog, style.StyleNumber + c.Code, p).Count > 0))
-                .Select(c => new ProductColor { ColorKey = c.Code, ColorName = c.Name, ColorHex = c.Hex, ColorFamily = c.BaseColor }).ToList());
+                .Select(c => new ProductColor { ColorKey = c.Code, ColorName = c.Name, ColorHex = c.Hex.TrimStart('#'), ColorFamily = c.BaseColor }).ToList());
         });
 
         app.MapGet("/apis/product/Products/Search", (string? keywords, HttpContext context, CatalogStore catalog) =>
