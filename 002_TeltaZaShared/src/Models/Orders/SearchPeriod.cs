@@ -6,6 +6,7 @@ namespace TeltaZa.Shared.Models.Orders
     /// <summary>
     /// Represents a periodic qualifier for a search term.
     /// </summary>
+    [System.Text.Json.Serialization.JsonConverter(typeof(SearchPeriodJsonConverter))]
     public class SearchPeriod
     {
         /// <summary>
