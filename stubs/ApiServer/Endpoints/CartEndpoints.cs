@@ -301,11 +301,6 @@ public static class CartEndpoints
                 .Where(a => accountId == 0 || string.IsNullOrEmpty(a.AccountId) || a.AccountId == accountId.ToString())
                 .Select(a => new ShipTo { ShipToNumber = a.SAPNumber, CustomerName1 = a.AccountName }).ToList()));
 
-        api.MapGet("/apis/crm/RepAccount", (string? id, CoreStore core) =>
-            Results.Ok(core.Logins.Where(l => !string.IsNullOrEmpty(l.RepSAPNumber))
-                .Where(rep => string.IsNullOrEmpty(id) || rep.AccountID.ToString() == id || core.SAPAccounts.Any(a => a.AccessListKey == rep.RepSAPNumber && a.AccountId == id))
-                .Select(rep => new RepAccount { RepName = rep.Name, SAPAccountNumber = rep.RepSAPNumber }).ToList()));
-
         // A sales rep's number gives the sold-tos on the rep's access list; any other account
         // number gives the sold-to it belongs to.
         api.MapGet("/apis/crm/AccountAccess/Accounts", (string? id, CoreStore core) =>
