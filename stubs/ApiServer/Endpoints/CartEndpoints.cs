@@ -5,7 +5,7 @@
 // OrderStore.WebOrders). Two outside services get plain stand-ins here: address validation (valid
 // when complete and the zip fits the country, else a corrected suggestion) and card payment, which
 // is a billing service: it never takes a payment, verify answers unpaid unless a test marked the
-// cart paid (CartStore.MarkPaid), and its iframe shows the plain page at /payment/standin.
+// cart paid (CartStore.MarkPaid), and its iframe shows the payment stand-in's plain page (/api/Site/PayUrl).
 using System.Globalization;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -34,7 +34,7 @@ public static class CartEndpoints
         MapCheckout(api);
         MapAccounts(api);
         MapAddresses(api);
-        MapPayment(app, api);
+        MapPayment(api);
     }
 
     /// <summary>Calls the add-to-cart form makes signed out too: stock, colours, fast-entry search.</summary>
@@ -50,7 +50,7 @@ public static class CartEndpoints
             if (style is null) return Results.NotFound();
             return Results.Ok(style.Colors
                 .Where(c => wanted.Count == 0 || wanted.Any(p => Stock(catalog, style.StyleNumber + c.Code, p).Count > 0))
-                .Select(c => new ProductColor { ColorKey = c.Code, ColorName = c.Name, ColorHex = c.Hex, ColorFamily = c.BaseColor }).ToList());
+                .Select(c => new ProductColor { ColorKey = c.Code, ColorName = c.Name, ColorHex = c.Hex.TrimStart('#'), ColorFamily = c.BaseColor }).ToList());
         });
 
         app.MapGet("/apis/product/Products/Search", (string? keywords, HttpContext context, CatalogStore catalog) =>
@@ -411,7 +411,7 @@ public static class CartEndpoints
         });
     }
 
-    private static void MapPayment(WebApplication app, RouteGroupBuilder api)
+    private static void MapPayment(RouteGroupBuilder api)
     {
         api.MapGet("/apis/SnapAPI/reqID/{shipTo}/{siteId}/-/{userId}/{cartId:decimal}", (decimal cartId, HttpContext context, CartStore carts) =>
         {
@@ -424,19 +424,13 @@ public static class CartEndpoints
         });
         api.MapGet("/apis/SnapAPI/ssoToken/{accountId}/{siteId}", (string accountId) =>
             Results.Ok(new ApiResponseResult<SSOResp> { Success = true, Result = new SSOResp { token = "SSO" + accountId } }));
-        api.MapGet("/api/Site/PayUrl", () => Results.Text("/payment/standin?requestid="));
-        api.MapGet("/api/Site/PaySSOUrl", () => Results.Text("/payment/standin?token="));
+        // The iframe page is the payment stand-in's plain page (CreditAppEndpoints: /api/Site/PayUrl).
+        api.MapGet("/api/Site/PaySSOUrl", () => Results.Text("/apis/SnapAPI/pay/"));
 
         api.MapPost("/apis/SnapAPI/verify/cart/{cartId:decimal}", (decimal cartId, HttpContext context, CartStore carts) =>
             Mine(carts, cartId, context) is { } cart
                 ? Results.Ok(new ApiResponseResult<PayDetailsResp> { Success = true, Result = new PayDetailsResp { status = cart.Paid ? "Y" : "N" } })
                 : Results.NotFound(new ApiResponseResult<PayDetailsResp> { Message = "No such cart." }));
-
-        app.MapGet("/payment/standin", (string? requestid) => Results.Content(
-            "<!DOCTYPE html><html><body style=\"font-family:sans-serif\"><h3>Card payment (stand-in)</h3>" +
-            "<p>This stand-in for the card payment service takes no payment: the cart stays unpaid.</p>" +
-            $"<p>Request: {System.Net.WebUtility.HtmlEncode(requestid ?? "")}</p>" +
-            "<a href=\"/Cart/VerifyPayment\" target=\"_top\">Return to the cart</a></body></html>", "text/html"));
     }
 
     private static CartRecord? Mine(CartStore carts, decimal cartId, HttpContext context) =>

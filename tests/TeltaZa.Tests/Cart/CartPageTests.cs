@@ -64,10 +64,12 @@ public class CartPageTests
         var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
         await using var _ = ctx;
         var page = ctx.RenderPage<QuickAddComponent>();
-        page.WaitForElement(".qaSearch input", Wait).Change("LCD10010");
-        page.Find("#button-addon2").Click();
+        page.WaitForElement(".qaSearch input", Wait);
+        page.InvokeAsync(() => page.Find(".qaSearch input").Change("LCD10010")).Wait();
+        page.InvokeAsync(() => page.Find("#button-addon2").Click()).Wait();
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".qaItem").Count), Wait);
-        for (var i = 0; i < 2; i++) page.FindAll(".qaItem")[i].Click();
+        for (var i = 0; i < 2; i++) page.InvokeAsync(() => page.FindAll(".qaItem")[i].Click()).Wait();
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".qaSelected").Count), Wait);
         Click(page, "Add (2) Items  To Cart");
 
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button").Count(b => b.TextContent == "Add To Cart")), Wait);
