@@ -95,7 +95,8 @@ public class OrderTests
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyOrdersPage>();
-        page.WaitForAssertion(() => Assert.Equal(3, OrderRows(page).Length), Wait);
+        page.WaitForAssertion(() => Assert.Contains("80001001", OrderRows(page)), Wait);
+        var listed = OrderRows(page);
 
         Act(page, () => page.Find("select").Change("Entered Between"));
         Act(page, () => page.FindAll("input[type=date]")[0].Change("2026-03-10"));
@@ -104,7 +105,7 @@ public class OrderTests
 
         page.WaitForAssertion(() => Assert.Contains("The starting date must be before the ending date.", page.Markup), Wait);
         Assert.Contains("The ending date must be after the starting date.", page.Markup);
-        Assert.Equal(3, OrderRows(page).Length);
+        Assert.Equal(listed, OrderRows(page));
     }
 
     [Fact]
@@ -133,7 +134,8 @@ public class OrderTests
         var all = new OrderSearchParameters { SearchPeriod = SearchPeriod.All };
 
         var mine = await (await customer.PostAsJsonAsync("/apis/orderhistory/Search", all)).Content.ReadFromJsonAsync<OrderSearchPage>();
-        Assert.Equal(new[] { "0080001002", "0080001003", "0080001001" }, mine!.Orders.Select(o => o.OrderNumber));
+        // The seeded cart order WX1005 has no SAP order yet and is listed by its reference.
+        Assert.Equal(new[] { "0080001002", "0080001003", "0080001001", "0000001005" }, mine!.Orders.Select(o => o.OrderNumber));
         Assert.Equal(HttpStatusCode.NotFound, (await customer.GetAsync("/apis/orderhistory/OrderDetails/80001004")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await customer.GetAsync("/api/Orders/Invoice?InvoiceNum=0090001004")).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/apis/orderhistory/MyItems?SAPNumber=0000200200")).StatusCode);
