@@ -11,26 +11,19 @@ namespace TeltaZa.Tests.Accounts;
 
 public class AccountPageTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
-    /// <summary>The layout renders again as the signed-in account arrives; an event sent to a
-    /// handler that render replaced is sent again.</summary>
-    private static void Settled(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, Action act) => page.WaitForAssertion(act, Wait);
-
     [Fact]
     public async Task AdminSearchByNameFindsTheSeededCustomer()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<AccountSearch>();
 
-        page.WaitForAssertion(() => Assert.Contains("Customer", page.Find("#search-user-type").TextContent), Wait);
-        Settled(page, () => page.Find("#search-account-name").Change("casey"));
-        page.Find("form").Submit();
+        page.Until(() => Assert.Contains("Customer", page.Find("#search-user-type").TextContent));
+        page.Act(() => page.Find("#search-account-name").Change("casey"));
+        page.Act(() => page.Find("form").Submit());
 
-        page.WaitForAssertion(() => Assert.Single(page.FindAll("tbody tr")), Wait);
-        Assert.Contains("customer", page.Find("tbody tr").TextContent);
-        page.Find("tbody tr").Click();
-        Assert.EndsWith("/manage/account/1003", ctx.Services.GetRequiredService<NavigationManager>().Uri);
+        page.Until(() => Assert.Contains("customer", Assert.Single(page.FindAll("tbody tr")).TextContent));
+        page.Act(() => page.Find("tbody tr").Click());
+        page.Until(() => Assert.EndsWith("/manage/account/1003", ctx.Services.GetRequiredService<NavigationManager>().Uri));
     }
 
     [Fact]
@@ -39,20 +32,20 @@ public class AccountPageTests
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<AdminAccountManagement>(new Dictionary<string, object?> { ["AccountID"] = "1003" });
 
-        page.WaitForAssertion(() => Assert.Contains("206-555-0133", page.Markup), Wait);
-        Settled(page, () => page.Find("button:contains('Edit')").Click());
-        page.Find("#phone-input").Change("206-555-9999");
+        page.Until(() => Assert.Contains("206-555-0133", page.Markup));
+        page.Act(() => page.Find("button:contains('Edit')").Click());
+        page.Act(() => page.Find("#phone-input").Change("206-555-9999"));
         // Two unsaved rows: removing one must leave the other (both have record id 0).
         foreach (var number in new[] { "200200", "12345" })
         {
-            page.Find("input[maxlength='10']").Change(number);
-            page.Find("button:contains('Add')").Click();
+            page.Act(() => page.Find("input[maxlength='10']").Change(number));
+            page.Act(() => page.Find("button:contains('Add')").Click());
         }
-        page.FindAll("button:contains('Remove')").Last().Click();
-        page.Find("form").Submit();
+        page.Act(() => page.FindAll("button:contains('Remove')").Last().Click());
+        page.Act(() => page.Find("form").Submit());
 
         var core = ctx.Server.Get<CoreStore>();
-        page.WaitForAssertion(() => Assert.Contains("Edited", page.Find(".mt-5 table").TextContent), Wait);
+        page.Until(() => Assert.Contains("Edited", page.Find(".mt-5 table").TextContent));
         var login = core.FindAccount(1003)!;
         Assert.Equal("206-555-9999", login.Phone);
         Assert.Equal(new[] { "0000100100", "0000200200" }, login.CustomerAccounts.Select(a => a.SAPCustomerNumber));
@@ -67,7 +60,7 @@ public class AccountPageTests
         navigation.NavigateTo("/User/Account/1002");
         var page = ctx.RenderPage<CustomerAccountManagement>(new Dictionary<string, object?> { ["AccountID"] = "1002" });
 
-        page.WaitForAssertion(() => Assert.Equal("http://localhost/", navigation.Uri), Wait);
+        page.Until(() => Assert.Equal("http://localhost/", navigation.Uri));
     }
 
     [Fact]
@@ -77,27 +70,27 @@ public class AccountPageTests
         var page = ctx.RenderPage<CustomerAccountSearch>();
         var login = ctx.Server.Get<CoreStore>().FindAccount(1003)!;
 
-        page.WaitForAssertion(() => Assert.Contains("User Logins (1)", page.Markup), Wait);
-        Settled(page, () => page.Find("button:contains('Deactivate')").Click());
-        page.WaitForAssertion(() => Assert.True(login.Disabled), Wait);
-        Assert.Contains("User Logins (1, 1 Disabled)", page.Markup);
-        page.Find("#account-active-checkbox").Change(true);
-        page.Find("button:contains('Activate')").Click();
+        page.Until(() => Assert.Contains("User Logins (1)", page.Markup));
+        page.Act(() => page.Find("button:contains('Deactivate')").Click());
+        page.Until(() => Assert.True(login.Disabled));
+        page.Until(() => Assert.Contains("User Logins (1, 1 Disabled)", page.Markup));
+        page.Act(() => page.Find("#account-active-checkbox").Change(true));
+        page.Act(() => page.Find("button:contains('Activate')").Click());
 
-        page.WaitForAssertion(() => Assert.False(login.Disabled), Wait);
-        Assert.Equal(new[] { "Deactivate", "Activate" }, login.ChangeLog.Select(l => l.Action));
+        page.Until(() => Assert.False(login.Disabled));
+        page.Until(() => Assert.Equal(new[] { "Deactivate", "Activate" }, login.ChangeLog.Select(l => l.Action)));
     }
 
     private static IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> RenderNewLogin(ClientHarness ctx, string sapNumber, string email)
     {
         ctx.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Reptools/Account/0?SAPNumber={sapNumber}&SAPName=Maple%20Promo%20Ltd");
         var page = ctx.RenderPage<AccountManagement>(new Dictionary<string, object?> { ["AccountID"] = "0" });
-        page.WaitForElement("#login-input", Wait);
-        Settled(page, () => page.Find("#first-name-input").Change("Morgan"));
-        page.Find("#last-name-input").Change("Maple");
-        page.Find("#login-input").Change("morgan");
-        page.Find("#email-input").Change(email);
-        page.Find("form").Submit();
+        page.WaitForElement("#login-input", PageSteps.Wait);
+        page.Act(() => page.Find("#first-name-input").Change("Morgan"));
+        page.Act(() => page.Find("#last-name-input").Change("Maple"));
+        page.Act(() => page.Find("#login-input").Change("morgan"));
+        page.Act(() => page.Find("#email-input").Change(email));
+        page.Act(() => page.Find("form").Submit());
         return page;
     }
 
@@ -108,7 +101,7 @@ public class AccountPageTests
         var page = RenderNewLogin(ctx, "200200", "morgan@maple.test");
 
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
-        page.WaitForAssertion(() => Assert.EndsWith("/RepTools/Account/1004", navigation.Uri), Wait);
+        page.Until(() => Assert.EndsWith("/RepTools/Account/1004", navigation.Uri));
         var login = ctx.Server.Get<CoreStore>().FindAccount(1004)!;
         Assert.Equal(("morgan", "Maple Promo Ltd", "Customer"), (login.Login, login.Name, login.Role));
         Assert.Equal("0000200200", Assert.Single(login.CustomerAccounts).SAPCustomerNumber);
@@ -121,7 +114,7 @@ public class AccountPageTests
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var page = RenderNewLogin(ctx, "0000200200", "Casey@Northwind.test");
 
-        page.WaitForAssertion(() => Assert.Contains("Email is already taken. Please provide a different email address.", page.Markup), Wait);
+        page.Until(() => Assert.Contains("Email is already taken. Please provide a different email address.", page.Markup));
         Assert.Equal(3, ctx.Server.Get<CoreStore>().Logins.Count);
     }
 }

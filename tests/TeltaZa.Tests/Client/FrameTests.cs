@@ -16,10 +16,10 @@ public class FrameTests
         await using var ctx = await ClientHarness.CreateAsync();
         var page = ctx.RenderPage<Home>();
 
-        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".heroScroll-element")), TimeSpan.FromSeconds(10));
+        page.Until(() => Assert.NotEmpty(page.FindAll(".heroScroll-element")));
         Assert.Equal(3, page.FindAll(".heroScroll-element").Count);
         Assert.Equal(6, page.FindAll(".filmScroll-element").Count);
-        page.WaitForAssertion(() => Assert.Contains("About Us", page.Find(".footerlinks").TextContent));
+        page.Until(() => Assert.Contains("About Us", page.Find(".footerlinks").TextContent));
         Assert.Contains("Become a Reseller", page.Find(".footerlinks").TextContent);
         Assert.DoesNotContain("Idea Boards", page.Find(".footerlinks").TextContent);
         Assert.Equal("bff/login?returnUrl=%2F", page.Find("header a[href^='bff/login']").GetAttribute("href"));
@@ -32,7 +32,7 @@ public class FrameTests
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
         var page = ctx.RenderPage<Home>();
 
-        page.WaitForAssertion(() => Assert.Contains("Northwind Screen Works", page.Find(".customer-account").TextContent), TimeSpan.FromSeconds(10));
+        page.Until(() => Assert.Contains("Northwind Screen Works", page.Find(".customer-account").TextContent));
         Assert.Equal(new[] { "Products", "My Account" }, page.FindAll(".site-menu > li > a").Select(a => a.TextContent));
         Assert.Contains(page.FindAll(".site-menu a.dropdown-item"), a => a.GetAttribute("href") == "/IdeaBoards");
         Assert.Contains("Casey Customer", page.Find(".user-name").TextContent);
@@ -50,9 +50,9 @@ public class FrameTests
         var page = ctx.RenderPage<AdminPage>();
 
         if (admitted)
-            page.WaitForElement("#admin-body", TimeSpan.FromSeconds(10));
+            page.WaitForElement("#admin-body", PageSteps.Wait);
         else
-            page.WaitForAssertion(() => Assert.Equal("http://localhost/", navigation.Uri), TimeSpan.FromSeconds(10));
+            page.Until(() => Assert.Equal("http://localhost/", navigation.Uri));
         Assert.Equal(admitted, page.FindAll("#admin-body").Count == 1);
     }
 

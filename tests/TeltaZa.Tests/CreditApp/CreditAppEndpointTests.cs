@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using ApiServer.Store;
 using TeltaZa.Shared.Models.Credit;
 using Bunit;
+using TeltaZa.Tests.Client;
 using TeltaZa.Tests.Server;
 
 namespace TeltaZa.Tests.CreditApp;
@@ -66,8 +67,8 @@ public class CreditAppEndpointTests
     {
         await using var ctx = await TeltaZa.Tests.Client.ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.Index>();
-        page.WaitForElement("button.btn-outline-primary", TimeSpan.FromSeconds(10)).Click();
-        var link = page.WaitForElement(".modal a[href*='PromoOptInData']", TimeSpan.FromSeconds(10));
+        page.Act(() => page.Find("button.btn-outline-primary").Click());
+        var link = page.WaitForElement(".modal a[href*='PromoOptInData']", PageSteps.Wait);
         Assert.Contains("startDate=", link.GetAttribute("href"));
     }
 }

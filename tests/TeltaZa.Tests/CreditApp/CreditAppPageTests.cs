@@ -36,7 +36,7 @@ public class CreditAppPageTests
         ctx.JSInterop.Setup<string>("localStorage.getItem", "CreditAppTerms_CBTC").SetResult("true");
         ctx.JSInterop.Setup<string>("localStorage.getItem", "CreditAppTerms_AuthorizedInternetReseller").SetResult("true");
         var cut = ctx.RenderPage<CreditAppPage>();
-        cut.WaitForElement("button[type=submit]", TimeSpan.FromSeconds(10));
+        cut.WaitForElement("button[type=submit]", PageSteps.Wait);
         var token = await (await ctx.Server.CreateClient().PostAsync("/captcha/token", null)).Content.ReadAsStringAsync();
         var page = cut.FindComponent<CreditAppPage>();
         await cut.InvokeAsync(() => page.Instance.CallbackOnSuccess(token));
@@ -48,15 +48,15 @@ public class CreditAppPageTests
     {
         var (ctx, cut) = await OpenAsync(Complete());
         await using var _ = ctx;
-        cut.Find("form").Submit();
+        cut.Act(() => cut.Find("form").Submit());
 
         var store = ctx.Server.Get<CreditAppStore>();
-        cut.WaitForAssertion(() => Assert.Single(store.Applications), TimeSpan.FromSeconds(10));
+        cut.Until(() => Assert.Single(store.Applications));
         var stored = JsonSerializer.Deserialize<CreditObject>(store.Applications[0].CreditObject!, SeedFile.Options)!;
         Assert.Equal(("Acme Tees", "TX", "78701", "0010", "USD"), (stored.shipping_companyName, stored.shipping_state, stored.shipping_zip, stored.country_salesOrg, stored.additional_currency));
         Assert.Equal(("0", "RC-1", "ann@acme.example"), (stored.tax_Exempt, stored.tax_resaleTaxCert, stored.applicant_email));
         Assert.True(store.Applications[0].OptIn);
-        cut.WaitForAssertion(() => Assert.Contains("reference number is: " + stored.credit_AppID, cut.Find(".modal").TextContent));
+        cut.Until(() => Assert.Contains("reference number is: " + stored.credit_AppID, cut.Find(".modal").TextContent));
     }
 
     [Fact]
@@ -64,11 +64,11 @@ public class CreditAppPageTests
     {
         var (ctx, cut) = await OpenAsync(Complete());
         await using var _ = ctx;
-        cut.FindComponents<InputText>().First(i => i.Instance.Value == "Austin").Find("input").Change("");
-        Assert.Contains("This field is required.", cut.Find(".validation-message").TextContent);
+        cut.Act(() => cut.FindComponents<InputText>().First(i => i.Instance.Value == "Austin").Find("input").Change(""));
+        cut.Until(() => Assert.Contains("This field is required.", cut.Find(".validation-message").TextContent));
 
-        cut.Find("form").Submit();
-        await Task.Delay(500);
+        // The submit handler has ended, having sent nothing.
+        await cut.ActAsync(() => cut.Find("form").SubmitAsync());
         Assert.Empty(ctx.Server.Get<CreditAppStore>().Applications);
         Assert.Empty(cut.FindAll(".modal"));
     }
@@ -81,18 +81,20 @@ public class CreditAppPageTests
         (saved.billing_state, saved.shipping_zip) = (null, null);
         var (ctx, cut) = await OpenAsync(saved);
         await using var _ = ctx;
-        cut.FindAll("input[name=countryRadio]")[1].Click();
-        cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("#billto select option"), o => o.TextContent == "Ontario"));
+        cut.Act(() => cut.FindAll("input[name=countryRadio]")[1].Click());
+        cut.Until(() => Assert.Contains(cut.FindAll("#billto select option"), o => o.TextContent == "Ontario"));
         Assert.DoesNotContain(cut.FindAll("#deliveryOptions option"), o => o.TextContent == "Mail");
-        var state = cut.FindAll("#billto select").First(s => s.QuerySelector("option[value=ON]") is not null);
-        state.Change("ON");
-        var zip = cut.FindAll("input[data-mask]").First(i => i.GetAttribute("value") == "78701");
-        zip.Input("M5V2T6");
-        zip.Blur();
+        cut.Act(() => cut.FindAll("#billto select").First(s => s.QuerySelector("option[value=ON]") is not null).Change("ON"));
+        cut.Act(() =>
+        {
+            var zip = cut.FindAll("input[data-mask]").First(i => i.GetAttribute("value") == "78701");
+            zip.Input("M5V2T6");
+            zip.Blur();
+        });
 
-        cut.Find("form").Submit();
+        cut.Act(() => cut.Find("form").Submit());
         var store = ctx.Server.Get<CreditAppStore>();
-        cut.WaitForAssertion(() => Assert.Single(store.Applications), TimeSpan.FromSeconds(10));
+        cut.Until(() => Assert.Single(store.Applications));
         var stored = JsonSerializer.Deserialize<CreditObject>(store.Applications[0].CreditObject!, SeedFile.Options)!;
         Assert.Equal(("1010", "CA", "CAD", "CTXJ", "0"), (stored.country_salesOrg, stored.shipping_country, stored.additional_currency, stored.tax_Cat, stored.tax_Exempt));
         Assert.Equal(("M5V 2T6", "ON"), (stored.shipping_zip, stored.shipping_state));
@@ -103,17 +105,17 @@ public class CreditAppPageTests
     {
         var (ctx, cut) = await OpenAsync(Complete());
         await using var _ = ctx;
-        cut.FindAll("button.taxCertButtons")[1].Click();
-        cut.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary("%PDF-1"u8.ToArray(), "Scan.PDF", contentType: "application/pdf"));
-        cut.Find(".modal button.btn-cb-primary").Click();
+        cut.Act(() => cut.FindAll("button.taxCertButtons")[1].Click());
+        cut.Act(() => cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary("%PDF-1"u8.ToArray(), "Scan.PDF", contentType: "application/pdf")));
+        cut.Act(() => cut.Find(".modal button.btn-cb-primary").Click());
 
         var store = ctx.Server.Get<CreditAppStore>();
-        cut.WaitForAssertion(() => Assert.Single(store.TaxCerts), TimeSpan.FromSeconds(10));
+        cut.Until(() => Assert.Single(store.TaxCerts));
         Assert.EndsWith("_taxCert.pdf", store.TaxCerts.Keys.Single());
-        cut.WaitForAssertion(() => Assert.DoesNotContain("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
+        cut.Until(() => Assert.DoesNotContain("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
 
-        cut.Find("#ca_btnDeleteCert_te").Click();
-        cut.WaitForAssertion(() => Assert.Empty(store.TaxCerts));
-        cut.WaitForAssertion(() => Assert.Contains("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
+        cut.Act(() => cut.Find("#ca_btnDeleteCert_te").Click());
+        cut.Until(() => Assert.Empty(store.TaxCerts));
+        cut.Until(() => Assert.Contains("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
     }
 }

@@ -15,33 +15,31 @@ namespace TeltaZa.Tests.Manage;
 
 public class ManageTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     [Fact]
     public async Task AddedPageWithAHeroCarouselShowsOnItsPublicContentPage()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var pages = ctx.RenderPage<PagesManager>();
-        pages.WaitForElement("button.btn-info", Wait).Click();
-        ModalInput(pages, 0).Change("Summer");
-        ModalInput(pages, 1).Change("summer");
-        pages.Find(".modal form").Submit();
-        pages.WaitForAssertion(() => Assert.Contains("Content/summer", pages.Markup), Wait);
+        pages.Act(() => pages.Find("button.btn-info").Click());
+        pages.Act(() => ModalInput(pages, 0).Change("Summer"));
+        pages.Act(() => ModalInput(pages, 1).Change("summer"));
+        pages.Act(() => pages.Find(".modal form").Submit());
+        pages.Until(() => Assert.Contains("Content/summer", pages.Markup));
         var page = ctx.Server.Get<FrameStore>().FindPage("summer")!;
 
         await ctx.DisposeComponentsAsync();
         var editor = ctx.RenderPage<DynamicPageEditor>(new Dictionary<string, object?> { ["PageId"] = page.PageId });
-        editor.WaitForElement("button.btn-info", Wait).Click();
-        ModalInput(editor, 0).Change("Summer hero");
-        editor.Find(".modal button.btn-info").Click();
-        editor.Find(".modal .item-image").Change("images/hero2.svg");
-        editor.Find(".modal .item-headline").Change("Summer is here");
-        editor.Find(".modal form").Submit();
-        editor.WaitForAssertion(() => Assert.Single(editor.FindAll(".drag-item")), Wait);
+        editor.Act(() => editor.Find("button.btn-info").Click());
+        editor.Act(() => ModalInput(editor, 0).Change("Summer hero"));
+        editor.Act(() => editor.Find(".modal button.btn-info").Click());
+        editor.Act(() => editor.Find(".modal .item-image").Change("images/hero2.svg"));
+        editor.Act(() => editor.Find(".modal .item-headline").Change("Summer is here"));
+        editor.Act(() => editor.Find(".modal form").Submit());
+        editor.Until(() => Assert.Single(editor.FindAll(".drag-item")));
 
         await ctx.DisposeComponentsAsync();
         var content = ctx.RenderPage<Home>(new Dictionary<string, object?> { ["PagePath"] = "summer" });
-        content.WaitForAssertion(() => Assert.Contains("Summer is here", content.Find(".heroScroll-element").TextContent), Wait);
+        content.Until(() => Assert.Contains("Summer is here", content.Find(".heroScroll-element").TextContent));
     }
 
     [Fact]
@@ -49,17 +47,17 @@ public class ManageTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var editor = ctx.RenderPage<DynamicPageEditor>(new Dictionary<string, object?> { ["PageId"] = 1 });
-        editor.WaitForAssertion(() => Assert.Equal(2, editor.FindAll(".drag-item").Count), Wait);
+        editor.Until(() => Assert.Equal(2, editor.FindAll(".drag-item").Count));
 
-        editor.FindAll("button.btn-success")[0].Click();
-        ModalInput(editor, 0).Change("Changed");
-        editor.Find(".modal button.btn-outline-secondary").Click();
-        Assert.DoesNotContain("Changed", editor.Markup);
+        editor.Act(() => editor.FindAll("button.btn-success")[0].Click());
+        editor.Act(() => ModalInput(editor, 0).Change("Changed"));
+        editor.Act(() => editor.Find(".modal button.btn-outline-secondary").Click());
+        editor.Until(() => Assert.DoesNotContain("Changed", editor.Markup));
 
-        editor.FindAll(".drag-item")[1].DragStart();
-        editor.FindAll(".drag-item")[0].Drop(new Microsoft.AspNetCore.Components.Web.DragEventArgs { DataTransfer = new() });
+        editor.Act(() => editor.FindAll(".drag-item")[1].DragStart());
+        editor.Act(() => editor.FindAll(".drag-item")[0].Drop(new Microsoft.AspNetCore.Components.Web.DragEventArgs { DataTransfer = new() }));
         var frame = ctx.Server.Get<FrameStore>();
-        editor.WaitForAssertion(() => Assert.Equal(new[] { 2, 1 }, frame.Containers.Where(c => c.Id <= 2).OrderBy(c => c.DisplayOrder).Select(c => c.Id)), Wait);
+        editor.Until(() => Assert.Equal(new[] { 2, 1 }, frame.Containers.Where(c => c.Id <= 2).OrderBy(c => c.DisplayOrder).Select(c => c.Id)));
         Assert.Equal("Featured", frame.Containers.Single(c => c.Id == 1).Name);
     }
 
@@ -68,16 +66,16 @@ public class ManageTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var editor = ctx.RenderPage<NodeListEditComponent>(new Dictionary<string, object?> { ["PageId"] = 100 });
-        editor.WaitForAssertion(() => Assert.Contains("Become a Reseller", editor.Markup), Wait);
-        editor.Find("button.btn-secondary").Click();
-        ModalInput(editor, 0).Change("Careers");
-        ModalInput(editor, 1).Change("/Content/careers");
-        editor.Find(".modal form").Submit();
-        editor.WaitForAssertion(() => Assert.Contains("Careers", editor.Markup), Wait);
+        editor.Until(() => Assert.Contains("Become a Reseller", editor.Markup));
+        editor.Act(() => editor.Find("button.btn-secondary").Click());
+        editor.Act(() => ModalInput(editor, 0).Change("Careers"));
+        editor.Act(() => ModalInput(editor, 1).Change("/Content/careers"));
+        editor.Act(() => editor.Find(".modal form").Submit());
+        editor.Until(() => Assert.Contains("Careers", editor.Markup));
 
         await ctx.DisposeComponentsAsync();
         var home = ctx.RenderPage<Home>();
-        home.WaitForAssertion(() => Assert.Contains("Careers", home.Find(".footerlinks").TextContent), Wait);
+        home.Until(() => Assert.Contains("Careers", home.Find(".footerlinks").TextContent));
     }
 
     [Fact]
@@ -86,31 +84,33 @@ public class ManageTests
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var store = ctx.Server.Get<OrderStore>();
         var page = ctx.RenderPage<OrderReasonEditor>();
-        page.WaitForAssertion(() => Assert.Equal(5, page.FindAll("tbody tr").Count), Wait);
-        page.Find("select").Input("Expired");
-        page.Find("select").Change("Expired");
-        Assert.Equal("H19", page.Find("tbody th").TextContent);
-        page.Find("select").Input("All");
-        page.Find("select").Change("All");
+        page.Until(() => Assert.Equal(5, page.FindAll("tbody tr").Count));
+        page.Act(() => page.Find("select").Input("Expired"));
+        page.Act(() => page.Find("select").Change("Expired"));
+        page.Until(() => Assert.Equal("H19", page.Find("tbody th").TextContent));
+        page.Act(() => page.Find("select").Input("All"));
+        page.Act(() => page.Find("select").Change("All"));
 
-        page.Find("button.btn-info").Click();
-        page.WaitForElement(".modal form", Wait).Submit();
-        Assert.Contains("Please enter an order reason.", page.Find(".modal").TextContent);
-        ModalInput(page, 0).Change("T01");
-        ModalInput(page, 1).Change("Trade show");
-        page.Find(".modal form").Submit();
-        page.WaitForAssertion(() => Assert.Contains("Trade show", page.Markup), Wait);
-        Assert.Equal(6, store.OrderReasons.Count);
+        page.Act(() => page.Find("button.btn-info").Click());
+        page.Act(() => page.Find(".modal form").Submit());
+        page.Until(() => Assert.Contains("Please enter an order reason.", page.Find(".modal").TextContent));
+        page.Act(() => ModalInput(page, 0).Change("T01"));
+        page.Act(() => ModalInput(page, 1).Change("Trade show"));
+        page.Act(() => page.Find(".modal form").Submit());
+        page.Until(() => Assert.Contains("Trade show", page.Find("tbody").TextContent));
+        page.Until(() => Assert.Equal(6, store.OrderReasons.Count));
 
-        page.FindAll("button.btn-success")[5].Click();
-        ModalInput(page, 1).Change("Trade show booth");
-        page.Find(".modal form").Submit();
-        page.WaitForAssertion(() => Assert.Contains("Trade show booth", page.Find("tbody").TextContent), Wait);
+        // The edit is shown before it is saved; its handler ends once the list is loaded again.
+        var edit = page.ActAsync(() => page.FindAll("button.btn-success")[5].ClickAsync(new()));
+        page.Act(() => ModalInput(page, 1).Change("Trade show booth"));
+        page.Act(() => page.Find(".modal form").Submit());
+        await edit;
+        page.Until(() => Assert.Contains("Trade show booth", page.Find("tbody").TextContent));
         Assert.Equal("Trade show booth", store.OrderReasons.Single(r => r.OrderReasonNumber == "T01").Description);
 
-        await page.InvokeAsync(() => page.FindAll("button.btn-danger")[5].Click());
-        page.WaitForAssertion(() => Assert.DoesNotContain("Trade show", page.Markup), Wait);
-        Assert.DoesNotContain(store.OrderReasons, r => r.OrderReasonNumber == "T01");
+        page.Act(() => page.FindAll("button.btn-danger")[5].Click());
+        page.Until(() => Assert.DoesNotContain("Trade show", page.Markup));
+        page.Until(() => Assert.DoesNotContain(store.OrderReasons, r => r.OrderReasonNumber == "T01"));
     }
 
     [Fact]
@@ -118,18 +118,20 @@ public class ManageTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<OrderLookup>();
-        page.WaitForElement("select", Wait).Input("OriginatingOrderNo");
-        page.Find("input").Input("nw-2105");
-        page.Find("button.btn-primary").Click();
-        page.WaitForAssertion(() => Assert.Single(page.FindAll("tbody tr")), Wait);
-        Assert.Contains("WX1005", page.Find("tbody tr").TextContent);
+        page.Act(() => page.Find("select").Input("OriginatingOrderNo"));
+        page.Act(() => page.Find("input").Input("nw-2105"));
+        page.Act(() => page.Find("button.btn-primary").Click());
+        page.Until(() => Assert.Contains("WX1005", Assert.Single(page.FindAll("tbody tr")).TextContent));
 
-        page.Find("tbody tr").Click();
-        page.WaitForAssertion(() => Assert.Contains("Casey Customer (1003)", page.Find(".modal").TextContent), Wait);
-        var details = page.Find(".modal").TextContent;
-        Assert.Contains("8 Boathouse Ln", details);
-        Assert.Contains("MCD10010BLK", details);
-        Assert.Contains("400101", details);
+        page.Act(() => page.Find("tbody tr").Click());
+        page.Until(() =>
+        {
+            var details = page.Find(".modal").TextContent;
+            Assert.Contains("Casey Customer (1003)", details);
+            Assert.Contains("8 Boathouse Ln", details);
+            Assert.Contains("MCD10010BLK", details);
+            Assert.Contains("400101", details);
+        });
     }
 
     [Theory]
@@ -159,12 +161,8 @@ public class ManageTests
         Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/api/Orders/OrdersSearch?SearchTerm=1")).StatusCode);
     }
 
-    /// <summary>The i-th input of the open modal, once the modal has rendered.</summary>
-    private static AngleSharp.Dom.IElement ModalInput<T>(IRenderedComponent<T> cut, int i) where T : Microsoft.AspNetCore.Components.IComponent
-    {
-        cut.WaitForAssertion(() => Assert.True(cut.FindAll(".modal input").Count > i), Wait);
-        return cut.FindAll(".modal input")[i];
-    }
+    private static AngleSharp.Dom.IElement ModalInput<T>(IRenderedComponent<T> cut, int i) where T : Microsoft.AspNetCore.Components.IComponent =>
+        cut.FindAll(".modal input")[i];
 
     private static class OrderSearchTypeName
     {

@@ -11,8 +11,6 @@ namespace TeltaZa.Tests.MenuEditor;
 // One class: the menu editor's context menu is found by a process-wide id.
 public class MenuEditorTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     private static async Task<List<string>> CustomerMenu(HttpClient customer)
     {
         var menus = await customer.GetFromJsonAsync<List<MenuNode>>("/api/Menu/User");
@@ -21,12 +19,12 @@ public class MenuEditorTests
 
     private static void OpenNodeMenu(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string title, string item)
     {
-        // Renders arrive as the server answers, so the whole gesture is retried until it lands.
-        page.WaitForAssertion(() =>
+        // A render as the server answers may close the menu again, so the whole gesture is retried.
+        page.Act(() =>
         {
             page.FindAll(".menu-node-title").First(s => s.TextContent == title).ParentElement!.ContextMenu();
             page.FindAll(".dropdown-item").First(b => b.TextContent == item).Click();
-        }, Wait);
+        });
     }
 
     [Fact]
@@ -37,19 +35,19 @@ public class MenuEditorTests
         Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/api/Menu")).StatusCode);
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
 
-        page.WaitForAssertion(() => page.FindAll("li.menu-node").First(li => li.TextContent.StartsWith("My Account")).QuerySelector("i")!.Click(), Wait);
+        page.Act(() => page.FindAll("li.menu-node").First(li => li.TextContent.StartsWith("My Account")).QuerySelector("i")!.Click());
         OpenNodeMenu(page, "My Account", "Add Child Node");
-        page.WaitForAssertion(() => Assert.Equal(4, page.FindAll(".permissions-box")[3].QuerySelectorAll("option").Length), Wait);
-        page.WaitForAssertion(() => page.Find(".modal form input.form-control").Change("Invoices"), Wait);
-        page.WaitForAssertion(() => page.FindAll(".permissions-box select")[3].Change(new[] { "4" }), Wait);
-        page.Find(".modal form").Submit();
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".menu-node-title"), s => s.TextContent == "Invoices"), Wait);
+        page.Until(() => Assert.Equal(4, page.FindAll(".permissions-box")[3].QuerySelectorAll("option").Length));
+        page.Act(() => page.Find(".modal form input.form-control").Change("Invoices"));
+        page.Act(() => page.FindAll(".permissions-box select")[3].Change(new[] { "4" }));
+        page.Act(() => page.Find(".modal form").Submit());
+        page.Until(() => Assert.Contains(page.FindAll(".menu-node-title"), s => s.TextContent == "Invoices"));
         Assert.DoesNotContain("Invoices", await CustomerMenu(customer));
 
         OpenNodeMenu(page, "My Account", "Edit Node");
-        page.WaitForElement("button.btn-info", Wait).Click();
+        page.Act(() => page.Find("button.btn-info").Click());
         var child = ctx.Server.Get<ApiServer.Store.FrameStore>().Menus.Single(m => m.MenuNodeID == 3).ChildNodes.Single(c => c.NodeTitle == "Invoices");
-        page.WaitForAssertion(() => Assert.Equal(new[] { 2, 3, 4 }, child.MenuUserTypes), Wait);
+        page.Until(() => Assert.Equal(new[] { 2, 3, 4 }, child.MenuUserTypes));
         Assert.Contains("Invoices", await CustomerMenu(customer));
     }
 
@@ -62,8 +60,8 @@ public class MenuEditorTests
 
         OpenNodeMenu(page, "Rep Tools", "Delete Node");
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Products", "Become a Reseller", "My Account", "Manage" },
-            page.FindAll(".menu-node-title").Select(s => s.TextContent)), Wait);
+        page.Until(() => Assert.Equal(new[] { "Products", "Become a Reseller", "My Account", "Manage" },
+            page.FindAll(".menu-node-title").Select(s => s.TextContent)));
         Assert.DoesNotContain(ctx.Server.Get<ApiServer.Store.FrameStore>().Menus, m => m.NodeTitle == "Rep Tools");
     }
 
@@ -72,17 +70,17 @@ public class MenuEditorTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
-        page.WaitForAssertion(() => page.FindAll("button.nav-link").First(b => b.TextContent == "Sales Organizations").Click(), Wait);
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("tbody tr").Count), Wait);
+        page.Act(() => page.FindAll("button.nav-link").First(b => b.TextContent == "Sales Organizations").Click());
+        page.Until(() => Assert.Equal(2, page.FindAll("tbody tr").Count));
 
-        page.Find("input[placeholder='Description']").Change("Mexico");
-        page.Find("form").Submit();
-        page.WaitForAssertion(() => Assert.Contains("Please enter a sales org code.", page.Markup), Wait);
+        page.Act(() => page.Find("input[placeholder='Description']").Change("Mexico"));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Contains("Please enter a sales org code.", page.Markup));
         Assert.Equal(2, ctx.Server.Get<ApiServer.Store.CoreStore>().SalesOrgs.Count);
 
-        page.Find("input[placeholder='Sales Org Number']").Change("2010");
-        page.Find("form").Submit();
-        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll("tbody tr").Count), Wait);
+        page.Act(() => page.Find("input[placeholder='Sales Org Number']").Change("2010"));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Equal(3, page.FindAll("tbody tr").Count));
         Assert.Contains(page.FindAll("tbody td"), td => td.TextContent == "2010");
     }
 }

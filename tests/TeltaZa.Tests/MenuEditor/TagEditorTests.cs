@@ -7,15 +7,13 @@ namespace TeltaZa.Tests.MenuEditor;
 
 public class TagEditorTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     private static async Task<(ClientHarness, IRenderedComponent<Blazored.Modal.CascadingBlazoredModal>)> SearchAsync(string term)
     {
         var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
         var page = ctx.RenderPage<TagEditor>();
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll("option"), o => o.TextContent == "Feature"), Wait);
-        page.Find("input[placeholder='Search...']").Input(term);
-        page.FindAll("button").First(b => b.TextContent == "Search").Click();
+        page.Until(() => Assert.Contains(page.FindAll("option"), o => o.TextContent == "Feature"));
+        page.Act(() => page.Find("input[placeholder='Search...']").Input(term));
+        page.Act(() => page.FindAll("button").First(b => b.TextContent == "Search").Click());
         return (ctx, page);
     }
 
@@ -29,11 +27,11 @@ public class TagEditorTests
         await using var _ = ctx;
 
         // "Hoodies" has the keyword only, "Fleece" both the tag and the keyword.
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Fleece", "Hoodies" }, Rows(page)), Wait);
+        page.Until(() => Assert.Equal(new[] { "Fleece", "Hoodies" }, Rows(page)));
         var classes = () => page.FindAll("select").First(s => s.QuerySelector("option[value='Feature']") is not null);
-        classes().Input("Category");
-        classes().Change("Category");
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Hoodies" }, Rows(page)), Wait);
+        page.Act(() => classes().Input("Category"));
+        page.Act(() => classes().Change("Category"));
+        page.Until(() => Assert.Equal(new[] { "Hoodies" }, Rows(page)));
     }
 
     [Fact]
@@ -41,15 +39,15 @@ public class TagEditorTests
     {
         var (ctx, page) = await SearchAsync("polo");
         await using var _ = ctx;
-        page.WaitForAssertion(() => Assert.Empty(Rows(page)), Wait);
+        page.Until(() => Assert.Empty(Rows(page)));
 
-        page.FindAll("button").First(b => b.TextContent == "Add Tag").Click();
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll(".modal option"), o => o.TextContent == "Retail"), Wait);
-        page.FindAll(".modal input.form-control")[0].Change("Polo Shirts");
-        page.FindAll(".modal input.form-control")[1].Change("polo, golf");
-        page.FindAll(".modal button").First(b => b.TextContent == "Save Tag").Click();
+        page.Act(() => page.FindAll("button").First(b => b.TextContent == "Add Tag").Click());
+        page.Until(() => Assert.Contains(page.FindAll(".modal option"), o => o.TextContent == "Retail"));
+        page.Act(() => page.FindAll(".modal input.form-control")[0].Change("Polo Shirts"));
+        page.Act(() => page.FindAll(".modal input.form-control")[1].Change("polo, golf"));
+        page.Act(() => page.FindAll(".modal button").First(b => b.TextContent == "Save Tag").Click());
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Polo Shirts" }, Rows(page)), Wait);
+        page.Until(() => Assert.Equal(new[] { "Polo Shirts" }, Rows(page)));
         Assert.Equal("Avery Admin", ctx.Server.Get<ApiServer.Store.TagStore>().Tags.Single(t => t.Tag == "Polo Shirts").LastEditedBy);
     }
 }

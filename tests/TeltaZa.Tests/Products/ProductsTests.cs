@@ -14,14 +14,12 @@ namespace TeltaZa.Tests.Products;
 
 public class ProductsTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     private static async Task<(ClientHarness ctx, IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page)> ProductsAt(string url)
     {
         var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
         ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(url);
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Products>();
-        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".product-card")), Wait);
+        page.Until(() => Assert.NotEmpty(page.FindAll(".product-card")));
         return (ctx, page);
     }
 
@@ -33,21 +31,21 @@ public class ProductsTests
     {
         var (ctx, page) = await ProductsAt("/products");
         await using var _ = ctx;
-        page.WaitForElement("input[placeholder='Search products']", Wait).Change("polo");
-        page.Find("form").Submit();
-        page.WaitForAssertion(() => Assert.Equal(new[] { "MCD10010", "LCD10010" }, Styles(page)), Wait);
+        page.Act(() => page.Find("input[placeholder='Search products']").Change("polo"));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Equal(new[] { "MCD10010", "LCD10010" }, Styles(page)));
 
-        page.WaitForAssertion(() => Assert.Single(page.FindAll("label.filter-label"), l => l.TextContent.Contains("Women")), Wait);
-        page.FindAll("label.filter-label").Single(l => l.TextContent.Contains("Women")).QuerySelector("input")!.Click();
+        page.Until(() => Assert.Single(page.FindAll("label.filter-label"), l => l.TextContent.Contains("Women")));
+        page.Act(() => page.FindAll("label.filter-label").Single(l => l.TextContent.Contains("Women")).QuerySelector("input")!.Click());
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
-        page.WaitForAssertion(() => Assert.Equal(new[] { "LCD10010" }, Styles(page)), Wait);
+        page.Until(() => Assert.Equal(new[] { "LCD10010" }, Styles(page)));
         Assert.EndsWith("/products?Keywords=polo&TagIDs=41", navigation.Uri);
-        Assert.Contains("1 result", page.Find(".result-count").TextContent);
+        page.Until(() => Assert.Contains("1 result", page.Find(".result-count").TextContent));
 
-        page.FindAll("button").Single(b => b.TextContent == "Clear All Filters").Click();
-        page.WaitForAssertion(() => Assert.Equal(6, Styles(page).Count), Wait);
+        page.Act(() => page.FindAll("button").Single(b => b.TextContent == "Clear All Filters").Click());
+        page.Until(() => Assert.Equal(6, Styles(page).Count));
         Assert.EndsWith("/products", navigation.Uri);
-        Assert.Empty(page.FindAll("label.filter-label input[checked]"));
+        page.Until(() => Assert.Empty(page.FindAll("label.filter-label input[checked]")));
     }
 
     [Fact]
@@ -55,11 +53,11 @@ public class ProductsTests
     {
         var (ctx, page) = await ProductsAt("/products");
         await using var _ = ctx;
-        page.Find(".sort-select").Change(nameof(SortType.PriceAscending));
+        page.Act(() => page.Find(".sort-select").Change(nameof(SortType.PriceAscending)));
         // Sale prices count: the quarter-zip's $36 sale puts it below the $42 hoodie.
-        page.WaitForAssertion(() => Assert.Equal(new[] { "MRK01000", "MCD10010", "LCD10010", "MQK20020", "UOH40040", "MAJ30030" }, Styles(page)));
-        page.Find(".sort-select").Change(nameof(SortType.PriceDescending));
-        page.WaitForAssertion(() => Assert.Equal("MAJ30030", Styles(page)[0]));
+        page.Until(() => Assert.Equal(new[] { "MRK01000", "MCD10010", "LCD10010", "MQK20020", "UOH40040", "MAJ30030" }, Styles(page)));
+        page.Act(() => page.Find(".sort-select").Change(nameof(SortType.PriceDescending)));
+        page.Until(() => Assert.Equal("MAJ30030", Styles(page)[0]));
     }
 
     [Fact]
@@ -71,8 +69,8 @@ public class ProductsTests
         Assert.Equal("/product/MQK20020/", card().QuerySelector(".product-name a")!.GetAttribute("href"));
         Assert.Equal("$36.00", card().QuerySelector(".sale-price")!.TextContent);
 
-        card().QuerySelectorAll(".color-chip").First(c => c.InnerHtml.Contains("Navy")).Click();
-        page.WaitForAssertion(() => Assert.Equal("Navy", card().QuerySelector(".selected-color")!.TextContent));
+        page.Act(() => card().QuerySelectorAll(".color-chip").First(c => c.InnerHtml.Contains("Navy")).Click());
+        page.Until(() => Assert.Equal("Navy", card().QuerySelector(".selected-color")!.TextContent));
         Assert.Equal("/product/MQK20020NVY/", card().QuerySelector(".product-name a")!.GetAttribute("href"));
         Assert.Contains("MQK20020_NVY", card().QuerySelector("img.img")!.GetAttribute("src"));
     }
@@ -82,12 +80,12 @@ public class ProductsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
         var page = ctx.RenderPage<ProductPage>(new Dictionary<string, object?> { ["Product"] = "MQK20020NVY" });
-        page.WaitForAssertion(() => Assert.Equal("Brightway Trail Quarter-Zip", page.Find(".product-name").TextContent), Wait);
+        page.Until(() => Assert.Equal("Brightway Trail Quarter-Zip", page.Find(".product-name").TextContent));
         Assert.Contains("Navy (NVY)", page.Find(".selected-color").TextContent);
         Assert.Equal("$36.00", page.Find(".sale-price").TextContent);
         Assert.Equal("$48.00", page.Find(".original-price").TextContent);
         Assert.Equal(new[] { "Heather Grey", "Navy" }, page.FindAll(".product-colors button").Select(b => b.TextContent));
-        page.WaitForAssertion(() => Assert.Contains("Add To Cart", page.Find(".cart-btn").TextContent));
+        page.Until(() => Assert.Contains("Add To Cart", page.Find(".cart-btn").TextContent));
     }
 
     [Fact]
@@ -95,15 +93,15 @@ public class ProductsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
         var page = ctx.RenderPage<ImageLibrarySearch>();
-        page.WaitForElement("#acceptButton", Wait).Click();
-        page.Find("input[type=text]").Change("polo");
-        page.Find("input[type=checkbox]").Change(true);
-        page.Find("form").Submit();
-        page.WaitForAssertion(() => Assert.Equal(new[] { "MCD10010_LFS_01", "LCD10010_LFS_01" },
-            page.FindAll(".image-library-asset img").Select(i => i.GetAttribute("alt"))), Wait);
+        page.Act(() => page.Find("#acceptButton").Click());
+        page.Act(() => page.Find("input[type=text]").Change("polo"));
+        page.Act(() => page.Find("input[type=checkbox]").Change(true));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Equal(new[] { "MCD10010_LFS_01", "LCD10010_LFS_01" },
+            page.FindAll(".image-library-asset img").Select(i => i.GetAttribute("alt"))));
 
         var style = ctx.RenderPage<ImageLibrary>(new Dictionary<string, object?> { ["Style"] = "MAJ30030" });
-        style.WaitForAssertion(() => Assert.Equal(3, style.FindAll(".image-library-asset").Count), Wait);
+        style.Until(() => Assert.Equal(3, style.FindAll(".image-library-asset").Count));
         Assert.Empty(style.FindAll(".download-selected"));
     }
 

@@ -18,8 +18,6 @@ namespace TeltaZa.Tests.RepTools;
 /// <summary>The rep tools, signed in as the seeded sales rep (rep SAP number 0000900001).</summary>
 public class RepToolsTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     [Fact]
     public async Task DailyReportOfASeededDayListsAndSumsThatDaysOrders()
     {
@@ -27,12 +25,12 @@ public class RepToolsTests
         var day = DateTime.Today.AddDays(-75);
         var expected = ctx.Server.Get<OrderStore>().SapOrders.Where(o => o.EntryDate == day).ToList();
         var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.DailyOrderReport.Index>();
-        cut.WaitForElement(".select-search option[value='0000900001']", Wait);
+        cut.WaitForElement(".select-search option[value='0000900001']", PageSteps.Wait);
 
-        await cut.InvokeAsync(() => cut.Find("#report-date-input").Change(day.ToString("yyyy-MM-dd")));
-        await cut.InvokeAsync(() => cut.Find("form").Submit());
+        cut.Act(() => cut.Find("#report-date-input").Change(day.ToString("yyyy-MM-dd")));
+        cut.Act(() => cut.Find("form").Submit());
 
-        cut.WaitForAssertion(() => Assert.Contains("Daily Orders Report - Riley Rep (900001)", cut.Markup), Wait);
+        cut.Until(() => Assert.Contains("Daily Orders Report - Riley Rep (900001)", cut.Markup));
         Assert.Equal(expected.Select(o => "/orderdetail/" + o.OrderNumber), cut.FindAll("a[href^='/orderdetail/']").Select(a => a.GetAttribute("href")));
         Assert.Contains($"{expected.Sum(o => o.Units)} Units | ${expected.Sum(o => o.Lines.Sum(l => l.Amount)):0.##}", cut.Markup);
     }
@@ -42,12 +40,12 @@ public class RepToolsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.LogoSearch.Index>();
-        cut.WaitForElement(".list-group button", Wait);
+        cut.WaitForElement(".list-group button", PageSteps.Wait);
 
-        cut.Find("#logo-number-input").Change("400102");
-        cut.Find("form").Submit();
+        cut.Act(() => cut.Find("#logo-number-input").Change("400102"));
+        cut.Act(() => cut.Find("form").Submit());
 
-        cut.WaitForAssertion(() => Assert.Contains("Total: 1", cut.Markup), Wait);
+        cut.Until(() => Assert.Contains("Total: 1", cut.Markup));
         Assert.Equal("Northwind anchor crest", cut.Find("h6.fw-bold").TextContent);
         Assert.Equal("/emb_trueviews/400102.png", cut.Find("img[src^='/emb_trueviews/']").GetAttribute("src"));
         Assert.Contains("Stitch Count: 11850", cut.Markup);
@@ -58,12 +56,12 @@ public class RepToolsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<InvoiceRequest>();
-        cut.WaitForElement("input[placeholder='Customer Number']", Wait).Change("100100");
+        cut.Act(() => cut.Find("input[placeholder='Customer Number']").Change("100100"));
         // 0090001004 is an invoice of Maple Promo (0000200200).
-        cut.Find("input[placeholder^='Document']").Change("90001001,90001004");
-        cut.Find("#button-addon2").Click();
+        cut.Act(() => cut.Find("input[placeholder^='Document']").Change("90001001,90001004"));
+        cut.Act(() => cut.Find("#button-addon2").Click());
 
-        cut.WaitForAssertion(() => Assert.Contains("not a valid customer number and billing document number combination", cut.Markup), Wait);
+        cut.Until(() => Assert.Contains("not a valid customer number and billing document number combination", cut.Markup));
         Assert.Empty(ctx.Server.Get<RepToolsStore>().DocumentMails);
     }
 
@@ -85,11 +83,11 @@ public class RepToolsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<OrderEntryLookup>();
-        cut.WaitForElement("#order-entry-lookup-input", Wait).Change("WX1001");
-        cut.Find("button.btn-primary").Click();
+        cut.Act(() => cut.Find("#order-entry-lookup-input").Change("WX1001"));
+        cut.Act(() => cut.Find("button.btn-primary").Click());
 
         var nav = ctx.Services.GetRequiredService<NavigationManager>();
-        cut.WaitForAssertion(() => Assert.EndsWith("/OrderSummary/5001", nav.Uri), Wait);
+        cut.Until(() => Assert.EndsWith("/OrderSummary/5001", nav.Uri));
     }
 
     [Fact]
@@ -97,17 +95,17 @@ public class RepToolsTests
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<TeltaZa.Client.Pages.RepSupport.ProgramRequestForm.Index>();
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".select-search option[value='0000200200'], .select-search option[value='0000900001']").Count), Wait);
-        await cut.InvokeAsync(() => cut.Find("form").Submit());
+        cut.Until(() => Assert.Equal(2, cut.FindAll(".select-search option[value='0000200200'], .select-search option[value='0000900001']").Count));
+        cut.Act(() => cut.Find("form").Submit());
         var contact = ctx.Services.GetRequiredService<IConfiguration>()["ProgramRequestContactEmail"];
-        cut.WaitForAssertion(() => Assert.Contains("mailto:" + contact, cut.Markup), Wait);
+        cut.Until(() => Assert.Contains("mailto:" + contact, cut.Markup));
 
-        await cut.InvokeAsync(() => cut.Find("#pr-requestor-name-input").Change("Riley Rep"));
-        await cut.InvokeAsync(() => cut.Find("#add-style-input").Input("MCD10010"));
-        await cut.InvokeAsync(() => cut.Find("#add-style-btn").Click());
-        await cut.InvokeAsync(() => cut.Find("form").Submit());
+        cut.Act(() => cut.Find("#pr-requestor-name-input").Change("Riley Rep"));
+        cut.Act(() => cut.Find("#add-style-input").Input("MCD10010"));
+        cut.Act(() => cut.Find("#add-style-btn").Click());
+        cut.Act(() => cut.Find("form").Submit());
 
-        cut.WaitForAssertion(() => Assert.Contains("Program Request submitted.", cut.Markup), Wait);
+        cut.Until(() => Assert.Contains("Program Request submitted.", cut.Markup));
         var request = Assert.Single(ctx.Server.Get<RepToolsStore>().ProgramRequests);
         Assert.Equal(("0000900001", "0000200200", "MCD10010"), (request.SalesRep!.SAPAccountNumber, request.SAPAccount!.SAPNumber, Assert.Single(request.Styles)));
     }
@@ -136,17 +134,16 @@ public class RepToolsTests
         var accounts = ctx.Server.Get<CoreStore>().SAPAccounts.Where(a => a.AccessListKey == "0000900001").Select(a => a.AccountName).Order();
         var cut = ctx.RenderPage<YoY>();
 
-        cut.WaitForAssertion(() => Assert.Equal(accounts, cut.FindAll("tbody tr td:first-child").Select(td => td.TextContent.Trim())), Wait);
-        cut.FindAll("tbody tr").First(tr => tr.TextContent.Contains("Maple Promo Ltd") && !tr.TextContent.Contains("Store 2")).Click();
+        cut.Until(() => Assert.Equal(accounts, cut.FindAll("tbody tr td:first-child").Select(td => td.TextContent.Trim())));
+        cut.Act(() => cut.FindAll("tbody tr").First(tr => tr.TextContent.Contains("Maple Promo Ltd") && !tr.TextContent.Contains("Store 2")).Click());
 
         var yearly = ctx.Server.Get<OrderStore>().Cubes("0000200200").GroupBy(c => c.Year).OrderByDescending(g => g.Key)
             .Select(g => $"{g.Key} {g.Sum(c => c.Subtotal):0} {g.Sum(c => c.Total):0}").ToList();
-        cut.WaitForAssertion(() => Assert.Contains("Net Sales (CAD)", cut.Find(".modal").TextContent), Wait);
-        var rows = cut.Find(".modal").QuerySelectorAll("tbody tr").Select(tr => string.Join(" ", tr.QuerySelectorAll("td").Select(td => td.TextContent.Trim())));
-        Assert.Equal(yearly, rows);
+        cut.Until(() => Assert.Contains("Net Sales (CAD)", cut.Find(".modal").TextContent));
+        cut.Until(() => Assert.Equal(yearly, cut.Find(".modal").QuerySelectorAll("tbody tr").Select(tr => string.Join(" ", tr.QuerySelectorAll("td").Select(td => td.TextContent.Trim())))));
 
-        cut.FindAll(".modal button").Single(b => b.TextContent == "Export to PDF").Click();
-        cut.WaitForAssertion(() => Assert.Single(module.Invocations["saveAsFile"]), Wait);
+        cut.Act(() => cut.FindAll(".modal button").Single(b => b.TextContent == "Export to PDF").Click());
+        cut.Until(() => Assert.Single(module.Invocations["saveAsFile"]));
         var save = module.Invocations["saveAsFile"].Single();
         Assert.Equal("Maple Promo Ltd.pdf", save.Arguments[0]);
         var pdf = Encoding.ASCII.GetString(Convert.FromBase64String((string)save.Arguments[1]!));
