@@ -46,7 +46,7 @@ public class CartPageTests
         // Renton holds 60 of size S (10 now, 50 incoming): 61 is refused and flagged, nothing is saved.
         Enter(page, "input.form-control-sm", 0, "61");
         Click(page, "Add To Cart");
-        page.WaitForAssertion(() => Assert.Contains("is-invalid", page.FindAll("input.form-control-sm")[0].ClassName));
+        page.WaitForAssertion(() => Assert.Contains("is-invalid", page.FindAll("input.form-control-sm")[0].ClassName), Wait);
         Assert.Empty(ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Displays);
 
         Enter(page, "input.form-control-sm", 0, "4");
