@@ -262,7 +262,7 @@ public static class CartEndpoints
         api.MapGet("/api/OrderReasons/{soldTo}", (string soldTo, HttpContext context, CoreStore core, OrderStore orders) =>
         {
             var account = CustomerAccountOf(core, soldTo) ?? new CustomerAccount();
-            var userType = core.MenuUserTypes.FirstOrDefault(t => t.UserType == context.CurrentUser()!.Role)?.ID ?? 0;
+            var userType = core.AudienceTypeOf(context.CurrentUser()!.Role);
             var reasons = orders.OrderReasons.Where(r => !r.UsePromoCode && r.SalesOrgs.Contains(account.SalesOrg) && r.CustomerGroups.Contains(account.CustomerGroup)
                 && r.CustomerTypes.Contains(account.CustomerType) && r.MenuUserTypes.Contains(userType)
                 && (r.ValidOnDate is null || r.ValidOnDate <= DateTime.Today) && (r.ExpiresOnDate is null || r.ExpiresOnDate >= DateTime.Today)).ToList();

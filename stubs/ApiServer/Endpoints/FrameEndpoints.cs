@@ -69,8 +69,6 @@ public static class FrameEndpoints
             ? new CustomerAccount()
             : user.CustomerAccounts.FirstOrDefault(a => a.SalesOrg == asked.SalesOrg && a.CustomerGroup == asked.CustomerGroup && a.CustomerType == asked.CustomerType)
               ?? user.CustomerAccounts.FirstOrDefault() ?? new CustomerAccount();
-        // A menu user type is named (Description) after the role; audience lists hold its number (UserType).
-        var userType = int.TryParse(core.MenuUserTypes.FirstOrDefault(t => t.Description == (user?.Role ?? "Guest"))?.UserType, out var number) ? number : 0;
-        return new Audience(account.SalesOrg, account.CustomerGroup, account.CustomerType, userType, user is not null);
+        return new Audience(account.SalesOrg, account.CustomerGroup, account.CustomerType, core.AudienceTypeOf(user?.Role), user is not null);
     }
 }

@@ -22,8 +22,7 @@ public static class IdeaBoardEndpoints
         // Only this GET: the menu area serves /api/MenuUserType's PUT/POST and /api/MenuUserTypes.
         app.MapGet("/api/MenuUserType", (HttpContext context, CoreStore core) =>
         {
-            var role = context.CurrentUser()?.Role ?? "Guest";
-            var type = core.MenuUserTypes.FirstOrDefault(t => t.Description == role);
+            var type = core.MenuUserTypeOf(context.CurrentUser()?.Role);
             return Results.Ok(new ApiResponseResult<MenuUserType> { Success = type is not null, Result = type });
         });
 

@@ -57,7 +57,7 @@ public static class RepToolsEndpoints
             var soldTos = core.SAPAccounts.Where(a => a.SAPNumber == a.BaseAccount);
             var accounts = AccountEndpoints.IsStaff(caller)
                 ? soldTos.Where(a => !string.IsNullOrEmpty(firstCharacter) && a.AccountName.StartsWith(firstCharacter, StringComparison.OrdinalIgnoreCase))
-                : soldTos.Where(a => Visible(caller, core, a.SAPNumber));
+                : soldTos.Where(a => OrderEndpoints.MaySee(caller, a.SAPNumber, core));
             return Results.Ok(accounts.Select(a => new OrderAccount
             {
                 Name = a.AccountName, Number = a.SAPNumber, Address = $"{a.Address1}, {a.City}, {a.State} {a.PostalCode}",
@@ -70,7 +70,7 @@ public static class RepToolsEndpoints
             if (caller is null) return Results.Unauthorized();
             var account = SAPAccountNumber?.Trim().TrimStart('0');
             return Results.Ok(logos.Logos
-                .Where(l => Visible(caller, core, l.Account))
+                .Where(l => OrderEndpoints.MaySee(caller, l.Account, core))
                 .Where(l => string.IsNullOrEmpty(account) || l.Account.TrimStart('0') == account)
                 .Where(l => string.IsNullOrWhiteSpace(LogoNumber) || l.Number.Contains(LogoNumber.Trim(), StringComparison.OrdinalIgnoreCase))
                 .Where(l => string.IsNullOrWhiteSpace(LogoDescription) || l.Description.Contains(LogoDescription.Trim(), StringComparison.OrdinalIgnoreCase))
@@ -138,16 +138,6 @@ public static class RepToolsEndpoints
                 lines.Add($"{year.GetProperty("Year").GetInt32()}    {year.GetProperty("SubTotal").GetDecimal():0.00}    {year.GetProperty("Total").GetDecimal():0.00}");
             return Results.File(Pdf(lines), "application/pdf", form["AccountName"] + ".pdf");
         });
-    }
-
-    /// <summary>Whether the caller may see an SAP account: staff all, a rep those on the rep's
-    /// access list, a customer the accounts (and their ship-tos) of their login.</summary>
-    private static bool Visible(UserLogin caller, CoreStore core, string sapNumber)
-    {
-        if (AccountEndpoints.IsStaff(caller)) return true;
-        var account = core.SAPAccounts.FirstOrDefault(a => a.SAPNumber == sapNumber);
-        return account is not null && (account.AccessListKey == caller.RepSAPNumber && caller.RepSAPNumber != string.Empty
-            || caller.CustomerAccounts.Any(c => c.SAPCustomerNumber == account.BaseAccount));
     }
 
     /// <summary>A one-page PDF with the lines in Helvetica, top to bottom.</summary>

@@ -27,6 +27,12 @@ public class CoreStore
 
     public UserLogin? FindAccount(int accountId) => Logins.FirstOrDefault(l => l.AccountID == accountId);
 
+    /// <summary>A role's menu user type (named after the role in Description); signed out is "Guest".</summary>
+    public MenuUserType? MenuUserTypeOf(string? role) => MenuUserTypes.FirstOrDefault(t => t.Description == (role ?? "Guest"));
+
+    /// <summary>The number audience lists hold for a role (its menu user type's UserType), 0 when none.</summary>
+    public int AudienceTypeOf(string? role) => int.TryParse(MenuUserTypeOf(role)?.UserType, out var number) ? number : 0;
+
     /// <summary>The ship-tos of a sold-to.</summary>
     public IEnumerable<SAPAccount> ShipTos(string soldTo) =>
         SAPAccounts.Where(a => a.BaseAccount == soldTo && a.SAPNumber != soldTo);

@@ -84,4 +84,15 @@ public class CartServerTests : IClassFixture<ServerFactory>
         Assert.Equal(("CCD", "0000200200"), (order!.PaymentTerms, order.SoldTo));
         Assert.Contains(server.Get<OrderStore>().WebOrders, o => o.OrderHeader.CartID == cart);
     }
+
+    [Fact]
+    public async Task OrderTypesFollowTheCallersMenuUserType()
+    {
+        async Task<List<string>> Reasons(string login) => (await (await server.SignedInClientAsync(login))
+            .GetFromJsonAsync<ApiResponseResult<List<OrderReason>>>("/api/OrderReasons/0000100100"))!.Result!.Select(r => r.OrderReasonNumber).ToList();
+        var customer = await Reasons(ServerFactory.Customer);
+        Assert.Contains("001", customer);
+        Assert.DoesNotContain("S01", customer);
+        Assert.Contains("S01", await Reasons(ServerFactory.SalesRep));
+    }
 }
