@@ -18,6 +18,8 @@ public class ValidatorTests
         Assert.Equal(new[] { "CustType", "Description" }, Failing(new CustomerTypeValidator(), new CustomerType()));
         Assert.Equal(new[] { "Description", "SalesOrg" }, Failing(new SalesOrgValidator(), new SalesOrganization { SalesOrg = "" }));
         Assert.Empty(Failing(new SalesOrgValidator(), new SalesOrganization { SalesOrg = "0010", Description = "US" }));
+        Assert.Equal(new[] { "Description", "UserType" }, Failing(new MenuUserTypeValidator(), new MenuUserType()));
+        Assert.Equal(new[] { "UserType" }, Failing(new MenuUserTypeValidator(), new MenuUserType { UserType = "Rep", Description = "Sales rep" }));
     }
 
     [Theory]

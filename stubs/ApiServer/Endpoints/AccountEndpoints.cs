@@ -86,9 +86,15 @@ public static class AccountEndpoints
             }
         });
 
-        app.MapDelete("/account/{id:int}/cart", (int id, HttpContext context, CoreStore core) =>
-            !IsStaff(context.CurrentUser()) ? Results.StatusCode(403)
-            : core.FindAccount(id) is null ? Results.NotFound() : Results.NoContent());
+        app.MapDelete("/account/{id:int}/cart", (int id, HttpContext context, CoreStore core, CartStore carts) =>
+        {
+            if (!IsStaff(context.CurrentUser())) return Results.StatusCode(403);
+            if (core.FindAccount(id) is null) return Results.NotFound();
+            lock (carts)
+                foreach (var cart in carts.Carts.Where(c => c.AccountId == id && c.Header.CartStatus == CartStore.OpenStatus))
+                    cart.Displays.Clear();
+            return Results.NoContent();
+        });
 
         app.MapPost("/account/{id:int}/ResetPassword", (int id, HttpContext context, CoreStore core, ILogger<CoreStore> log) =>
         {

@@ -561,12 +561,13 @@ public static class CartEndpoints
                     || !(h.PaymentTerms == "OA" || (h.PaymentTerms == "CCD" && cart.Paid)) || Validate(cart, catalog, orders).Count > 0)
                     return null;
                 var lines = Priced(cart, catalog, core).ToList();
+                var reference = orders.WebOrders.Select(o => o.OrderHeader.ExtranetOrderReferenceNo).DefaultIfEmpty(1000).Max() + 1;
                 var order = new OrderDetail
                 {
                     OrderHeader = new ExtranetOrderHeader
                     {
-                        ExtranetOrderReferenceNo = orders.WebOrders.Select(o => o.OrderHeader.ExtranetOrderReferenceNo).DefaultIfEmpty(1000).Max() + 1,
-                        CartID = cartId, AccountID = cart.AccountId, SiteID = h.SiteID, DateSubmitted = DateTime.Now, OrderStatus = 1, PaymentTerms = h.PaymentTerms,
+                        ExtranetOrderReferenceNo = reference, ShipCustomerReference = "WX" + reference.ToString("0", CultureInfo.InvariantCulture),
+                        CartID = cartId, AccountID = cart.AccountId, SiteID = h.SiteID, DateSubmitted = DateTime.Now, OrderStatus = 100, PaymentTerms = h.PaymentTerms,
                         OrderType = "ZOR", ShipViaCode = h.ShipViaCode, OrderReason = h.OrderReason, DistributionValue = h.DistributionValue, CustomerStartDate = h.CustomerStartDate,
                         SoldTo = h.SoldTo, ShipTo = h.ShipTo, ShipName = h.ShipName, ShipName2 = h.ShipName2, ShipAddress1 = h.ShipAddress1, ShipAddress2 = h.ShipAddress2,
                         ShipCity = h.ShipCity, ShipStateRegion = h.ShipStateRegion, ShipPostalCode = h.ShipPostalCode, ShipCountry = h.ShipCountry,

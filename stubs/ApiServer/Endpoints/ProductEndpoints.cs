@@ -1,7 +1,7 @@
 // Stand-in backend, products: the filter options (catalogue tags by section), the product search
 // (keywords, tags, price, sale, warehouses, availability, size run, partner styles; priced in the
 // caller's sales org, guests get "Login for pricing"), a style's colours for the product page, and
-// the image-library assets with their bytes (fetched from the external image server).
+// the image-library assets with their bytes (a generated placeholder: the outside image server is not reached).
 using ApiServer.Store;
 using TeltaZa.Shared.Models.Filter;
 using TeltaZa.Shared.Models.Products;

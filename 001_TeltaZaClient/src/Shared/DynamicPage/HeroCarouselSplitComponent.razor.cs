@@ -113,7 +113,7 @@ namespace TeltaZa.Client.Shared.DynamicPage
 
         protected override async Task OnInitializedAsync()
         {
-            // Any container type other than ImageLeft gets the reversed order.
+            // Any container type other than HeroCarouselSplitLeft gets the reversed order.
             OrderCss = container.ContainerType == PageItemContainerType.HeroCarouselSplitLeft ? "" : "reverse";
 
             // Unlike the plain carousel, the timer starts here with no delay, so the first ticks
