@@ -116,5 +116,13 @@ public class AccountPageTests
 
         page.Until(() => Assert.Contains("Email is already taken. Please provide a different email address.", page.Markup));
         Assert.Equal(3, ctx.Server.Get<CoreStore>().Logins.Count);
+
+        // A free email but no last name: the form's own message shows once the checks are done.
+        page.Act(() => page.Find("#email-input").Change("morgan@maple.test"));
+        page.Act(() => page.Find("#last-name-input").Change(""));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Contains("The LastName field is required.", page.Find(".validation-message").TextContent));
+        Assert.DoesNotContain("already taken", page.Markup);
+        Assert.Equal(3, ctx.Server.Get<CoreStore>().Logins.Count);
     }
 }

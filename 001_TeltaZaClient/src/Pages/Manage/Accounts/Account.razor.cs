@@ -58,6 +58,10 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
             
 
             editContext = new EditContext(AccountForm);
+            // Field validation lives with the EditContext rather than a validator component in the
+            // form: the form is hidden while a submission is checked, and a disposed
+            // DataAnnotationsValidator takes its messages with it.
+            editContext.EnableDataAnnotationsValidation(serviceProvider);
             messageStore = new ValidationMessageStore(editContext);
         }
 
@@ -307,6 +311,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
         [Inject] private NavigationManager navManager { get; set; }
         [Inject] private AuthenticationStateProvider authStateProvider { get; set; }
         [Inject] private HttpClient httpClient { get; set; }
+        [Inject] private IServiceProvider serviceProvider { get; set; }
         #endregion
     }
 }
