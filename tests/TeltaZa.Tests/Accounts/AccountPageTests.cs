@@ -64,7 +64,7 @@ public class AccountPageTests
     }
 
     [Fact]
-    public async Task RepDeactivatesAndReactivatesACustomerLogin()
+    public async Task RepDeactivatesReactivatesAndEditsACustomerLogin()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var page = ctx.RenderPage<CustomerAccountSearch>();
@@ -79,6 +79,15 @@ public class AccountPageTests
 
         page.Until(() => Assert.False(login.Disabled));
         page.Until(() => Assert.Equal(new[] { "Deactivate", "Activate" }, login.ChangeLog.Select(l => l.Action)));
+
+        // The login's row opens it under the account it is listed under, whose name a save keeps.
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        page.Act(() => page.Find("#sap-children-0000100100 tbody tr").Click());
+        page.Until(() => Assert.EndsWith("/RepTools/Account/1003?SAPNumber=0000100100&SAPName=Northwind%20Screen%20Works", navigation.Uri));
+        var edit = ctx.RenderPage<AccountManagement>(new Dictionary<string, object?> { ["AccountID"] = "1003" });
+        edit.Act(() => edit.Find("button:contains('Edit')").Click());
+        edit.Act(() => edit.Find("form").Submit());
+        edit.Until(() => Assert.Equal("Northwind Screen Works", login.Name));
     }
 
     private static IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> RenderNewLogin(ClientHarness ctx, string sapNumber, string email)

@@ -400,13 +400,13 @@ namespace TeltaZa.Client.Pages.RepSupport.Accounts
             }
         };
 
-        private readonly RowProps<SAPChildAccount> RowProps = new RowProps<SAPChildAccount>()
-        {
-            Style = "cursor:pointer;",
-        };
-
         private RenderFragment SubtableDisplay(SAPAccountSearchResult SAPAccount)
         {
+            RowProps<SAPChildAccount> RowProps = new RowProps<SAPChildAccount>()
+            {
+                Style = "cursor:pointer;",
+            };
+
             // These handlers capture SAPAccount, so a row click builds its link from the parent
             // account's number and name.
             RowProps.OnClick = (SAPChildAccount childAccount) =>
