@@ -1,6 +1,8 @@
 // Stand-in for Blazored.FluentValidation's FluentValidationValidator: inside an EditForm it runs
 // the FluentValidation validator that the model's assembly holds for the model's type, on submit
-// and whenever a field changes, and writes the failures to the form's validation messages.
+// and whenever a field changes, and writes the failures to the form's validation messages. The
+// messages belong to the form's EditContext: they stay when the validator is disposed (a form hidden
+// while it is checked), and a validator that attaches to the same EditContext again uses its one store.
 using System.Collections.Concurrent;
 using FluentValidation;
 using Microsoft.AspNetCore.Components;
@@ -11,6 +13,7 @@ namespace Blazored.FluentValidation;
 public class FluentValidationValidator : ComponentBase, IDisposable
 {
     private static readonly ConcurrentDictionary<Type, Type?> ValidatorTypes = new();
+    private static readonly object MessagesKey = new();
 
     private EditContext? _editContext;
     private ValidationMessageStore? _messages;
@@ -30,7 +33,9 @@ public class FluentValidationValidator : ComponentBase, IDisposable
         }
         Detach();
         _editContext = CurrentEditContext;
-        _messages = new ValidationMessageStore(_editContext);
+        _messages = _editContext.Properties.TryGetValue(MessagesKey, out var messages)
+            ? (ValidationMessageStore)messages
+            : (ValidationMessageStore)(_editContext.Properties[MessagesKey] = new ValidationMessageStore(_editContext));
         _validator = CreateValidator(_editContext.Model.GetType());
         _editContext.OnValidationRequested += OnValidationRequested;
         _editContext.OnFieldChanged += OnFieldChanged;
@@ -88,7 +93,6 @@ public class FluentValidationValidator : ComponentBase, IDisposable
         {
             _editContext.OnValidationRequested -= OnValidationRequested;
             _editContext.OnFieldChanged -= OnFieldChanged;
-            _messages?.Clear();
         }
     }
 
