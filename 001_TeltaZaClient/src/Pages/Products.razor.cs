@@ -83,6 +83,7 @@ namespace TeltaZa.Client.Pages
                 {
                     var productFamily = OrderedSearchResults[index];
                     builder.OpenComponent<ProductCardComponent>(21);
+                    builder.SetKey(productFamily);
                     builder.AddAttribute(22, "productFamily", (object)productFamily);
                     builder.AddAttribute(23, "AnalyticsListId", "search");
                     builder.AddAttribute(24, "AnalyticsListName", "Search");

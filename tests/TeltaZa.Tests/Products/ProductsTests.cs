@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Pages;
 using TeltaZa.Client.Pages.ImageLibrary;
@@ -53,9 +54,15 @@ public class ProductsTests
     {
         var (ctx, page) = await ProductsAt("/products");
         await using var _ = ctx;
+        var polo = () => page.FindAll(".product-card").Single(c => c.QuerySelector(".product-identifier")!.TextContent == "MCD10010");
+        page.Act(() => polo().QuerySelectorAll(".color-chip").First(c => c.InnerHtml.Contains("Navy")).Click());
+        page.Until(() => Assert.Equal("Navy", polo().QuerySelector(".selected-color")!.TextContent));
         page.Act(() => page.Find(".sort-select").Change(nameof(SortType.PriceAscending)));
         // Sale prices count: the quarter-zip's $36 sale puts it below the $42 hoodie.
         page.Until(() => Assert.Equal(new[] { "MRK01000", "MCD10010", "LCD10010", "MQK20020", "UOH40040", "MAJ30030" }, Styles(page)));
+        // Each card keeps its own family's chosen colour and sale.
+        Assert.Equal(new[] { "", "Navy", "", "", "", "" }, page.FindAll(".product-card .selected-color").Select(e => e.TextContent));
+        Assert.Equal(new[] { "", "", "", "$36.00", "", "" }, page.FindAll(".product-card").Select(c => c.QuerySelector(".sale-price")?.TextContent ?? ""));
         page.Act(() => page.Find(".sort-select").Change(nameof(SortType.PriceDescending)));
         page.Until(() => Assert.Equal("MAJ30030", Styles(page)[0]));
     }
@@ -73,6 +80,11 @@ public class ProductsTests
         page.Until(() => Assert.Equal("Navy", card().QuerySelector(".selected-color")!.TextContent));
         Assert.Equal("/product/MQK20020NVY/", card().QuerySelector(".product-name a")!.GetAttribute("href"));
         Assert.Contains("MQK20020_NVY", card().QuerySelector("img.img")!.GetAttribute("src"));
+
+        // The browser can't hand window.open's result back; only a void call opens the tab.
+        ctx.JSInterop.Setup<object>("open", _ => true).SetException(new JSException("Converting circular structure to JSON"));
+        await page.ActAsync(() => card().QuerySelector(".logo-btn")!.ClickAsync(new()));
+        Assert.Equal(new object[] { "LogoDrop/MQK20020NVY", "_blank" }, ctx.JSInterop.VerifyInvoke("open").Arguments);
     }
 
     [Fact]
@@ -99,6 +111,9 @@ public class ProductsTests
         page.Act(() => page.Find("form").Submit());
         page.Until(() => Assert.Equal(new[] { "MCD10010_LFS_01", "LCD10010_LFS_01" },
             page.FindAll(".image-library-asset img").Select(i => i.GetAttribute("alt"))));
+        ctx.JSInterop.Setup<object>("open", _ => true).SetException(new JSException("Converting circular structure to JSON"));
+        await page.ActAsync(() => page.FindAll(".image-library-asset button").First(b => b.TextContent == "View").ClickAsync(new()));
+        Assert.Equal(page.Find(".image-library-asset img").GetAttribute("src"), ctx.JSInterop.VerifyInvoke("open").Arguments[0]);
 
         var style = ctx.RenderPage<ImageLibrary>(new Dictionary<string, object?> { ["Style"] = "MAJ30030" });
         style.Until(() => Assert.Equal(3, style.FindAll(".image-library-asset").Count));

@@ -53,7 +53,7 @@ namespace TeltaZa.Client.Pages.ImageLibrary
         private async Task VeiwImage(string AssetName, DnldType type)
         {
             string isUrlEncoded = ImageUrl(AssetName, type);
-            await js.InvokeAsync<object>("open", isUrlEncoded, "_blank");
+            await js.InvokeVoidAsync("open", isUrlEncoded, "_blank");
         }
 
         /// <summary>

@@ -533,9 +533,9 @@ namespace TeltaZa.Client.Shared.Products
         private async Task AddALogo(ProductDecorationBase selectedResult)
         {
             if (selectedColor != null)
-                await js.InvokeAsync<object>("open", $"LogoDrop/{selectedResult.MaterialNumber}", "_blank");
+                await js.InvokeVoidAsync("open", $"LogoDrop/{selectedResult.MaterialNumber}", "_blank");
             else
-                await js.InvokeAsync<object>("open", $"LogoDrop/{selectedResult.StyleNumber}", "_blank");
+                await js.InvokeVoidAsync("open", $"LogoDrop/{selectedResult.StyleNumber}", "_blank");
         }
 
         private async Task ColorChipClick(ProductColor color)
