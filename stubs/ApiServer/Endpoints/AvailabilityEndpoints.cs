@@ -40,7 +40,7 @@ public static class AvailabilityEndpoints
         foreach (var m in materials)
         {
             var stock = catalog.Plants.Keys.SelectMany(plant => catalog.Stock(m.Material, plant))
-                .Where(s => form.ShowFutures || s.AvailableDate <= DateTime.Today).ToList();
+                .Where(s => s.AvailableQty > 0 && (form.ShowFutures || s.AvailableDate <= DateTime.Today)).ToList();
             (m.Style.IsBasics ? result.Basics : result.Classics).Add(new MaterialAvailability
             {
                 Material = new SearchMaterial { Material = m.Material, MaterialDescription = m.Style.Name },

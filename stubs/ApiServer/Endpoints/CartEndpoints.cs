@@ -49,16 +49,16 @@ public static class CartEndpoints
             var style = catalog.FindStyle(baseProduct);
             if (style is null) return Results.NotFound();
             return Results.Ok(style.Colors
-                .Where(c => wanted.Count == 0 || wanted.Any(p => Stock(catalog, style.StyleNumber + c.Code, p).Count > 0))
+                .Where(c => wanted.Count == 0 || wanted.Any(p => Stock(catalog, style.StyleNumber + c.Code, p).Any(x => x.AvailableQty > 0)))
                 .Select(c => new ProductColor { ColorKey = c.Code, ColorName = c.Name, ColorHex = c.Hex.TrimStart('#'), ColorFamily = c.BaseColor }).ToList());
         });
 
-        app.MapGet("/apis/product/Products/Search", (string? keywords, HttpContext context, CatalogStore catalog) =>
+        app.MapGet("/apis/product/Products/Search", (string? keywords, string? site, string? siteID, string? channel, HttpContext context, CatalogStore catalog) =>
         {
             // Fast entry rewrites Basics style numbers to a size variant (MRK01001); find their style.
             var words = (keywords ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries)
                 .Select(w => catalog.FindStyle(w) is { } s ? s.StyleNumber + w[8..] : w);
-            var org = context.CurrentUser()?.CustomerAccounts.FirstOrDefault()?.SalesOrg ?? "0010";
+            var org = ProductEndpoints.SalesOrg(context, site, siteID, channel) ?? "0010";
             return Results.Ok(catalog.Search(string.Join(' ', words)).Select(style => style.Colors.Select(c =>
             {
                 var material = CatalogStore.MaterialsOf(style, c).First();

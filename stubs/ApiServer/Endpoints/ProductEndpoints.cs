@@ -11,7 +11,7 @@ namespace ApiServer.Endpoints;
 public static class ProductEndpoints
 {
     /// <summary>The search the products page posts (its property names).</summary>
-    public record SearchCriteria(string? Keywords, List<int>? TagIDs, decimal? MinPrice, decimal? MaxPrice, List<string>? Warehouse,
+    public record SearchCriteria(string? Site, string? SiteID, string? Channel, string? Keywords, List<int>? TagIDs, decimal? MinPrice, decimal? MaxPrice, List<string>? Warehouse,
         string? Availability, DateTime? AvailableBy, string? Discount, string? SizeRuns, bool PartnerStylesOnly);
 
     public static void Map(WebApplication app)
@@ -19,13 +19,13 @@ public static class ProductEndpoints
         app.MapGet("/apis/product/tag/filteroptions", (CatalogStore catalog) => Results.Ok(FilterOptions(catalog)));
 
         app.MapPost("/apis/product/products/search", (SearchCriteria criteria, HttpContext context, CatalogStore catalog) =>
-            Results.Ok(Search(catalog, criteria, SalesOrg(context))));
+            Results.Ok(Search(catalog, criteria, SalesOrg(context, criteria.Site, criteria.SiteID, criteria.Channel))));
 
-        app.MapGet("/apis/product/ProductDetails/{id}", (string id, string? logo, HttpContext context, CatalogStore catalog) =>
+        app.MapGet("/apis/product/ProductDetails/{id}", (string id, string? logo, string? site, string? siteID, string? channel, HttpContext context, CatalogStore catalog) =>
         {
             var style = catalog.FindStyle(id);
             if (style is null) return Results.NotFound();
-            var salesOrg = SalesOrg(context);
+            var salesOrg = SalesOrg(context, site, siteID, channel);
             return Results.Ok(style.Colors.Select(c => Detail(style, c, Product(catalog, style, c, salesOrg), logo)).ToList());
         });
 
@@ -43,9 +43,12 @@ public static class ProductEndpoints
                 : Results.NotFound());
     }
 
-    /// <summary>The sales org the caller is priced in (their first account), or null for guests.</summary>
-    private static string? SalesOrg(HttpContext context) =>
-        context.CurrentUser() is { } user ? user.CustomerAccounts.FirstOrDefault()?.SalesOrg ?? "0010" : null;
+    /// <summary>The sales org the caller is priced in (their account the sent Site, SiteID and
+    /// Channel name, else their first), or null for guests.</summary>
+    public static string? SalesOrg(HttpContext context, string? site, string? siteId, string? channel) =>
+        context.CurrentUser() is { } user
+            ? (user.CustomerAccounts.FirstOrDefault(a => a.Site == site && a.SiteId == siteId && a.Channel == channel) ?? user.CustomerAccounts.FirstOrDefault())?.SalesOrg ?? "0010"
+            : null;
 
     /// <summary>One list per filter section; each tag is an option of its TagClass's section.</summary>
     public static FilterOptions FilterOptions(CatalogStore catalog)

@@ -66,7 +66,9 @@ public class CatalogStore
     public decimal? Price(string material, string size, string salesOrg) =>
         SalePrice(material, size, salesOrg) ?? ListPrice(material, size, salesOrg);
 
-    /// <summary>Stock rows of a material at a plant: on hand today, and incoming stock at its date.</summary>
+    /// <summary>Stock rows of a material at a plant: on hand today, and incoming stock at its date;
+    /// each date carries every size of the material, zeros included (the add-to-cart form lays
+    /// out its cells by position).</summary>
     public List<OrderedAvailItem> Stock(string material, string plant)
     {
         var m = FindMaterial(material);
@@ -78,8 +80,7 @@ public class CatalogStore
             foreach (var size in m.Sizes)
             {
                 var i = m.Style.Sizes.IndexOf(size);
-                if (i < qty.Count && qty[i] > 0)
-                    rows.Add(new OrderedAvailItem { Material = m.Material, Plant = plant, Size = size, AvailableQty = qty[i], AvailableDate = date, SortOrder = i });
+                rows.Add(new OrderedAvailItem { Material = m.Material, Plant = plant, Size = size, AvailableQty = i < qty.Count ? qty[i] : 0, AvailableDate = date, SortOrder = i });
             }
         }
         Add(m.Color.Stock.GetValueOrDefault(plant), DateTime.Today);

@@ -42,6 +42,8 @@ public class CartPageTests
             ["Params"] = new AddToCartParameters { CartId = app.CartState.CartID, MaterialColor = "MCD10010RED", Logos = "[]", ShowColorDropDown = false },
         });
         page.WaitForAssertion(() => Assert.Contains("Sport Red", page.Markup), Wait);
+        // Sizes that only arrive later are laid out too.
+        Assert.Equal(new[] { "Total", "S", "M", "L", "XL", "XXL", "XXXL" }, page.Find("thead").QuerySelectorAll("th").Skip(1).Select(th => th.TextContent));
 
         // Renton holds 60 of size S (10 now, 50 incoming): 61 is refused and flagged, nothing is saved.
         Enter(page, "input.form-control-sm", 0, "61");
