@@ -67,8 +67,8 @@ public class CatalogStore
         SalePrice(material, size, salesOrg) ?? ListPrice(material, size, salesOrg);
 
     /// <summary>Stock rows of a material at a plant: on hand today, and incoming stock at its date;
-    /// each date carries every size of the material, zeros included (the add-to-cart form lays
-    /// out its cells by position).</summary>
+    /// a date with any stock carries every size of the material, zeros included (the add-to-cart
+    /// form lays out its cells by position).</summary>
     public List<OrderedAvailItem> Stock(string material, string plant)
     {
         var m = FindMaterial(material);
@@ -76,7 +76,7 @@ public class CatalogStore
         var rows = new List<OrderedAvailItem>();
         void Add(List<int>? qty, DateTime date)
         {
-            if (qty is null) return;
+            if (qty is null || m.Sizes.All(size => m.Style.Sizes.IndexOf(size) is var i && (i >= qty.Count || qty[i] == 0))) return;
             foreach (var size in m.Sizes)
             {
                 var i = m.Style.Sizes.IndexOf(size);
