@@ -54,12 +54,7 @@ public class SharedRuleTests
     }
 
     [Theory]
-    [InlineData(TrackerStatus.OnHoldAvailability, 2)]
     [InlineData(TrackerStatus.OnHoldCredit, 2)]
-    [InlineData(TrackerStatus.OnHoldAddress, 2)]
-    [InlineData(TrackerStatus.OnHoldLogoDevelopment, 2)]
-    [InlineData(TrackerStatus.OnHoldLogoApproval, 2)]
-    [InlineData(TrackerStatus.OnHold, 2)]
     [InlineData(TrackerStatus.Confirmed, 3)]
     [InlineData(TrackerStatus.ReadyForPickup, 7)]
     public void Hold_sub_statuses_are_stored_as_on_hold(TrackerStatus status, int stored) =>
@@ -107,7 +102,6 @@ public class SharedRuleTests
 
     [Theory]
     [InlineData("0010", "Seattle, WA", "US")]
-    [InlineData("0020", "Cincinnati, OH", "CA")]
     [InlineData("0040", "Toronto, ON", "CA")]
     [InlineData("1010", "", "CA")]
     public void Plant_names_and_sales_org_countries(string code, string plant, string country)

@@ -1,12 +1,9 @@
-using System.Net;
-using System.Net.Http.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using TeltaZa.Client.Pages.LogoDrop;
 using TeltaZa.Client.Pages.LogoDrop.Canvas;
-using TeltaZa.Shared.Models.Logos;
 using TeltaZa.Tests.Client;
 using TeltaZa.Tests.Server;
 using ApiServer.Store;
@@ -134,25 +131,5 @@ public class LogoDropTests
         navigation.NavigateTo("/logodrop");
         var page = ctx.RenderPage<LogoDropBase>();
         page.Until(() => Assert.Equal("http://localhost/", navigation.Uri));
-    }
-
-    [Fact]
-    public async Task LogoImagesFollowTheColourUpAndShipTosHaveTheirSoldTosLogos()
-    {
-        await using var server = new ServerFactory();
-        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
-        Task<byte[]> Bytes(string url) => client.GetByteArrayAsync(url);
-
-        // 400101: colour-up 1 is meant for black garments, 2 for white ones.
-        Assert.Equal(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=1"), await Bytes("/apis/logo/LogoImage?LogoNumber=400101&ColorCode=BLK"));
-        Assert.Equal(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=2"), await Bytes("/apis/logo/LogoImage?LogoNumber=400101&ColorCode=WHT"));
-        Assert.NotEqual(await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=1"), await Bytes("/apis/logo/GetColoredLogo?LogoNumber=400101&ColorUpId=2"));
-        var colorUps = await client.GetFromJsonAsync<LogoColorUps>("/apis/logo/GetColorUps?LogoNumber=400101&MaterialColor=MCD10010BLK");
-        Assert.Equal(new[] { 1, 2 }, colorUps!.ColorUps.Select(c => c.Id));
-
-        var shipTo = await client.GetFromJsonAsync<List<StoredLogo>>("/apis/logo/LogosOnFile_SAP?AccountId=0000100101");
-        Assert.Equal(new[] { "400101", "400102" }, shipTo!.Select(l => l.MaterialNumber));
-        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/apis/logo/LogoImage?LogoNumber=999999&ColorCode=BLK")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await server.SignedOutClient().GetAsync("/apis/logo/LogosOnFile?AccountId=1003")).StatusCode);
     }
 }

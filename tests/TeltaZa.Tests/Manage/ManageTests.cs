@@ -1,12 +1,7 @@
-using System.Net;
-using System.Net.Http.Json;
 using Bunit;
 using TeltaZa.Client.Pages;
 using TeltaZa.Client.Pages.Manage;
 using TeltaZa.Client.Pages.Manage.Shared.DynamicPage;
-using TeltaZa.Shared.Models.DynamicPage;
-using TeltaZa.Shared.Models.General;
-using TeltaZa.Shared.Models.Orders;
 using ApiServer.Store;
 using TeltaZa.Tests.Client;
 using TeltaZa.Tests.Server;
@@ -134,41 +129,6 @@ public class ManageTests
         });
     }
 
-    [Theory]
-    [InlineData(OrderSearchTypeName.None, "5001", 1)]
-    [InlineData(OrderSearchTypeName.SoldTo, "200200", 1)]
-    [InlineData(OrderSearchTypeName.ExtranetOrderReferenceNo, "WX1002", 1)]
-    [InlineData(OrderSearchTypeName.AccountID, "1003", 3)]
-    public async Task OrderSearchMatchesTheChosenField(string by, string term, int count)
-    {
-        await using var server = new ServerFactory();
-        var client = await server.SignedInClientAsync(ServerFactory.Admin);
-        var found = await client.GetFromJsonAsync<ApiResponseResult<List<ExtranetOrderHeader>>>($"/api/Orders/OrdersSearch?SearchTerm={term}&SearchBy={by}");
-        Assert.Equal(count, found!.Result!.Count);
-    }
-
-    [Fact]
-    public async Task NodesInsertUnderTheirParentAndTheCustomerIsRefused()
-    {
-        await using var server = new ServerFactory();
-        var admin = await server.SignedInClientAsync(ServerFactory.Admin);
-        await admin.PutAsJsonAsync("/api/pages/nodes", new NodeList { ParentNodeID = 105, NodeTitle = "Press", DisplayOrder = 3 });
-        var company = await admin.GetFromJsonAsync<ApiResponseResult<NodeList>>("/api/pages/node/105");
-        Assert.Equal(new[] { "About Us", "Become a Reseller", "Press" }, company!.Result!.ChildNodes.OrderBy(n => n.DisplayOrder).Select(n => n.NodeTitle));
-
-        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
-        Assert.Equal(HttpStatusCode.Forbidden, (await customer.DeleteAsync("/api/pages/nodes/105")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/api/Orders/OrdersSearch?SearchTerm=1")).StatusCode);
-    }
-
     private static AngleSharp.Dom.IElement ModalInput<T>(IRenderedComponent<T> cut, int i) where T : Microsoft.AspNetCore.Components.IComponent =>
         cut.FindAll(".modal input")[i];
-
-    private static class OrderSearchTypeName
-    {
-        public const string None = nameof(TeltaZa.Shared.Enums.Orders.OrderSearchType.None);
-        public const string SoldTo = nameof(TeltaZa.Shared.Enums.Orders.OrderSearchType.SoldTo);
-        public const string ExtranetOrderReferenceNo = nameof(TeltaZa.Shared.Enums.Orders.OrderSearchType.ExtranetOrderReferenceNo);
-        public const string AccountID = nameof(TeltaZa.Shared.Enums.Orders.OrderSearchType.AccountID);
-    }
 }

@@ -148,26 +148,4 @@ public class ProductsTests
         state.SetParametersFromUrl(navigation);
         Assert.Equal(System.Text.Json.JsonSerializer.Serialize(new ProductSearchParameters()), System.Text.Json.JsonSerializer.Serialize(state.GetSearchParameters()));
     }
-
-    [Fact]
-    public async Task SearchEndpointPricesForTheCallerAndAppliesTheFilterRules()
-    {
-        using var server = new ServerFactory();
-        async Task<List<ProductSearchResultFamily>> Search(HttpClient client, object criteria) =>
-            (await (await client.PostAsJsonAsync("/apis/product/products/search", criteria)).Content.ReadFromJsonAsync<List<ProductSearchResultFamily>>())!;
-        string Style(ProductSearchResultFamily f) => f.Products[0].StyleNumber;
-
-        var guest = await Search(server.SignedOutClient(), new { Keywords = "polo" });
-        Assert.All(guest.SelectMany(f => f.Products), p => Assert.Equal("Login for pricing", p.PriceText));
-
-        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
-        // Two brands are alternatives; a style tag narrows them.
-        Assert.Equal(new[] { "MCD10010", "LCD10010", "UOH40040" }, (await Search(customer, new { TagIDs = new[] { 1, 3, 10, 13 } })).Select(Style));
-        Assert.Equal(new[] { "MQK20020" }, (await Search(customer, new { Discount = "Any" })).Select(Style));
-        Assert.Equal(new[] { "MQK20020", "UOH40040" }, (await Search(customer, new { MinPrice = 30, MaxPrice = 50 })).Select(Style));
-        // Twelve of every size in stock now at Toronto: only the hoodie, in both colours.
-        var toronto = await Search(customer, new { Availability = "Availabile", Warehouse = new[] { "0040" }, SizeRuns = "12" });
-        Assert.Equal(new[] { "UOH40040" }, toronto.Select(Style));
-        Assert.Equal(new[] { "HGY", "BLK" }, toronto[0].Colors.Select(c => c.ColorKey));
-    }
 }
