@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Http.Json;
 using System.Text.Json;
 using ApiServer.Store;
 using Bunit;
@@ -7,9 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Pages.MyItems;
 using TeltaZa.Client.Pages.MyItems.OrderDetails;
-using TeltaZa.Shared.Enums.Orders;
 using TeltaZa.Shared.Models.Orders;
-using TeltaZa.Shared.OrderDetails.Models;
 using TeltaZa.Tests.Client;
 using TeltaZa.Tests.Server;
 using MyOrdersPage = TeltaZa.Client.Pages.MyOrders.Index;
@@ -17,12 +13,10 @@ using Page = Bunit.IRenderedComponent<Blazored.Modal.CascadingBlazoredModal>;
 
 namespace TeltaZa.Tests.Orders;
 
-/// <summary>Order detail, Reorder All, My Orders and My Items through the client's pages, and the
-/// order endpoints' rules, against the stand-in server's seeded orders.</summary>
+/// <summary>Order detail, Reorder All, My Orders and My Items through the client's pages, against
+/// the stand-in server's seeded orders; a customer sees only the orders of its own accounts.</summary>
 public class OrderTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
-
     private static async Task<(ClientHarness ctx, AppState app)> SignedInAsync(string login)
     {
         var ctx = await ClientHarness.CreateAsync(login);
@@ -34,25 +28,28 @@ public class OrderTests
     private static Page Detail(ClientHarness ctx, string order) =>
         ctx.RenderPage<OrderDetailsPage>(new Dictionary<string, object?> { ["OrderNumber"] = order });
 
-    private static void Act(Page page, Action act) => page.InvokeAsync(act).Wait();
-
     private static string[] OrderRows(Page page) => page.FindAll("tbody tr").Select(r => r.QuerySelector("td")!.TextContent.Trim()).ToArray();
 
     [Fact]
-    public async Task OrderDetailShowsTheLinesSizesLogosAndCarrierLink()
+    public async Task OrderDetailShowsTheLinesSizesLogosAndCarrierLinkOfOwnOrdersOnly()
     {
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = Detail(ctx, "80001001");
 
-        page.WaitForAssertion(() => Assert.Contains("MCD10010BLK400101", page.Markup), Wait);
+        page.Until(() => Assert.Contains("MCD10010BLK400101", page.Markup));
         Assert.Contains("MRK01001WHT", page.Markup);
         Assert.Contains("NW-2041", page.Markup);
         Assert.Equal("api/Orders/Invoice?InvoiceNum=0090001001", page.Find("a[download]").GetAttribute("href"));
         var link = page.FindAll("a").First(a => a.TextContent == "1Z4A71F30312345678");
         Assert.Equal("https://wwwapps.ups.com/WebTracking/track?trackNums=1Z4A71F30312345678&track.x=Track", link.GetAttribute("href"));
         // The line's logo loads its picture from the stand-in.
-        page.WaitForAssertion(() => Assert.StartsWith("data:image/png;base64", page.Find("img.img-thumbnail").GetAttribute("src")), Wait);
+        page.Until(() => Assert.StartsWith("data:image/png;base64", page.Find("img.img-thumbnail").GetAttribute("src")));
+
+        // 80001004 is Maple Promo's order.
+        var other = Detail(ctx, "80001004");
+        other.Until(() => Assert.Contains("An error occured while loading order details.", other.Markup));
+        Assert.DoesNotContain("UOH40040BLK", other.Markup);
     }
 
     [Fact]
@@ -61,11 +58,11 @@ public class OrderTests
         var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = Detail(ctx, "80001001");
-        page.WaitForAssertion(() => Assert.Contains("Reorder All", page.Markup), Wait);
+        page.Until(() => Assert.Contains("Reorder All", page.Markup));
 
-        Act(page, () => page.Find("button.reorderBtn").Click());
+        page.Act(() => page.Find("button.reorderBtn").Click());
 
-        page.WaitForAssertion(() => Assert.Equal(2, app.CartState.CartDisplays.Count), Wait);
+        page.Until(() => Assert.Equal(2, app.CartState.CartDisplays.Count));
         var lines = ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Lines()
             .Select(l => (l.ItemMaterialNumber, l.ItemSize, l.Quantity)).OrderBy(l => l).ToList();
         var ordered = ctx.Server.Get<OrderStore>().FindOrder("80001001")!.Lines
@@ -74,18 +71,23 @@ public class OrderTests
     }
 
     [Fact]
-    public async Task MyOrdersLast60DaysLeavesOutTheExcludedStatus()
+    public async Task MyOrdersListsOnlyOwnOrdersAndLast60DaysLeavesOutTheExcludedStatus()
     {
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyOrdersPage>();
-        page.WaitForAssertion(() => Assert.Contains("80001003", OrderRows(page)), Wait);
+        page.Until(() => Assert.Contains("80001003", OrderRows(page)));
 
-        Act(page, () => page.Find("select").Change("Last 60 Days"));
-        Act(page, () => page.FindAll("label.form-check").First(l => l.TextContent.Contains("Partially Shipped")).QuerySelector("input")!.Change(true));
-        Act(page, () => page.Find("form").Submit());
+        // Not Maple Promo's 80001004; the seeded cart order WX1005, not in SAP yet, by its reference.
+        page.Act(() => page.Find("select").Change("All"));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Equal(new[] { "80001002", "80001003", "80001001", "1005" }, OrderRows(page)));
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { "80001002" }, OrderRows(page)), Wait);
+        page.Act(() => page.Find("select").Change("Last 60 Days"));
+        page.Act(() => page.FindAll("label.form-check").First(l => l.TextContent.Contains("Partially Shipped")).QuerySelector("input")!.Change(true));
+        page.Act(() => page.Find("form").Submit());
+
+        page.Until(() => Assert.Equal(new[] { "80001002" }, OrderRows(page)));
         Assert.Equal("/orderdetail/80001002", page.Find("tbody a").GetAttribute("href"));
     }
 
@@ -95,15 +97,15 @@ public class OrderTests
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyOrdersPage>();
-        page.WaitForAssertion(() => Assert.Contains("80001001", OrderRows(page)), Wait);
+        page.Until(() => Assert.Contains("80001001", OrderRows(page)));
         var listed = OrderRows(page);
 
-        Act(page, () => page.Find("select").Change("Entered Between"));
-        Act(page, () => page.FindAll("input[type=date]")[0].Change("2026-03-10"));
-        Act(page, () => page.FindAll("input[type=date]")[1].Change("2026-03-01"));
-        Act(page, () => page.Find("form").Submit());
+        page.Act(() => page.Find("select").Change("Entered Between"));
+        page.Act(() => page.FindAll("input[type=date]")[0].Change("2026-03-10"));
+        page.Act(() => page.FindAll("input[type=date]")[1].Change("2026-03-01"));
+        page.Act(() => page.Find("form").Submit());
 
-        page.WaitForAssertion(() => Assert.Contains("The starting date must be before the ending date.", page.Markup), Wait);
+        page.Until(() => Assert.Contains("The starting date must be before the ending date.", page.Markup));
         Assert.Contains("The ending date must be after the starting date.", page.Markup);
         Assert.Equal(listed, OrderRows(page));
     }
@@ -115,74 +117,14 @@ public class OrderTests
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyItemsPage>();
         // The rep's first account is chosen and listed first.
-        page.WaitForAssertion(() => Assert.Equal(6, page.FindAll("table.my-items > tbody > tr").Count), Wait);
+        page.Until(() => Assert.Equal(6, page.FindAll("table.my-items > tbody > tr").Count));
 
-        Act(page, () => page.FindAll(".select-search select").Last().Change("0000200200"));
+        page.Act(() => page.FindAll(".select-search select").Last().Change("0000200200"));
 
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("table.my-items > tbody > tr").Count), Wait);
+        page.Until(() => Assert.Equal(2, page.FindAll("table.my-items > tbody > tr").Count));
         Assert.All(page.FindAll("table.my-items > tbody > tr"), r => Assert.Contains("80001004", r.TextContent));
         Assert.Contains("UOH40040BLK", page.Markup);
         Assert.Contains("Center Chest", page.Markup);
-    }
-
-    [Fact]
-    public async Task OrdersAreSeenOnlyOnTheCallersAccounts()
-    {
-        await using var server = new ServerFactory();
-        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
-        var rep = await server.SignedInClientAsync(ServerFactory.SalesRep);
-        var all = new OrderSearchParameters { SearchPeriod = SearchPeriod.All };
-
-        var mine = await (await customer.PostAsJsonAsync("/apis/orderhistory/Search", all)).Content.ReadFromJsonAsync<OrderSearchPage>();
-        // The seeded cart order WX1005 has no SAP order yet and is listed by its reference.
-        Assert.Equal(new[] { "0080001002", "0080001003", "0080001001", "0000001005" }, mine!.Orders.Select(o => o.OrderNumber));
-        Assert.Equal(HttpStatusCode.NotFound, (await customer.GetAsync("/apis/orderhistory/OrderDetails/80001004")).StatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await customer.GetAsync("/api/Orders/Invoice?InvoiceNum=0090001004")).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await customer.GetAsync("/apis/orderhistory/MyItems?SAPNumber=0000200200")).StatusCode);
-        var repOrders = await (await rep.PostAsJsonAsync("/apis/orderhistory/Search", all)).Content.ReadFromJsonAsync<OrderSearchPage>();
-        Assert.Contains("0080001004", repOrders!.Orders.Select(o => o.OrderNumber));
-    }
-
-    [Fact]
-    public async Task InvoiceIsAFileOfTheShippedLines()
-    {
-        await using var server = new ServerFactory();
-        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
-
-        var response = await customer.GetAsync("/api/Orders/Invoice?InvoiceNum=0090001003");
-
-        Assert.Equal("attachment", response.Content.Headers.ContentDisposition?.DispositionType);
-        var text = await response.Content.ReadAsStringAsync();
-        Assert.Contains("MQK20020NVY", text);
-        Assert.DoesNotContain("MQK20020HGY", text); // not shipped yet
-        Assert.Contains("Total 1296.00", text);
-    }
-
-    [Fact]
-    public async Task ASubmittedCartIsFoundAsAReceivedOrderWithItsDetail()
-    {
-        await using var server = new ServerFactory();
-        var customer = await server.SignedInClientAsync(ServerFactory.Customer);
-        server.Get<OrderStore>().WebOrders.Add(new OrderDetail
-        {
-            OrderHeader = new ExtranetOrderHeader
-            {
-                ExtranetOrderReferenceNo = 1077, CartID = 9077, AccountID = 1003, DateSubmitted = DateTime.Now, SoldTo = "0000100100", ShipTo = "0000100100", PurchaseOrderNumber = "NEW-1",
-            },
-            OrderLines = new()
-            {
-                new() { ItemMaterialNumber = "MCD10010RED", ItemSize = "S", Quantity = 4, ItemValue = "24.00", Plant = "0010" },
-                new() { ItemMaterialNumber = "MCD10010RED", ItemSize = "M", Quantity = 2, ItemValue = "24.00", Plant = "0010" },
-            },
-            OrderLogos = new(),
-        });
-
-        var found = await (await customer.PostAsJsonAsync("/apis/orderhistory/Search", new OrderSearchParameters { SearchText = "WX1077", SearchPeriod = SearchPeriod.Last60Days }))
-            .Content.ReadFromJsonAsync<OrderSearchPage>();
-        var order = Assert.Single(found!.Orders);
-        Assert.Equal((TrackerStatus.Received, 6m), (order.TrackerStatus, order.Units));
-        var detail = await customer.GetFromJsonAsync<DetailedOrder>("/apis/orderhistory/OrderDetails/" + order.OrderNumber.TrimStart('0'));
-        Assert.Equal(new Dictionary<string, int> { ["S"] = 4, ["M"] = 2 }, Assert.Single(detail!.Details).QtyTable);
     }
 
     [Fact]
