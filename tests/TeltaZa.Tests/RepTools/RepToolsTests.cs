@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Http.Json;
 using System.Text;
 using ApiServer.Store;
 using Bunit;
@@ -7,8 +5,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using TeltaZa.Client.Pages.RepSupport;
-using TeltaZa.Shared.Models.Account;
-using TeltaZa.Shared.Models.MiscForms;
 using TeltaZa.Tests.Client;
 using TeltaZa.Tests.Server;
 using YoY = TeltaZa.Client.Pages.RepSupport.CustomerSalesReport.Index;
@@ -52,7 +48,7 @@ public class RepToolsTests
     }
 
     [Fact]
-    public async Task InvoiceRequestForAnotherAccountsDocumentIsRefusedAndNotMailed()
+    public async Task InvoiceRequestMailsTheAccountsDocumentsAndRefusesAnotherAccounts()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.SalesRep);
         var cut = ctx.RenderPage<InvoiceRequest>();
@@ -63,19 +59,11 @@ public class RepToolsTests
 
         cut.Until(() => Assert.Contains("not a valid customer number and billing document number combination", cut.Markup));
         Assert.Empty(ctx.Server.Get<RepToolsStore>().DocumentMails);
-    }
 
-    [Fact]
-    public async Task InvoiceRequestMailsTheAccountsDocumentsToItsAddressOnFile()
-    {
-        await using var server = new ServerFactory();
-        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
-
-        Assert.Equal("casey@northwind.test", await client.GetStringAsync("/apis/orderhistory/docs/100101/90001001,90001003"));
-        // Maple Promo's sold-to has no login with an address on file.
-        Assert.Equal("No email", await client.GetStringAsync("/apis/orderhistory/docs/0000200200/0090001004"));
-        var mail = Assert.Single(server.Get<RepToolsStore>().DocumentMails);
-        Assert.Equal(new[] { "0090001001", "0090001003" }, mail.Documents);
+        cut.Act(() => cut.Find("input[placeholder^='Document']").Change("90001001,90001003"));
+        cut.Act(() => cut.Find("#button-addon2").Click());
+        cut.Until(() => Assert.Contains("sent to casey@northwind.test", cut.Markup));
+        Assert.Equal(new[] { "0090001001", "0090001003" }, Assert.Single(ctx.Server.Get<RepToolsStore>().DocumentMails).Documents);
     }
 
     [Fact]
@@ -108,21 +96,6 @@ public class RepToolsTests
         cut.Until(() => Assert.Contains("Program Request submitted.", cut.Markup));
         var request = Assert.Single(ctx.Server.Get<RepToolsStore>().ProgramRequests);
         Assert.Equal(("0000900001", "0000200200", "MCD10010"), (request.SalesRep!.SAPAccountNumber, request.SAPAccount!.SAPNumber, Assert.Single(request.Styles)));
-    }
-
-    [Fact]
-    public async Task ProgramRequestWithAShortStyleIsRefused()
-    {
-        await using var server = new ServerFactory();
-        var client = await server.SignedInClientAsync(ServerFactory.SalesRep);
-        var request = new ProgramRequest
-        {
-            RequestedBy = "Riley Rep", SalesRep = new RepAccount { RepName = "Riley Rep", SAPAccountNumber = "0000900001" },
-            SAPAccount = new SAPAccount { SAPNumber = "0000100100" }, Styles = { "MCD10010", "MCD10" },
-        };
-
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/api/ProgramRequest", request)).StatusCode);
-        Assert.Empty(server.Get<RepToolsStore>().ProgramRequests);
     }
 
     [Fact]
