@@ -1,21 +1,25 @@
+using System.Net.Http.Json;
 using System.Text.Json;
 using ApiServer.Store;
 using Blazored.Modal;
 using Bunit;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.DependencyInjection;
 using TeltaZa.Client.Pages.CreditApp;
 using TeltaZa.Shared.Models.Credit;
 using TeltaZa.Tests.Client;
+using TeltaZa.Tests.Server;
 
 namespace TeltaZa.Tests.CreditApp;
 
 /// <summary>
 /// The credit application page, signed out, resuming a form saved in local storage with both
-/// agreements accepted; the captcha is solved with a token of the server's captcha stand-in.
+/// agreements accepted; the captcha is solved with a token of the server's captcha stand-in. Then
+/// the administrator's download of the opted-in applications.
 /// </summary>
 public class CreditAppPageTests
 {
-    internal static CreditObject Complete() => new()
+    private static CreditObject Complete() => new()
     {
         country_customerType = "101", country_customerGroup = "20", additional_salesOffice = "S1",
         billing_companyName = "Acme Tees", billing_addressOne = "1 Main St", billing_city = "Austin",
@@ -117,5 +121,22 @@ public class CreditAppPageTests
         cut.Act(() => cut.Find("#ca_btnDeleteCert_te").Click());
         cut.Until(() => Assert.Empty(store.TaxCerts));
         cut.Until(() => Assert.Contains("hidden", cut.Find("#ca_btnDeleteCert_te").ParentElement!.ClassName));
+    }
+
+    [Fact]
+    public async Task AdministratorsOptInDownloadListsTheSubmittedApplication()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        var server = ctx.Server.CreateClient();
+        var credit = Complete();
+        credit.credit_Captcha = await (await server.PostAsync("/captcha/token", null)).Content.ReadAsStringAsync();
+        (await server.PostAsJsonAsync("api/CreditApp", credit, new JsonSerializerOptions())).EnsureSuccessStatusCode();
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.Index>();
+        page.Act(() => page.Find("button.btn-outline-primary").Click());
+        var link = page.WaitForElement(".modal a[href*='PromoOptInData']", PageSteps.Wait).GetAttribute("href")!;
+
+        var csv = await ctx.Services.GetRequiredService<HttpClient>().GetStringAsync(link);
+        var id = ctx.Server.Get<CreditAppStore>().Applications.Single().CreditAppID;
+        Assert.Contains($"\r\n{id},Acme Tees,Ann Buyer,ann@acme.example,", csv);
     }
 }
