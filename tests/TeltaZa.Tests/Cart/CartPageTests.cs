@@ -1,6 +1,8 @@
-using System.Net.Http.Json;
+using AngleSharp.Dom;
 using ApiServer.Store;
+using Blazored.Modal;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using TeltaZa.Client.Code;
 using TeltaZa.Client.Models;
@@ -15,8 +17,6 @@ namespace TeltaZa.Tests.Cart;
 /// <summary>The cart jobs through the client's own components, against the stand-in server.</summary>
 public class CartPageTests
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
-
     private static async Task<(ClientHarness ctx, AppState app)> SignedInAsync(string login)
     {
         var ctx = await ClientHarness.CreateAsync(login);
@@ -25,11 +25,9 @@ public class CartPageTests
         return (ctx, app);
     }
 
-    private static void Click(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string text) =>
-        page.InvokeAsync(() => page.FindAll("button").First(b => b.TextContent.Trim() == text).Click()).Wait();
-
-    private static void Enter(IRenderedComponent<Blazored.Modal.CascadingBlazoredModal> page, string selector, int index, string value) =>
-        page.InvokeAsync(() => page.FindAll(selector)[index].Input(value)).Wait();
+    /// <summary>The first enabled button of that text.</summary>
+    private static IElement Button(IRenderedComponent<CascadingBlazoredModal> page, string text) =>
+        page.FindAll("button").First(b => b.TextContent.Trim() == text && !b.HasAttribute("disabled"));
 
     [Fact]
     public async Task AddToCartSavesTheQuantitiesAndCapsThemAtStock()
@@ -41,20 +39,20 @@ public class CartPageTests
         {
             ["Params"] = new AddToCartParameters { CartId = app.CartState.CartID, MaterialColor = "MCD10010RED", Logos = "[]", ShowColorDropDown = false },
         });
-        page.WaitForAssertion(() => Assert.Contains("Sport Red", page.Markup), Wait);
+        page.Until(() => Assert.Contains("Sport Red", page.Markup));
         // Sizes that only arrive later are laid out too.
         Assert.Equal(new[] { "Total", "S", "M", "L", "XL", "XXL", "XXXL" }, page.Find("thead").QuerySelectorAll("th").Skip(1).Select(th => th.TextContent));
 
         // Renton holds 60 of size S (10 now, 50 incoming): 61 is refused and flagged, nothing is saved.
-        Enter(page, "input.form-control-sm", 0, "61");
-        Click(page, "Add To Cart");
-        page.WaitForAssertion(() => Assert.Contains("is-invalid", page.FindAll("input.form-control-sm")[0].ClassName), Wait);
+        page.Act(() => page.FindAll("input.form-control-sm")[0].Input("61"));
+        page.Act(() => Button(page, "Add To Cart").Click());
+        page.Until(() => Assert.Contains("is-invalid", page.FindAll("input.form-control-sm")[0].ClassName));
         Assert.Empty(ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Displays);
 
-        Enter(page, "input.form-control-sm", 0, "4");
-        Enter(page, "input.form-control-sm", 1, "2");
-        Click(page, "Add To Cart");
-        page.WaitForAssertion(() => Assert.Equal(6, app.CartState.CartDisplays.Single().TotalUnits), Wait);
+        page.Act(() => page.FindAll("input.form-control-sm")[0].Input("4"));
+        page.Act(() => page.FindAll("input.form-control-sm")[1].Input("2"));
+        page.Act(() => Button(page, "Add To Cart").Click());
+        page.Until(() => Assert.Equal(6, app.CartState.CartDisplays.Single().TotalUnits));
         var stored = ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!;
         Assert.Equal(new[] { ("S", 4), ("M", 2) }, stored.Lines().Select(l => (l.ItemSize!, l.Quantity)));
         Assert.Equal(6, await app.CartState.GetCartCount());
@@ -66,23 +64,23 @@ public class CartPageTests
         var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
         await using var _ = ctx;
         var page = ctx.RenderPage<QuickAddComponent>();
-        page.WaitForElement(".qaSearch input", Wait);
-        page.InvokeAsync(() => page.Find(".qaSearch input").Change("LCD10010")).Wait();
-        page.InvokeAsync(() => page.Find("#button-addon2").Click()).Wait();
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".qaItem").Count), Wait);
-        for (var i = 0; i < 2; i++) page.InvokeAsync(() => page.FindAll(".qaItem")[i].Click()).Wait();
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".qaSelected").Count), Wait);
-        Click(page, "Add (2) Items  To Cart");
+        page.WaitForElement(".qaSearch input", PageSteps.Wait);
+        page.Act(() => page.Find(".qaSearch input").Change("LCD10010"));
+        page.Act(() => page.Find("#button-addon2").Click());
+        page.Until(() => Assert.Equal(2, page.FindAll(".qaItem").Count));
+        for (var i = 0; i < 2; i++) page.Act(() => page.FindAll(".qaItem")[i].Click());
+        page.Until(() => Assert.Equal(2, page.FindAll(".qaSelected").Count));
+        page.Act(() => Button(page, "Add (2) Items  To Cart").Click());
 
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button").Count(b => b.TextContent == "Add To Cart")), Wait);
-        Enter(page, "input.form-control-sm:not([disabled])", 0, "3");
-        Click(page, "Add To Cart");
-        page.WaitForAssertion(() => Assert.Single(page.FindAll("button"), b => b.TextContent == "Add To Cart"), Wait);
+        page.Until(() => Assert.Equal(2, page.FindAll("button").Count(b => b.TextContent == "Add To Cart")));
+        page.Act(() => page.FindAll("input.form-control-sm:not([disabled])")[0].Input("3"));
+        page.Act(() => Button(page, "Add To Cart").Click());
+        page.Until(() => Assert.Single(page.FindAll("button"), b => b.TextContent == "Add To Cart"));
         Assert.Single(app.CartState.CartDisplays);
-        Enter(page, "input.form-control-sm:not([disabled])", 0, "2");
-        Click(page, "Add To Cart");
-        page.WaitForAssertion(() => Assert.Equal(new[] { "BLK", "WHT" }, app.CartState.CartDisplays.Select(d => d.Color).OrderBy(c => c)), Wait);
-        page.WaitForElement(".qaSearch input", Wait);
+        page.Act(() => page.FindAll("input.form-control-sm:not([disabled])")[0].Input("2"));
+        page.Act(() => Button(page, "Add To Cart").Click());
+        page.Until(() => Assert.Equal(new[] { "BLK", "WHT" }, app.CartState.CartDisplays.Select(d => d.Color).OrderBy(c => c)));
+        page.WaitForElement(".qaSearch input", PageSteps.Wait);
     }
 
     [Fact]
@@ -92,14 +90,20 @@ public class CartPageTests
         await using var _ = ctx;
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
         var header = () => ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header;
-        page.WaitForAssertion(() => Assert.Equal(("0000100100", "0000100100"), (header().SoldTo, header().ShipTo)), Wait);
-        Assert.Equal("Northwind Screen Works, 100 Harbor Way, Seattle, WA, 98101, US", string.Join(", ",
-            new[] { header().ShipName, header().ShipAddress1, header().ShipCity, header().ShipStateRegion, header().ShipPostalCode, header().ShipCountry }));
+        Func<string, string> select = label => $"label:contains('{label}') ~ .select-search select";
+        page.Until(() => Assert.Equal(("0000100100", "0000100100"), (header().SoldTo, header().ShipTo)));
 
-        // Step 1 without items passes; step 2 shows why it can't go on.
-        Click(page, "Continue");
-        page.WaitForAssertion(() => Assert.Contains("show", page.Find("#collapseStep2").ClassName), Wait);
-        Assert.Equal(new[] { "Cart is empty." }, await app.CartState.VerifyCartCanSubmit(2));
+        page.Act(() => page.Find(select("Sales Representative") + " option[value='0000900001']").ParentElement!.Change("0000900001"));
+        page.Act(() => page.Find(select("Main Account") + " option[value='0000200200']").ParentElement!.Change("0000200200"));
+        // The main account's own local account comes first.
+        page.Until(() => Assert.Equal(("0000200200", "0000200200"), (header().SoldTo, header().ShipTo)));
+        page.Act(() => page.Find(select("Local Account") + " option[value='0000200201']").ParentElement!.Change("0000200201"));
+
+        page.Until(() => Assert.Equal(("0000200200", "0000200201"), (header().SoldTo, header().ShipTo)));
+        page.Until(() => Assert.Equal("Maple Promo Ltd - Store 2, 9 Front St, Mississauga, ON, L5B 2C9, CA", string.Join(", ",
+            new[] { header().ShipName, header().ShipAddress1, header().ShipCity, header().ShipStateRegion, header().ShipPostalCode, header().ShipCountry })));
+        page.Act(() => Button(page, "Continue").Click());
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep2").ClassName));
     }
 
     [Fact]
@@ -109,18 +113,31 @@ public class CartPageTests
         await using var _ = ctx;
         var cartId = app.CartState.CartID!.Value;
         await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5", "MCD10010BLK_L_0020_3" } });
-        app.CartState.CartHeader.SoldTo = app.CartState.CartHeader.ShipTo = "0000100100";
-        app.CartState.CartHeader.ShipViaCode = "UG";
-        app.CartState.CartHeader.FreightOptionKey = 2;
-        app.CartState.CartHeader.PaymentTerms = "OA";
-        await app.CartState.UpdateCartHeader();
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
+        // Continue is enabled once the local account is chosen, before the main account is set.
+        page.Until(() => Assert.Equal("0000100100", app.CartState.CartHeader.SoldTo));
 
-        var page = ctx.RenderPage<OrderSummary>();
-        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".order-lines tbody tr").Count), Wait);
-        Assert.Equal("MCD10010BLK M Seattle, WA 5 24.00 120.00", string.Join(" ", page.FindAll(".order-lines tbody tr")[0].Children.Select(c => c.TextContent)));
-        Assert.Contains("192.00", page.Find(".order-header").TextContent);
-        var order = ctx.Server.Get<OrderStore>().FindWebOrder(cartId)!;
-        Assert.Equal(8, order.OrderLines.Sum(l => l.Quantity));
-        page.WaitForAssertion(() => Assert.NotEqual(cartId, app.CartState.CartID), Wait);
+        await page.ActAsync(() => Button(page, "Continue").ClickAsync(new()));
+        await page.ActAsync(() => Button(page, "Continue to Shipping").ClickAsync(new()));
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep3").ClassName));
+        // The customer's order types.
+        page.Until(() => Assert.Equal(new[] { "001 Standard Order" }, page.FindAll("#collapseStep3 select.form-control option").Select(o => o.TextContent)));
+        page.Act(() => page.Find("#pre-pay-freight").Click());
+        page.Act(() => page.Find(".card:contains('Freight Options') select").Change("2"));
+        await page.ActAsync(() => Button(page, "Confirm").ClickAsync(new()));
+        await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
+        await page.ActAsync(() => page.Find("#on-account-payment").ChangeAsync(new()));
+        await page.ActAsync(() => Button(page, "Submit").ClickAsync(new()));
+
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        Assert.EndsWith("/OrderSummary", navigation.Uri);
+        var summary = ctx.RenderPage<OrderSummary>();
+        summary.Until(() => Assert.Equal(new[] { "MCD10010BLK M Seattle, WA 5 24.00 120.00", "MCD10010BLK L Cincinnati, OH 3 24.00 72.00" },
+            summary.FindAll(".order-lines tbody tr").Select(r => string.Join(" ", r.Children.Select(c => c.TextContent)))));
+        Assert.Contains("192.00", summary.Find(".order-header").TextContent);
+        var order = ctx.Server.Get<OrderStore>().FindWebOrder(cartId)!.OrderHeader;
+        Assert.Equal(("OA", "UG", "0000100100"), (order.PaymentTerms, order.ShipViaCode, order.SoldTo));
+        summary.Until(() => Assert.NotEqual(cartId, app.CartState.CartID));
     }
 }
