@@ -187,9 +187,10 @@ namespace TeltaZa.Client.Pages
 				{
 					await Initialize();
 					// Initialized is already true at this point, so CartChangeHandler does not
-					// report the view. This branch reports it instead.
+					// report the view. This branch reports it instead (with no summary when a
+					// verified payment has already left for the order summary).
 					await CartChangeHandler();
-					analytics.TrackViewCartEvent(cartSummaryData.ProductSubTotal.GetValueOrDefault());
+					analytics.TrackViewCartEvent(cartSummaryData?.ProductSubTotal ?? 0);
 				}
 			}
 		#endregion

@@ -29,6 +29,28 @@ public class CartPageTests
     private static IElement Button(IRenderedComponent<CascadingBlazoredModal> page, string text) =>
         page.FindAll("button").First(b => b.TextContent.Trim() == text && !b.HasAttribute("disabled"));
 
+    /// <summary>The customer's cart page, through steps 1 and 2 to the shipping step.</summary>
+    private static async Task<IRenderedComponent<CascadingBlazoredModal>> ToShippingStepAsync(ClientHarness ctx, AppState app)
+    {
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
+        // Continue is enabled once the local account is chosen, before the main account is set.
+        page.Until(() => Assert.Equal("0000100100", app.CartState.CartHeader.SoldTo));
+        await page.ActAsync(() => Button(page, "Continue").ClickAsync(new()));
+        await page.ActAsync(() => Button(page, "Continue to Shipping").ClickAsync(new()));
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep3").ClassName));
+        return page;
+    }
+
+    /// <summary>Pre-paid UPS Ground, confirmed, then on to the payment step.</summary>
+    private static async Task ToPaymentStepAsync(IRenderedComponent<CascadingBlazoredModal> page)
+    {
+        page.Act(() => page.Find("#pre-pay-freight").Click());
+        page.Act(() => page.Find(".card:contains('Freight Options') select").Change("2"));
+        await page.ActAsync(() => Button(page, "Confirm").ClickAsync(new()));
+        await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
+    }
+
     [Fact]
     public async Task AddToCartSavesTheQuantitiesAndCapsThemAtStock()
     {
@@ -113,20 +135,10 @@ public class CartPageTests
         await using var _ = ctx;
         var cartId = app.CartState.CartID!.Value;
         await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5", "MCD10010BLK_L_0020_3" } });
-        var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
-        // Continue is enabled once the local account is chosen, before the main account is set.
-        page.Until(() => Assert.Equal("0000100100", app.CartState.CartHeader.SoldTo));
-
-        await page.ActAsync(() => Button(page, "Continue").ClickAsync(new()));
-        await page.ActAsync(() => Button(page, "Continue to Shipping").ClickAsync(new()));
-        page.Until(() => Assert.Contains("show", page.Find("#collapseStep3").ClassName));
+        var page = await ToShippingStepAsync(ctx, app);
         // The customer's order types.
         page.Until(() => Assert.Equal(new[] { "001 Standard Order" }, page.FindAll("#collapseStep3 select.form-control option").Select(o => o.TextContent)));
-        page.Act(() => page.Find("#pre-pay-freight").Click());
-        page.Act(() => page.Find(".card:contains('Freight Options') select").Change("2"));
-        await page.ActAsync(() => Button(page, "Confirm").ClickAsync(new()));
-        await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
-        page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
+        await ToPaymentStepAsync(page);
         await page.ActAsync(() => page.Find("#on-account-payment").ChangeAsync(new()));
         await page.ActAsync(() => Button(page, "Submit").ClickAsync(new()));
 
@@ -139,5 +151,53 @@ public class CartPageTests
         var order = ctx.Server.Get<OrderStore>().FindWebOrder(cartId)!.OrderHeader;
         Assert.Equal(("OA", "UG", "0000100100"), (order.PaymentTerms, order.ShipViaCode, order.SoldTo));
         summary.Until(() => Assert.NotEqual(cartId, app.CartState.CartID));
+    }
+
+    [Fact]
+    public async Task APromoCodeAppliesWithinItsRulesAndItsFreightIsChosen()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_12" } });
+        var page = await ToShippingStepAsync(ctx, app);
+        var promo = () => page.Find("#collapseStep3 .input-group");
+
+        page.Act(() => promo().QuerySelector("input")!.Input("SPRING"));
+        await page.ActAsync(() => promo().QuerySelector("button")!.ClickAsync(new()));
+        page.Until(() => Assert.StartsWith("Error", page.Find("#collapseStep3 .input-group + .row .text-danger").TextContent));
+
+        page.Act(() => promo().QuerySelector("input")!.Input("freeship"));
+        await page.ActAsync(() => promo().QuerySelector("button")!.ClickAsync(new()));
+        page.Until(() => Assert.True(promo().QuerySelector("input")!.HasAttribute("disabled")));
+        Assert.Equal(("FG", 1), (app.CartState.CartHeader.ShipViaCode, app.CartState.CartHeader.FreightOptionKey));
+    }
+
+    [Fact]
+    public async Task ACardPaymentPlacesTheOrderOnceThePaymentIsVerified()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        var cartId = app.CartState.CartID!.Value;
+        await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5" } });
+        var page = await ToShippingStepAsync(ctx, app);
+        await ToPaymentStepAsync(page);
+        await page.ActAsync(() => page.Find("#credit-card-payment").ChangeAsync(new()));
+        page.Until(() => Assert.Contains("/apis/SnapAPI/pay/", page.Find("iframe").GetAttribute("src")));
+        Assert.Null(ctx.Server.Get<OrderStore>().FindWebOrder(cartId));
+
+        // The payment provider has taken the card (the stand-in never does), and its page sends the
+        // browser back to /Cart/VerifyPayment: a fresh start of the app.
+        ctx.Server.Get<CartStore>().MarkPaid(cartId);
+        await using var back = await ClientHarness.CreateAsync(ServerFactory.Customer, ctx.Server);
+        var left = new TaskCompletionSource<string>();
+        back.Services.GetRequiredService<NavigationManager>().LocationChanged += (_, e) => left.TrySetResult(e.Location);
+        var verify = back.RenderPage<TeltaZa.Client.Pages.Cart>(new Dictionary<string, object?> { ["Action"] = "VerifyPayment" });
+        Assert.EndsWith("/OrderSummary", await left.Task.WaitAsync(PageSteps.Wait));
+        // It shows no cart steps on the way, and nothing fails once it has gone.
+        verify.Until(() => Assert.DoesNotContain("collapseStep", verify.Markup));
+        var summary = back.RenderPage<OrderSummary>();
+        summary.Until(() => Assert.Equal(new[] { "MCD10010BLK M Seattle, WA 5 24.00 120.00" },
+            summary.FindAll(".order-lines tbody tr").Select(r => string.Join(" ", r.Children.Select(c => c.TextContent)))));
+        Assert.Equal("CCD", ctx.Server.Get<OrderStore>().FindWebOrder(cartId)!.OrderHeader.PaymentTerms);
     }
 }

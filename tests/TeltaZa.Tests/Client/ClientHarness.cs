@@ -37,12 +37,16 @@ public sealed class ClientHarness : BunitContext
         Services.AddScoped(_ => client);
     }
 
+    /// <summary>Whether disposing this context stops its server (not one it shares with another).</summary>
+    private bool ownsServer = true;
+
     /// <param name="login">A seeded login (ServerFactory.Admin, SalesRep, Customer), or null for signed out.</param>
-    public static async Task<ClientHarness> CreateAsync(string? login = null)
+    /// <param name="sharedServer">Another context's server, for a fresh start of the app against it.</param>
+    public static async Task<ClientHarness> CreateAsync(string? login = null, ServerFactory? sharedServer = null)
     {
-        var server = new ServerFactory();
+        var server = sharedServer ?? new ServerFactory();
         var client = login is null ? server.SignedOutClient() : await server.SignedInClientAsync(login);
-        return new ClientHarness(server, client);
+        return new ClientHarness(server, client) { ownsServer = sharedServer is null };
     }
 
     /// <summary>
@@ -69,6 +73,7 @@ public sealed class ClientHarness : BunitContext
     protected override async ValueTask DisposeAsyncCore()
     {
         await base.DisposeAsyncCore();
-        await Server.DisposeAsync();
+        if (ownsServer)
+            await Server.DisposeAsync();
     }
 }

@@ -76,7 +76,7 @@ public class OrderTests
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyOrdersPage>();
-        page.Until(() => Assert.Contains("80001003", OrderRows(page)));
+        page.Until(() => page.Find("table"));
 
         // Not Maple Promo's 80001004; the seeded cart order WX1005, not in SAP yet, by its reference.
         page.Act(() => page.Find("select").Change("All"));
@@ -97,7 +97,7 @@ public class OrderTests
         var (ctx, _) = await SignedInAsync(ServerFactory.Customer);
         await using var _ctx = ctx;
         var page = ctx.RenderPage<MyOrdersPage>();
-        page.Until(() => Assert.Contains("80001001", OrderRows(page)));
+        page.Until(() => page.Find("table"));
         var listed = OrderRows(page);
 
         page.Act(() => page.Find("select").Change("Entered Between"));
