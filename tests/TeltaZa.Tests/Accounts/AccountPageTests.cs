@@ -53,6 +53,27 @@ public class AccountPageTests
     }
 
     [Fact]
+    public async Task AdminCancelDropsAnAddedSAPAccountAndTheNextEditIsStillValidated()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        var page = ctx.RenderPage<AdminAccountManagement>(new Dictionary<string, object?> { ["AccountID"] = "1003" });
+
+        page.Until(() => Assert.Contains("206-555-0133", page.Markup));
+        page.Act(() => page.Find("button:contains('Edit')").Click());
+        page.Act(() => page.Find("input[maxlength='10']").Change("100101"));
+        page.Act(() => page.Find("button:contains('Add')").Click());
+        page.Act(() => page.Find("button:contains('Cancel')").Click());
+        Assert.Equal(new[] { "100100" }, page.FindAll(".list-group.mt-3 tbody tr td:first-child").Select(td => td.TextContent));
+
+        // The Cancel replaced the form object: the next edit must still check it.
+        page.Act(() => page.Find("button:contains('Edit')").Click());
+        page.Act(() => page.Find("#first-name-input").Change(""));
+        page.Act(() => page.Find("form").Submit());
+        page.Until(() => Assert.Contains("The FirstName field is required.", page.Find(".validation-message").TextContent));
+        Assert.Equal("Casey", ctx.Server.Get<CoreStore>().FindAccount(1003)!.FirstName);
+    }
+
+    [Fact]
     public async Task CustomerOpeningAnotherAccountIsSentHome()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);

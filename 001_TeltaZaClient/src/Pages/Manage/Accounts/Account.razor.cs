@@ -57,6 +57,15 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
             }
             
 
+            NewEditContext();
+        }
+
+        /// <summary>
+        /// The form validates the AccountForm being edited, so the context is made again whenever
+        /// AccountForm is replaced by a fresh clone and editing starts.
+        /// </summary>
+        private void NewEditContext()
+        {
             editContext = new EditContext(AccountForm);
             // Field validation lives with the EditContext rather than a validator component in the
             // form: the form is hidden while a submission is checked, and a disposed
@@ -82,7 +91,8 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
 
         /// <summary>
         /// Entering edit mode gives the form its own list via ToList, but the entries inside it are
-        /// still shared. Cancelling discards edits by re-cloning the saved details.
+        /// still shared. Cancelling discards edits by re-cloning the saved details and dropping the
+        /// table rows of SAP accounts that were added but not saved.
         /// </summary>
         private void SetEditState(bool IsActive)
         {
@@ -91,8 +101,13 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
             {
                 AccountForm.SAPAccounts = EditingUserType == UserType.SalesRepresentative && AccountID == "0" ?
                     SAPAccounts?.ToList() ?? new List<ExtranetSAPAccountNumber>() : AccountDetails.SAPAccounts.ToList();
+                NewEditContext();
             }
-            else { AccountForm = AccountDetails?.Clone(); }
+            else
+            {
+                AccountForm = AccountDetails?.Clone();
+                SAPCartValidations = SAPCartValidations.Where(x => AccountDetails.SAPAccounts.Contains(x.Account)).ToList();
+            }
         }
 
         private void CleanForm(ref AccountDetail Form)
