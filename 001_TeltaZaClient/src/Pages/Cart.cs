@@ -207,6 +207,7 @@ namespace TeltaZa.Client.Pages
 		#region Handlers
 			public async Task StartDateChangedHandler()
 			{
+				cartHeader = _appState.CartState.CartHeader;
 				await LoadCartSummary();
 			}
 

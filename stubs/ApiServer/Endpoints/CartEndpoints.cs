@@ -72,7 +72,7 @@ public static class CartEndpoints
             }).ToList()).ToList());
         });
 
-        app.MapGet("/apis/cart/cart/NewCartDisplay", (string style, string colorCode, string? logo, decimal? cartID, HttpContext context, CatalogStore catalog, CartStore carts, CoreStore core) =>
+        app.MapGet("/apis/cart/cart/NewCartDisplay", (string style, string colorCode, string? logo, decimal? cartID, string? siteID, HttpContext context, CatalogStore catalog, CartStore carts, CoreStore core) =>
         {
             var catalogStyle = catalog.FindStyle(style);
             var color = catalogStyle?.Colors.FirstOrDefault(c => c.Code == colorCode);
@@ -80,10 +80,11 @@ public static class CartEndpoints
             var cart = cartID is { } id ? carts.Find(id) : null;
             var display = new CartDisplay
             {
-                Material = style, Color = colorCode, MaterialDescription = catalogStyle.Name + ", " + color.Name, Image = catalogStyle.StyleNumber + "_" + colorCode,
+                // A Basics size variant (MRK01001) is keyed on its variant-0 seed, which holds every size.
+                Material = catalogStyle.IsBasics ? catalogStyle.StyleNumber : style, Color = colorCode, MaterialDescription = catalogStyle.Name + ", " + color.Name, Image = catalogStyle.StyleNumber + "_" + colorCode,
                 QtyTable = catalogStyle.Sizes.ToDictionary(s => s, _ => 0),
                 Logos = string.IsNullOrEmpty(logo) ? new() : JsonSerializer.Deserialize<List<LineLogo>>(logo) ?? new(),
-                Price = catalog.Price(style, catalogStyle.Sizes[0], SalesOrg(cart, context.CurrentUser(), core)) ?? 0,
+                Price = catalog.Price(style, catalogStyle.Sizes[0], SalesOrg(cart, context.CurrentUser(), core, siteID)) ?? 0,
             };
             return Results.Ok(display);
         });
@@ -439,9 +440,9 @@ public static class CartEndpoints
     private static CartRecord? Open(CartStore carts, decimal cartId, HttpContext context) =>
         Mine(carts, cartId, context) is { Header.CartStatus: CartStore.OpenStatus } cart ? cart : null;
 
-    /// <summary>Stock rows; a Basics material with size variant 0 stands for all its variants.</summary>
+    /// <summary>Stock rows; a Basics material of any size variant stands, as its variant-0 seed, for all its variants.</summary>
     private static List<OrderedAvailItem> Stock(CatalogStore catalog, string materialColor, string plant) =>
-        materialColor.Length > 8 && materialColor.IsBasicsStyle() && materialColor[7] == '0' && catalog.FindStyle(materialColor) is { } style
+        materialColor.Length > 8 && materialColor.IsBasicsStyle() && catalog.FindStyle(materialColor) is { } style
             && style.Colors.FirstOrDefault(c => c.Code == materialColor[8..]) is { } color
             ? CatalogStore.MaterialsOf(style, color).SelectMany(m => catalog.Stock(m.Material, plant)).OrderBy(x => x.AvailableDate).ThenBy(x => x.SortOrder).ToList()
             : catalog.Stock(materialColor, plant);
@@ -460,8 +461,11 @@ public static class CartEndpoints
 
     private static DateTime Max(DateTime a, DateTime b) => a > b ? a : b;
 
-    private static string SalesOrg(CartRecord? cart, UserLogin? user, CoreStore core) =>
+    /// <summary>The sales org of the cart's sold-to, else of the login's account the cart's (or
+    /// the request's) site ID names, else of the login's first account.</summary>
+    private static string SalesOrg(CartRecord? cart, UserLogin? user, CoreStore core, string? siteId = null) =>
         (cart?.Header.SoldTo is { Length: > 0 } soldTo ? CustomerAccountOf(core, soldTo)?.SalesOrg : null)
+        ?? user?.CustomerAccounts.FirstOrDefault(a => a.SiteId == (cart?.Header.SiteID ?? siteId))?.SalesOrg
         ?? user?.CustomerAccounts.FirstOrDefault()?.SalesOrg ?? "0010";
 
     /// <summary>The customer account of a sold-to or of the sold-to a ship-to belongs to.</summary>

@@ -109,7 +109,7 @@ public static class OrderEndpoints
             Lines = w.OrderLines.GroupBy(l => (l.ItemMaterialNumber, l.Plant)).Select((g, i) => new SapOrderLine
             {
                 Item = (i + 1) * 10, Material = g.Key.ItemMaterialNumber[..Math.Min(8, g.Key.ItemMaterialNumber.Length)],
-                Color = g.Key.ItemMaterialNumber.Length > 8 ? g.Key.ItemMaterialNumber[8..] : "", Plant = g.Key.Plant, Status = 1,
+                Color = g.Key.ItemMaterialNumber.Length > 8 ? g.Key.ItemMaterialNumber[8..] : "", Plant = g.Key.Plant, Status = 1, ShipDate = g.Max(l => l.ShipDate),
                 Price = decimal.TryParse(g.First().ItemValue, CultureInfo.InvariantCulture, out var price) ? price : 0,
                 Qty = g.GroupBy(l => l.ItemSize).ToDictionary(s => s.Key, s => (int)s.Sum(l => l.Quantity)),
                 Logos = w.OrderLogos.Where(x => x.Notes == g.Key.ItemMaterialNumber)

@@ -96,7 +96,7 @@ public class OrderStore
                 Tracking = l.Tracking ?? string.Empty, ShipViaDesc = o.Tracking.FirstOrDefault(t => t.Number == l.Tracking)?.ShipType ?? string.Empty,
                 CSRepName = "Jordan Service", CSREmail = "service@teltaza.test", DelBlk = string.Empty, EDTStatus = string.Empty, CreditStatus = string.Empty,
                 SHIPSTREET = shipTo.Address1, SHIPTOCITY = shipTo.City, SHIPTOREGION = shipTo.State, SHIPTOPOST = shipTo.PostalCode, SHIPTOCOUNTRY = shipTo.CountryCode,
-                ScheduleLineDelvDate = o.EntryDate.AddDays(7).ToString("yyyy-MM-dd"), Cartons = new(),
+                ScheduleLineDelvDate = (l.ShipDate ?? o.EntryDate.AddDays(7)).ToString("yyyy-MM-dd"), Cartons = new(),
             }).ToList(),
             Tracking = o.Tracking.Select(t => new TrackingDetail
             {
@@ -232,6 +232,8 @@ public class SapOrderLine
     public int Status { get; set; }
     public decimal Price { get; set; }
     public Dictionary<string, int> Qty { get; set; } = new();
+    /// <summary>A placed web order's ship date, as the cart's start date and stock set it; else entry + 7 days.</summary>
+    public DateTime? ShipDate { get; set; }
     /// <summary>The tracking number this line shipped under.</summary>
     public string? Tracking { get; set; }
     /// <summary>Logo number, placement code (Extensions.LogoPlacements) and colour instruction letter (Extensions.LogoColorUps).</summary>

@@ -81,6 +81,49 @@ public class CartPageTests
     }
 
     [Fact]
+    public async Task ABasicsSizeVariantAddsToOneLineWithEverySize()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        ctx.JSInterop.Setup<int>("browserResize.getInnerWidth").SetResult(1280);
+        // The card and the product page send the search result's material, size variant 1.
+        foreach (var qty in new[] { "2", "3" })
+        {
+            var page = ctx.RenderPage<AddToCartComponent>(new Dictionary<string, object?>
+            {
+                ["Params"] = new AddToCartParameters { CartId = app.CartState.CartID, MaterialColor = "MRK01001BLK", Logos = "[]", ShowColorDropDown = false },
+            });
+            page.Until(() => Assert.Equal(new[] { "Total", "S", "M", "L", "XL", "XXL", "XXXL", "4XL", "5XL" },
+                page.Find("thead").QuerySelectorAll("th").Skip(1).Select(th => th.TextContent)));
+            page.Act(() => page.FindAll("input.form-control-sm")[0].Input(qty));
+            page.Act(() => Button(page, "Add To Cart").Click());
+            page.Until(() => Assert.Equal(int.Parse(qty), Assert.Single(app.CartState.CartDisplays).TotalUnits));
+        }
+        Assert.Equal("MRK01000", app.CartState.CartDisplays.Single().Material);
+    }
+
+    [Fact]
+    public async Task ARepOnTheCanadianAccountAddsFromTheProductPageAtItsCADPrice()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.SalesRep);
+        await using var _ = ctx;
+        ctx.JSInterop.Setup<int>("browserResize.getInnerWidth").SetResult(1280);
+        var usCart = app.CartState.CartID;
+        var page = ctx.RenderPage<ProductPage>(new Dictionary<string, object?> { ["Product"] = "MQK20020NVY" });
+        page.Until(() => Assert.Equal("$36.00", page.Find(".sale-price").TextContent));
+        page.Act(() => page.Find("select.customer-account").Change("0000200200"));
+        page.Until(() => Assert.NotEqual(usCart, app.CartState.CartID));
+        page.Until(() => Assert.Equal("CAD $46.50", page.Find(".sale-price").TextContent));
+
+        page.Act(() => page.Find(".cart-btn").Click());
+        page.Until(() => Assert.Contains("CAD $46.50", page.Find(".flex-fill:contains('Per Unit')").TextContent));
+        page.Act(() => page.FindAll("input.form-control-sm")[0].Input("2"));
+        page.Act(() => Button(page, "Add To Cart").Click());
+        page.Until(() => Assert.Single(app.CartState.CartDisplays));
+        Assert.Equal(93.00m, await app.CartState.GetCartDisplayTotalPriceAsync(app.CartState.CartID, app.CartState.CartDisplays[0].CartDisplayID, default));
+    }
+
+    [Fact]
     public async Task QuickAddOfTwoColoursPutsBothInTheCart()
     {
         var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
@@ -126,6 +169,25 @@ public class CartPageTests
             new[] { header().ShipName, header().ShipAddress1, header().ShipCity, header().ShipStateRegion, header().ShipPostalCode, header().ShipCountry })));
         page.Act(() => Button(page, "Continue").Click());
         page.Until(() => Assert.Contains("show", page.Find("#collapseStep2").ClassName));
+    }
+
+    [Fact]
+    public async Task StepOneSummaryShowsTheChosenStartDateAndPO()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5" } });
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
+        // The page has stored the local account and loaded its summary.
+        var header = () => ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header;
+        page.Until(() => Assert.Equal(("0000100100", true), (header().ShipTo, app.CartState.CartPagePricingParametersLoaded)));
+        var start = DateTime.Today.AddDays(12);
+        await page.ActAsync(() => page.Find("input.start-date").ChangeAsync(new() { Value = start.ToString("yyyy-MM-dd") }));
+        page.Act(() => page.Find("input[maxlength='20']").Change("CUST-PO-1"));
+        await page.ActAsync(() => Button(page, "Continue").ClickAsync(new()));
+
+        page.Until(() => Assert.Contains("CUST-PO-1", page.Find(".col-auto:contains('PO #:')").TextContent));
+        Assert.Contains(start.ToShortDateString(), page.Find(".col-auto:contains('Start Date:')").TextContent);
     }
 
     [Fact]

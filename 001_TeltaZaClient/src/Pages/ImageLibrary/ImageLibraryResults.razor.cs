@@ -17,6 +17,9 @@ namespace TeltaZa.Client.Pages.ImageLibrary
 
         private readonly HashSet<ProductAsset> selected = new();
 
+        /// <summary>A new search's assets come unticked: only ticks on assets still shown stay.</summary>
+        protected override void OnParametersSet() => selected.IntersectWith(productAssets);
+
         private async Task DownloadSelected()
         {
             foreach (var asset in productAssets.Where(selected.Contains))

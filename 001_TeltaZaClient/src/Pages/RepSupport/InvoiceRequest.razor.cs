@@ -110,16 +110,15 @@ namespace TeltaZa.Client.Pages.RepSupport
                 // The body is read before the status check because the same text is used both in
                 // the success toast and in the "No email" check.
                 var result = await httpOrderLookupResponse.Content.ReadAsStringAsync();
-                if (httpOrderLookupResponse.IsSuccessStatusCode)
+                if (httpOrderLookupResponse.IsSuccessStatusCode && result != "No email")
                 {
                     toastService.ShowSuccess("Success! Your pdf billing document copy has been sent to " + result + " It could take up to 10 minutes to receive the email. If the email is not received, please check your junk or spam folders before contacting credit@company.example to troubleshoot with you.");
                 }
-                else
+                else if (!httpOrderLookupResponse.IsSuccessStatusCode)
                 {
                     toastService.ShowError("That is not a valid customer number and billing document number combination. Please check your entries and try again.");
                 }
-                // Checked after the status branch, so a "No email" reply that came with a success
-                // status shows both a success toast and this error.
+                // A "No email" reply sent nothing: with a success status it shows this error alone.
                 if (result == "No email")
                 {
                     toastService.ShowError("Could not locate an email address on file. For assistance please contact the Credit department at credit@company.example.");
