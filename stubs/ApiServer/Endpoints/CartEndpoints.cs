@@ -293,8 +293,9 @@ public static class CartEndpoints
 
     private static void MapAccounts(RouteGroupBuilder api)
     {
-        api.MapGet("/apis/cart/cart/SoldTos/{accountId}/{siteId}", (HttpContext context) =>
-            Results.Ok(context.CurrentUser()!.CustomerAccounts.Where(a => a.AllowOrder).Select(a => new SoldTo { SoldToNumber = a.SAPCustomerNumber }).ToList()));
+        // The site's own accounts first: the cart page takes the first as its main account.
+        api.MapGet("/apis/cart/cart/SoldTos/{accountId}/{siteId}", (string siteId, HttpContext context) =>
+            Results.Ok(context.CurrentUser()!.CustomerAccounts.Where(a => a.AllowOrder).OrderBy(a => a.SiteId != siteId).Select(a => new SoldTo { SoldToNumber = a.SAPCustomerNumber }).ToList()));
 
         // The sold-to itself first, then its ship-tos; a customer gets only the ones of their login.
         api.MapGet("/apis/cart/ShipTos/{accountId:int}/{soldTo}", (int accountId, string soldTo, CoreStore core) =>

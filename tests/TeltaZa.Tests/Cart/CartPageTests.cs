@@ -120,6 +120,10 @@ public class CartPageTests
         page.Act(() => page.FindAll("input.form-control-sm")[0].Input("2"));
         page.Act(() => Button(page, "Add To Cart").Click());
         page.Until(() => Assert.Single(app.CartState.CartDisplays));
+
+        // The cart page makes the chosen account the cart's main account, whose prices stay.
+        var cart = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
+        cart.Until(() => Assert.Equal("0000200200", ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header.SoldTo));
         Assert.Equal(93.00m, await app.CartState.GetCartDisplayTotalPriceAsync(app.CartState.CartID, app.CartState.CartDisplays[0].CartDisplayID, default));
     }
 
