@@ -25,6 +25,9 @@ public class CartPageTests
         return (ctx, app);
     }
 
+    /// <summary>The stand-in server's record of the client's current cart.</summary>
+    private static CartRecord Stored(ClientHarness ctx, AppState app) => ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!;
+
     /// <summary>The first enabled button of that text.</summary>
     private static IElement Button(IRenderedComponent<CascadingBlazoredModal> page, string text) =>
         page.FindAll("button").First(b => b.TextContent.Trim() == text && !b.HasAttribute("disabled"));
@@ -69,13 +72,13 @@ public class CartPageTests
         page.Act(() => page.FindAll("input.form-control-sm")[0].Input("61"));
         page.Act(() => Button(page, "Add To Cart").Click());
         page.Until(() => Assert.Contains("is-invalid", page.FindAll("input.form-control-sm")[0].ClassName));
-        Assert.Empty(ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Displays);
+        Assert.Empty(Stored(ctx, app).Displays);
 
         page.Act(() => page.FindAll("input.form-control-sm")[0].Input("4"));
         page.Act(() => page.FindAll("input.form-control-sm")[1].Input("2"));
         page.Act(() => Button(page, "Add To Cart").Click());
         page.Until(() => Assert.Equal(6, app.CartState.CartDisplays.Single().TotalUnits));
-        var stored = ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!;
+        var stored = Stored(ctx, app);
         Assert.Equal(new[] { ("S", 4), ("M", 2) }, stored.Lines().Select(l => (l.ItemSize!, l.Quantity)));
         Assert.Equal(6, await app.CartState.GetCartCount());
     }
@@ -123,7 +126,7 @@ public class CartPageTests
 
         // The cart page makes the chosen account the cart's main account, whose prices stay.
         var cart = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
-        cart.Until(() => Assert.Equal("0000200200", ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header.SoldTo));
+        cart.Until(() => Assert.Equal("0000200200", Stored(ctx, app).Header.SoldTo));
         Assert.Equal(93.00m, await app.CartState.GetCartDisplayTotalPriceAsync(app.CartState.CartID, app.CartState.CartDisplays[0].CartDisplayID, default));
     }
 
@@ -158,7 +161,7 @@ public class CartPageTests
         var (ctx, app) = await SignedInAsync(ServerFactory.SalesRep);
         await using var _ = ctx;
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
-        var header = () => ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header;
+        var header = () => Stored(ctx, app).Header;
         Func<string, string> select = label => $"label:contains('{label}') ~ .select-search select";
         page.Until(() => Assert.Equal(("0000100100", "0000100100"), (header().SoldTo, header().ShipTo)));
 
@@ -183,7 +186,7 @@ public class CartPageTests
         await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5" } });
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
         // The page has stored the local account and loaded its summary.
-        var header = () => ctx.Server.Get<CartStore>().Find(app.CartState.CartID!.Value)!.Header;
+        var header = () => Stored(ctx, app).Header;
         page.Until(() => Assert.Equal(("0000100100", true), (header().ShipTo, app.CartState.CartPagePricingParametersLoaded)));
         var start = DateTime.Today.AddDays(12);
         await page.ActAsync(() => page.Find("input.start-date").ChangeAsync(new() { Value = start.ToString("yyyy-MM-dd") }));
