@@ -185,9 +185,10 @@ public class CartPageTests
         await using var _ = ctx;
         await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5" } });
         var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
-        // The page has stored the local account and loaded its summary.
+        // The page has stored the local account and loaded its summary, and its sold-to choice has saved
+        // the header (distribution 01): the last header write of its start, which could land after the date.
         var header = () => Stored(ctx, app).Header;
-        page.Until(() => Assert.Equal(("0000100100", true), (header().ShipTo, app.CartState.CartPagePricingParametersLoaded)));
+        page.Until(() => Assert.Equal(("0000100100", true, "01"), (header().ShipTo, app.CartState.CartPagePricingParametersLoaded, header().DistributionValue)));
         var start = DateTime.Today.AddDays(12);
         await page.ActAsync(() => page.Find("input.start-date").ChangeAsync(new() { Value = start.ToString("yyyy-MM-dd") }));
         page.Act(() => page.Find("input[maxlength='20']").Change("CUST-PO-1"));
