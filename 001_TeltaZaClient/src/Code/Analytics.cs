@@ -79,6 +79,8 @@ public class Analytics : IDisposable
             {
                 return;
             }
+
+            await _localStorage.SetItemAsync("CB-Analytics-Account-Id", accountId);
         }
         else
         {
