@@ -423,9 +423,9 @@ namespace TeltaZa.Client.Code
                 switch (logo.AdditionType)
                 {
                     case LogoAdditionType.AccountLogo:
-                        var line = logo.AccountBoundLogo;
-                        // The same AccountBoundLogo object is assigned to each display in turn.
-                        // After the loop it holds the last display's MaterialColor.
+                        var line = JsonSerializer.Deserialize<LineLogo>(JsonSerializer.Serialize(logo.AccountBoundLogo))!;
+                        // Each display gets its own copy of the AccountBoundLogo, so each one
+                        // keeps its own MaterialColor.
                         line.MaterialColor = cartDisplay.Material + cartDisplay.Color;
                         // The notes get a "MaterialColor: " prefix unless they already start with
                         // it, so a repeated apply does not stack prefixes. Empty notes stay empty.
@@ -519,7 +519,7 @@ namespace TeltaZa.Client.Code
             var response = await _httpClient.GetAsync($"/apis/cart/{_cartID }/CheckCartAvailability");
             var availCalendar = await response.Content.ReadFromJsonAsync<List<int>>();
             if (availCalendar == null) return new List<int>();
-            return new List<int>();
+            return availCalendar;
         }
 
         public async Task<List<CartValidationError>> ValidateCart()
