@@ -3,6 +3,7 @@ using System.Net.Http.Headers;
 using Blazored.LocalStorage;
 using Blazored.Modal;
 using Blazored.Modal.Services;
+using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -17,6 +18,8 @@ namespace TeltaZa.Client.Pages.CreditApp {
         private HttpClient httpClient { get; set; } = null!;
         [Inject]
         private ISyncLocalStorageService localStorage { get; set; } = null!;
+        [Inject]
+        private IToastService toastService { get; set; } = null!;
         [CascadingParameter]
         BlazoredModalInstance BlazoredModal { get; set; } = default!;
         [Parameter, EditorRequired]
@@ -37,6 +40,7 @@ namespace TeltaZa.Client.Pages.CreditApp {
         public string taxCert = string.Empty;
         private long maxFileSize = 1024 * 1024 * 5;
         private MultipartFormDataContent content = new MultipartFormDataContent();
+        private InputFileChangeEventArgs lastPick = default!;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -88,10 +92,21 @@ namespace TeltaZa.Client.Pages.CreditApp {
             // A fresh form is built on each file pick so a second choice replaces the first rather
             // than adding a second "file" part.
             content = new MultipartFormDataContent();
+            lastPick = e;
             var file = e.File;
             // The read stream is capped at 5 MB (1024 * 1024 * 5 = 5,242,880 bytes); a larger file
-            // makes the read fail when the content is sent.
-            var fileContent = new StreamContent(file.OpenReadStream(maxFileSize));
+            // makes OpenReadStream throw, and it is refused with a message.
+            StreamContent fileContent;
+            try
+            {
+                fileContent = new StreamContent(file.OpenReadStream(maxFileSize));
+            }
+            catch (IOException)
+            {
+                fileSelected = false;
+                toastService.ShowError(Culture.Name == "fr-FR" ? "Le fichier dépasse 5 Mo." : "The file is larger than 5 MB.");
+                return;
+            }
             fileContent.Headers.ContentType = new MediaTypeHeaderValue(file.ContentType);
 
             // The stored name is rebuilt from appID, so "Scan.PDF" for app 123 becomes
@@ -107,6 +122,9 @@ namespace TeltaZa.Client.Pages.CreditApp {
             var uploadRequest = await httpClient.PostAsync("/api/CreditApp/TaxCert", content);
             if (uploadRequest.IsSuccessStatusCode)
                 await BlazoredModal.CloseAsync(ModalResult.Ok(fileName));
+            else
+                // The sent form cannot be read again, so it is rebuilt from the same pick for a retry.
+                await OnInputFileChange(lastPick);
         }
     }
 }
