@@ -907,6 +907,7 @@ namespace TeltaZa.Client.Pages.Ideaboards
         {
             createButtonTxt = "Create";
             newBoardError = string.Empty;
+            copyBoards = activeBoards;
             showNewBoard = true;
             nameCheck = true;
             copyBoardId = 0;
