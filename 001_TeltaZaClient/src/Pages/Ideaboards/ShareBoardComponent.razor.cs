@@ -59,8 +59,13 @@ namespace TeltaZa.Client.Pages.Ideaboards
             }
             else
             {
-                await httpClient.PutAsJsonAsync<BoardMail>("/apis/ideaboard/shareBoard", boardMail);
-                // Close after the PUT returns, passing the recipient string back to the opener as
+                var response = await httpClient.PutAsJsonAsync<BoardMail>("/apis/ideaboard/shareBoard", boardMail);
+                if (!response.IsSuccessStatusCode)
+                {
+                    toastService.ShowError("The board could not be shared. Please try again.");
+                    return;
+                }
+                // Close after the PUT succeeds, passing the recipient string back to the opener as
                 // the dialog result.
                 await blazoredModal.CloseAsync(ModalResult.Ok(boardMail.toEmail ?? ""));
             }
