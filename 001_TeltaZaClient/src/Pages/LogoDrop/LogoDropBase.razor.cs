@@ -756,20 +756,29 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 logoImageTasks.Add(requestTask());
 
             }
-            // Every request has completed after this line, so t.Result below does not block.
-            await Task.WhenAll(logoImageTasks.ToArray());
-            LogoColorUpThumbnails = logoImageTasks.Select(t =>
+            try
             {
-                return new ColorUpForRender()
+                // Every request has completed after this line, so t.Result below does not block.
+                await Task.WhenAll(logoImageTasks.ToArray());
+                LogoColorUpThumbnails = logoImageTasks.Select(t =>
                 {
-                    Base64 = Convert.ToBase64String((t.Result.httpResponse.Content.ReadAsStream() as MemoryStream).ToArray()),
-                    ColorUpId = t.Result.colorUpId
-                };
-            }).ToList();
+                    return new ColorUpForRender()
+                    {
+                        Base64 = Convert.ToBase64String((t.Result.httpResponse.Content.ReadAsStream() as MemoryStream).ToArray()),
+                        ColorUpId = t.Result.colorUpId
+                    };
+                }).ToList();
+            }
+            catch (Exception)
+            {
 
-            colorUpsDropdownVisible = previousMenuOpenState;
-            ColorUpThumbnailIsLoading = false;
-            this.StateHasChanged();
+            }
+            finally
+            {
+                colorUpsDropdownVisible = previousMenuOpenState;
+                ColorUpThumbnailIsLoading = false;
+                this.StateHasChanged();
+            }
         }
 
         /// <summary>
