@@ -57,6 +57,10 @@ namespace TeltaZa.Client.Pages.Manage
             {
                 var postResult = await httpClient.PostAsJsonAsync($"/api/PageItemContainer?pageId={PageId}", newContainer);
                 await LoadPage();
+                if (!postResult.IsSuccessStatusCode)
+                {
+                    throw new HttpRequestException($"Error status code received when adding container: {postResult.StatusCode}");
+                }
             }
         }
 
@@ -83,6 +87,10 @@ namespace TeltaZa.Client.Pages.Manage
 
                 var postResult = await httpClient.PostAsJsonAsync($"/api/PageItemContainer?pageId={PageId}", data);
                 await LoadPage();
+                if (!postResult.IsSuccessStatusCode)
+                {
+                    throw new HttpRequestException($"Error status code received when saving container: {postResult.StatusCode}");
+                }
             }
         }
 
