@@ -278,16 +278,28 @@ namespace TeltaZa.Client.Pages.Manage
         /// </summary>
         private async void EditCompleteHandler(NodeList pageNode)
         {
-            if(pageNode.PageNodeID > 0)
+            try
             {
-                await this.httpClient.PostAsJsonAsync<NodeList>(
-                    "/api/pages/nodes", pageNode);
-            } else {
-                await this.httpClient.PutAsJsonAsync<NodeList>(
-                    "/api/pages/nodes", pageNode);
+                HttpResponseMessage saveResponse;
+                if(pageNode.PageNodeID > 0)
+                {
+                    saveResponse = await this.httpClient.PostAsJsonAsync<NodeList>(
+                        "/api/pages/nodes", pageNode);
+                } else {
+                    saveResponse = await this.httpClient.PutAsJsonAsync<NodeList>(
+                        "/api/pages/nodes", pageNode);
+                }
+                if(!saveResponse.IsSuccessStatusCode)
+                {
+                    await this.jsRuntime.InvokeVoidAsync("alert", "The list could not be saved.");
+                }
+                this.editingNode = null;
+                await this.LoadNodes();
             }
-            this.editingNode = null;
-            await this.LoadNodes();
+            catch (Exception)
+            {
+                await this.jsRuntime.InvokeVoidAsync("alert", "The list could not be saved or reloaded.");
+            }
         }
 
         private async Task OpenModal()
