@@ -230,12 +230,16 @@ namespace TeltaZa.Client.Pages.Manage
 				// sent as its enum member name.
 				var sendFilter = await httpClient.GetFromJsonAsync<ApiResponseResult<List<ExtranetOrderHeader>>>($"/api/Orders/OrdersSearch?SearchTerm={Uri.EscapeDataString(searchTerm)}&SearchBy={searchBy}");
 
-				// On a null or unsuccessful response Orders is left as it was, so the previous
-				// search's orders are filtered and shown again.
+				// On a null or unsuccessful response Orders is emptied and an error is shown.
 				if (sendFilter != null && sendFilter.Success && sendFilter.Result != null)
 				{
 					Orders = sendFilter.Result;
 
+				}
+				else
+				{
+					Orders = new List<ExtranetOrderHeader>();
+					toastService.ShowError("Search failed");
 				}
 				FilterProcessed();
 
