@@ -309,6 +309,10 @@ namespace TeltaZa.Client.Pages.Manage.Shared.Menu
 			{
 				MenuEditCompleteHandler(menuNode);
 			}
+			else if (this.editingMenuNode != null && this.editingMenuNode.MenuNodeID > 0)
+			{
+				await LoadMenus();
+			}
 			StateHasChanged();
 		}
 	}
