@@ -102,16 +102,24 @@ public partial class MenuNodeEditComponent
 
 		using var content = new MultipartFormDataContent();
 
-		// Files larger than 512000 bytes make the stream throw when it is read.
-		var fileContent = new StreamContent(_menuImage.OpenReadStream(maxAllowedSize: 512000));
-		fileContent.Headers.ContentType = new MediaTypeHeaderValue(_menuImage.ContentType);
+		HttpResponseMessage response;
+		try
+		{
+			// Files larger than 512000 bytes make OpenReadStream throw, and no logo is sent.
+			var fileContent = new StreamContent(_menuImage.OpenReadStream(maxAllowedSize: 512000));
+			fileContent.Headers.ContentType = new MediaTypeHeaderValue(_menuImage.ContentType);
 
-		content.Add(
-			content: fileContent,
-			name: "\"logoFile\"",
-			fileName: _menuImage.Name);
+			content.Add(
+				content: fileContent,
+				name: "\"logoFile\"",
+				fileName: _menuImage.Name);
 
-		var response = await httpClient.PostAsync("/api/menu/logo", content);
+			response = await httpClient.PostAsync("/api/menu/logo", content);
+		}
+		catch (IOException)
+		{
+			return;
+		}
 		// The response body is taken as the logo URL without checking the status code.
 		var newLogoUrl = await response.Content.ReadAsStringAsync();
 		menuNode.LogoUrl = newLogoUrl;
