@@ -47,10 +47,12 @@ namespace TeltaZa.Client.Pages.Manage.Shared.Menu
             if (menuUserType.ID > 0)
             {
                 var response = await httpClient.PostAsJsonAsync("/api/MenuUserType", menuUserType);
+                response.EnsureSuccessStatusCode();
             }
             else
             {
                 var response = await httpClient.PutAsJsonAsync("/api/MenuUserType", menuUserType);
+                response.EnsureSuccessStatusCode();
             }
             // A fresh model empties the form before the list is fetched again.
             menuUserType = new();
