@@ -52,10 +52,12 @@ namespace TeltaZa.Client.Pages.Manage.Shared.Menu
             if (salesOrganization.ID > 0)
             {
                 var response = await httpClient.PostAsJsonAsync("/api/SalesOrg", salesOrganization);
+                response.EnsureSuccessStatusCode();
             }
             else
             {
                 var response = await httpClient.PutAsJsonAsync("/api/SalesOrg", salesOrganization);
+                response.EnsureSuccessStatusCode();
             }
             // A fresh model empties the form before the list reloads.
             salesOrganization = new();
