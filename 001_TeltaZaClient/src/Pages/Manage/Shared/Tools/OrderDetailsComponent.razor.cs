@@ -278,13 +278,17 @@ public class OrderDetailsComponent : ComponentBase
     }
 
     /// <summary>
-    /// Expects exactly eight digits in year, month, day order, e.g. "19991231". Anything else makes
-    /// ParseExact throw, which aborts the whole render. The output uses the current culture's short
+    /// Expects exactly eight digits in year, month, day order, e.g. "19991231". Anything else is
+    /// shown as given, with null shown as empty text. The output uses the current culture's short
     /// date pattern.
     /// </summary>
     private static string FormatCustomerDate(string value)
     {
-        return DateTime.ParseExact(value, "yyyyMMdd", CultureInfo.InvariantCulture).Date.ToShortDateString();
+        if (!DateTime.TryParseExact(value, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsed))
+        {
+            return value ?? string.Empty;
+        }
+        return parsed.Date.ToShortDateString();
     }
     #endregion
 }
