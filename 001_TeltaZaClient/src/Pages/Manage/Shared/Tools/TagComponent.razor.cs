@@ -385,9 +385,10 @@ public class TagComponent: ComponentBase
 		var channelResult = await httpClient.GetFromJsonAsync<ApiResponseResult<List<string>>>("/api/Tag/TagChannels");
 		if (channelResult != null && channelResult.Success && channelResult.Result != null)
 		{
-			// Channels get no empty option. A tag with no channel therefore shows the first
-			// channel in the browser, while TagChannel stays null until the user picks one.
-			channels = channelResult.Result;
+			// A leading empty option lets the select show a tag with no channel as unset, so the
+			// browser does not show the first channel while TagChannel is still null.
+			channels.Add("");
+			channels.AddRange(channelResult.Result);
 		}
 		// Classes is appended to, not replaced. This is sound only because OnInitializedAsync runs
 		// once per component instance. Otherwise the empty entry and the list would be added
