@@ -127,13 +127,13 @@ namespace TeltaZa.Client.Pages.MyItems
                     response = await httpClient.GetAsync($"/apis/crm/RepAccount?id={AccountId}&SiteID="+SiteId);
                 }
 
-                // The body is read whatever the status code, so a failed call whose body is not a
-                // JSON list throws here. A null body becomes an empty list.
+                // The body is read only on a success status; a failed call or a null body becomes
+                // an empty list.
                 RepAccountsResponse = new ApiResponseResult<List<RepAccount>>
                 {
                     Success = response.IsSuccessStatusCode,
                     Message = response.RequestMessage?.ToString() ?? "",
-                    Result = await response.Content.ReadFromJsonAsync<List<RepAccount>>() ?? new List<RepAccount>()
+                    Result = response.IsSuccessStatusCode ? (await response.Content.ReadFromJsonAsync<List<RepAccount>>() ?? new List<RepAccount>()) : new List<RepAccount>()
                 };
                 // Sorting before the first pick makes the default rep the first by name.
                 RepAccountsResponse.Result = RepAccountsResponse.Result.OrderBy(x => x.RepName).ToList();
