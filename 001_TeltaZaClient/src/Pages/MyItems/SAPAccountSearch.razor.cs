@@ -75,27 +75,33 @@ namespace TeltaZa.Client.Pages.MyItems
 
         /// <summary>
         /// Loads accounts for the given id and selects the first one in server order. The id is
-        /// appended unencoded. The body is read whatever the status, so an error body that is not
-        /// JSON throws and leaves the spinner showing.
+        /// appended unencoded. The body is read only on a success status; the spinner is cleared
+        /// even when the request fails.
         /// </summary>
         public async Task FetchSAPAccountsAsync(string accountId)
         {
             SAPAccountIsLoading = true;
             StateHasChanged();
-            var response = await httpClient.GetAsync("/apis/crm/AccountAccessLogod?id=" + accountId);
+            try
+            {
+                var response = await httpClient.GetAsync("/apis/crm/AccountAccessLogod?id=" + accountId);
 
-            SAPAccountsResponse = new ApiResponseResult<List<SAPAccount>>
-            {
-                Success = response.IsSuccessStatusCode,
-                Message = response.RequestMessage?.ToString() ?? "",
-                Result = await response.Content.ReadFromJsonAsync<List<SAPAccount>>() ?? new List<SAPAccount>()
-            };
-            if (SAPAccountsResponse.Result.Count > 0)
-            {
-                CurrentSAPAccount = SAPAccountsResponse.Result.First();
+                SAPAccountsResponse = new ApiResponseResult<List<SAPAccount>>
+                {
+                    Success = response.IsSuccessStatusCode,
+                    Message = response.RequestMessage?.ToString() ?? "",
+                    Result = (response.IsSuccessStatusCode ? await response.Content.ReadFromJsonAsync<List<SAPAccount>>() : null) ?? new List<SAPAccount>()
+                };
+                if (SAPAccountsResponse.Result.Count > 0)
+                {
+                    CurrentSAPAccount = SAPAccountsResponse.Result.First();
+                }
             }
-            SAPAccountIsLoading = false;
-            StateHasChanged();
+            finally
+            {
+                SAPAccountIsLoading = false;
+                StateHasChanged();
+            }
         }
     }
 }
