@@ -177,7 +177,7 @@ public static class Graph
                 OffsetX = 0
             },
             TickPlacement = TickPlacement.On,
-            TickAmount = default(DateTimeOffset)
+            TickAmount = null
         },
         Yaxis = new List<YAxis>
         {
@@ -290,7 +290,7 @@ public static class Graph
                 X = new TooltipX()
                 {
                     Formatter = "function(value, { series, seriesIndex, dataPointIndex, w }) " +
-                                "{ var date = new Date(); date.setMonth(value - 1); " +
+                                "{ var date = value > 12 ? new Date(value) : new Date(2000, value - 1, 1); " +
                                 "return date.toLocaleString('en-US', { month: 'long' }); }"
                 },
                 Y = new TooltipY()
