@@ -106,7 +106,7 @@ namespace TeltaZa.Client.Shared.Cart
             builder.OpenElement(2, "div");
             builder.AddAttribute(3, "class", "flex-fill");
             builder.AddContent(4, Params.MaterialColor);
-            builder.AddContent(5, JsonSerializer.Deserialize<List<LineLogo>>(Params.Logos).FirstOrDefault()?.LogoMaterial);
+            builder.AddContent(5, string.IsNullOrEmpty(Params.Logos) ? null : JsonSerializer.Deserialize<List<LineLogo>>(Params.Logos).FirstOrDefault()?.LogoMaterial);
             builder.CloseElement();
 
             if (!Params.ShowColorDropDown)
