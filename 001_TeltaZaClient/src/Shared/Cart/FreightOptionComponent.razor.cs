@@ -476,7 +476,7 @@ namespace TeltaZa.Client.Shared.Cart
 			selectedFreightOption = option;
 			SelectedShipVia = option.SAPShipVia;
 			await SetFreightDesc();
-			OnEditCompleted?.Invoke(selectedFreightOption, selectedShipAcct);
+			OnEditCompleted?.Invoke(selectedFreightOption, option.OptionType == "THIRDPARTY" ? selectedShipAcct : new ShipAcct());
 			CurrentStep = FreightStep.Selected;
 		}
 
