@@ -71,9 +71,9 @@ namespace TeltaZa.Client.Shared.Cart
 				builder.AddMarkupContent(19, "<label b-niy6h3c1v3>Email Addreess</label>");
 				builder.OpenElement(20, "input");
 				builder.AddAttribute(21, "type", "email");
-				// The flags are set on every keystroke through oninput, but EditEmail only changes
-				// on onchange. isReadyToAdd therefore compares the last committed values against
-				// the flags from the latest input.
+				// The flags and the field values are set on every keystroke through oninput, so
+				// isReadyToAdd compares the latest input values against the flags from that same
+				// input.
 				builder.AddAttribute(22, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, ValidateEditEmail));
 				builder.AddAttribute(23, "class", "form-control");
 				builder.AddAttribute(24, "value", BindConverter.FormatValue(EditEmail));
@@ -163,6 +163,7 @@ namespace TeltaZa.Client.Shared.Cart
 		{
 			// A null or empty value is invalid without parsing. MailAddress throws FormatException
 			// for malformed text, and that is caught as invalid.
+			this.EditEmail = (string)args.Value;
 			if (String.IsNullOrEmpty((string)args.Value))
 			{
 				this.isEditEmailValid = false;
@@ -181,6 +182,7 @@ namespace TeltaZa.Client.Shared.Cart
 
 		public async Task ValidateConfirmEmail(ChangeEventArgs args)
 		{
+			this.ConfirmEmail = (string)args.Value;
 			if (String.IsNullOrEmpty((string)args.Value))
 			{
 				this.isConfrimEmailValid = false;
