@@ -153,8 +153,20 @@ namespace TeltaZa.Client.Shared.DynamicPage
                 if( container.Items.Count > 1 )
                     currentScrollIndex = (currentScrollIndex + 1) % container.Items.Count;
 
-                if( module != null )
-                    await module.InvokeAsync<Task>("SetIndicatorActive", heroScroll, currentScrollIndex);
+                IJSObjectReference? current = module;
+                if( current != null )
+                {
+                    try
+                    {
+                        await current.InvokeAsync<Task>("SetIndicatorActive", heroScroll, currentScrollIndex);
+                    }
+                    catch( ObjectDisposedException )
+                    {
+                    }
+                    catch( JSDisconnectedException )
+                    {
+                    }
+                }
             }
         }
 
@@ -172,11 +184,13 @@ namespace TeltaZa.Client.Shared.DynamicPage
 
         async ValueTask IAsyncDisposable.DisposeAsync()
         {
-            if( module != null )
-                await module.DisposeAsync();
-
-            // Stops further ticks; one already running may still call the disposed module.
+            // Stops further ticks; one already running ignores the disposed module.
             scrollTimer?.Dispose();
+
+            IJSObjectReference? current = module;
+            module = null;
+            if( current != null )
+                await current.DisposeAsync();
         }
     }
 }
