@@ -531,7 +531,7 @@ public class EditAddressComponent : ComponentBase
                 else 
                 {
                     addressCandidates = addressCandidates.Select(x => {
-                            x.AddressKeyFormat.CountryCode = x.AddressKeyFormat.PoliticalDivision1 == "PR" ? "PR" : x.AddressKeyFormat.PoliticalDivision2;
+                            x.AddressKeyFormat.CountryCode = x.AddressKeyFormat.PoliticalDivision1 == "PR" ? "PR" : x.AddressKeyFormat.CountryCode;
                             return x;
                     }).ToList();
                 }
@@ -620,6 +620,11 @@ public class EditAddressComponent : ComponentBase
                     }
 
                     return newAddress;
+                }
+                else
+                {
+                    Addy.Verified = true;
+                    Addy.Classification = newAddress.Classification;
                 }
             }
             else if (answer?.AddressKeyFormat.BuildingName == "Confirm and Use Original Address")
