@@ -17,7 +17,7 @@ namespace TeltaZa.Client.Shared.General
     /// Shared address book for the country of the current customer account. Clicking a row closes
     /// the modal with that address, and clicking the heart makes it the share-ship default.
     /// </summary>
-    public class SharedAddressBookComponent : ComponentBase
+    public class SharedAddressBookComponent : ComponentBase, IDisposable
     {
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -82,10 +82,24 @@ namespace TeltaZa.Client.Shared.General
         {
             // The country in the query comes from the customer account, so the book is reloaded
             // whenever the account changes.
-            _appState!.CustomerAccountState.OnCustomerAccountChanged += () => { LoadAddressBook(); };
+            _appState!.CustomerAccountState.OnCustomerAccountChangedAsync += OnAccountChanged;
 
             await LoadAddressBook();
 
+        }
+
+        private async Task OnAccountChanged()
+        {
+            await LoadAddressBook();
+            StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            if (_appState != null)
+            {
+                _appState.CustomerAccountState.OnCustomerAccountChangedAsync -= OnAccountChanged;
+            }
         }
 
         private async Task LoadAddressBook()
