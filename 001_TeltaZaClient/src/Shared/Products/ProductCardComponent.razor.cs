@@ -457,6 +457,8 @@ namespace TeltaZa.Client.Shared.Products
         protected override async Task OnParametersSetAsync()
         {
             SetProductToDisplay();
+            if (selectedColor != null)
+                selectedResult = productItems.FirstOrDefault(x => x.ColorCode == selectedColor.ColorKey) ?? selectedResult;
 
             productCountInCart = selectedResult != null ? GetCartProductCount(selectedResult.StyleNumber, selectedResult.LogoNumber, colors, _appState.CartState.CartDisplays) : 0;
         }
@@ -702,7 +704,7 @@ namespace TeltaZa.Client.Shared.Products
 
             // A product whose price equals its original price is not on sale, so no struck-through
             // price is shown.
-            return product is not null && product.Price != product.OriginalPrice ? product.Price : null;
+            return product is not null && product.OriginalPrice.HasValue && product.Price != product.OriginalPrice ? product.Price : null;
         }
 
         /// <summary>
