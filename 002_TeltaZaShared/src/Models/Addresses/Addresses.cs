@@ -63,7 +63,7 @@ namespace TeltaZa.Shared.Models.Addresses
             // The code is upper-cased before matching, so "k1a 0b1" becomes "K1A 0B1" and passes.
             // The length of 6 or 7 allows one optional space. Zip checks run only for UPS and
             // Purolator, never for FedEx.
-            RuleFor(x => x.Zip.ToUpperInvariant()).Length(6, 7).Matches(@"^(?!.*[DFIOQU])[A-VXY][0-9][A-Z]\s?[0-9][A-Z][0-9]$").When(x => x.Country == "CA" && (x.Shipper == "PUR" || x.Shipper == "UPS")).WithMessage("Please provide a valid zip code.");
+            RuleFor(x => x.Zip.ToUpperInvariant()).Length(6, 7).Matches(@"^(?!.*[DFIOQU])[A-VXY][0-9][A-Z]\s?[0-9][A-Z][0-9]$").When(x => x.Zip != null && x.Country == "CA" && (x.Shipper == "PUR" || x.Shipper == "UPS")).WithMessage("Please provide a valid zip code.");
         }
     }
 }
