@@ -14,8 +14,8 @@ public class MyItem
     public string? MaterialDescription { get; set; }
     public string? MaterialLogoJSON { get; set; }
     /// <summary>
-    /// Deserialised again on every read. A null MaterialLogoJSON throws, and so does text that is
-    /// not valid JSON.
+    /// Deserialised again on every read. A null MaterialLogoJSON gives null; text that is
+    /// not valid JSON throws.
     /// </summary>
-    public ItemDetail? MaterialLogo => JsonSerializer.Deserialize<ItemDetail>(MaterialLogoJSON!);
+    public ItemDetail? MaterialLogo => MaterialLogoJSON is null ? null : JsonSerializer.Deserialize<ItemDetail>(MaterialLogoJSON);
 }
