@@ -38,9 +38,9 @@ namespace TeltaZa.Shared.Models.Orders
         /// </summary>
         public static SearchPeriod CurrentYear
         {
-            // This uses the local clock at the moment of each read. The copy held in validTerms is
-            // fixed once, when the type initializes. If the process runs past a year change,
-            // CurrentYear returns a year that TryParse and the implicit conversion reject.
+            // This uses the local clock at the moment of each read. The list in validTerms is
+            // built again on each access, so TryParse and the implicit conversion accept the
+            // year that CurrentYear returns, even after a year change.
             get { return new SearchPeriod(DateTime.Now.Year.ToString()); }
         }
 
@@ -185,7 +185,7 @@ namespace TeltaZa.Shared.Models.Orders
         /// <summary>
         /// The string values that represent a valid <see cref="SearchPeriod"/>.
         /// </summary>
-        private static List<string> validTerms = new List<string>()
+        private static List<string> validTerms => new List<string>()
         {
             All.ToString(),
             CurrentYear.ToString(),
