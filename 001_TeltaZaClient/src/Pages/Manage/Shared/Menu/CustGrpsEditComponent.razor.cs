@@ -42,10 +42,12 @@ namespace TeltaZa.Client.Pages.Manage.Shared.Menu
             if (customerGroup.ID > 0)
             {
                 var response = await httpClient.PostAsJsonAsync("/api/CustGrp", customerGroup);
+                response.EnsureSuccessStatusCode();
             }
             else
             {
                 var response = await httpClient.PutAsJsonAsync("/api/CustGrp", customerGroup);
+                response.EnsureSuccessStatusCode();
             }
             customerGroup = new();
             LoadCustGrps();
