@@ -42,10 +42,12 @@ namespace TeltaZa.Client.Pages.Manage.Shared.Menu
             if (customerType.ID > 0)
             {
                 var response = await httpClient.PostAsJsonAsync("/api/CustType", customerType);
+                response.EnsureSuccessStatusCode();
             }
             else
             {
                 var response = await httpClient.PutAsJsonAsync("/api/CustType", customerType);
+                response.EnsureSuccessStatusCode();
             }
             customerType = new();
             LoadCustTypes();
