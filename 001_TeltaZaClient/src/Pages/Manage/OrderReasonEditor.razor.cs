@@ -268,6 +268,9 @@ namespace TeltaZa.Client.Pages.Manage {
                     await LoadOrderReasons();
                 }
             }
+            else {
+                await LoadOrderReasons();
+            }
         }
 
         private async Task DeleteOrderReason(int id) {
