@@ -246,6 +246,9 @@ namespace TeltaZa.Client.Pages.Manage.Shared.DynamicPage {
                     EditCompleteHandler(updatedData);
                 }
             }
+            else if (editingNode?.PageNodeID > 0) {
+                await LoadNodes();
+            }
             StateHasChanged();
         }
         [global::Microsoft.AspNetCore.Components.InjectAttribute] private global::Microsoft.JSInterop.IJSRuntime jsRuntime { get; set; }
