@@ -325,6 +325,10 @@ namespace TeltaZa.Client.Pages.Manage
                     this.EditCompleteHandler(node);
                 }
             }
+            else if (this.editingNode?.PageNodeID > 0)
+            {
+                await this.LoadNodes();
+            }
             StateHasChanged();
         }
 
