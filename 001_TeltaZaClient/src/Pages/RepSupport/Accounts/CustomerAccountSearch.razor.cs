@@ -299,6 +299,10 @@ namespace TeltaZa.Client.Pages.RepSupport.Accounts
                     Result = retrievedResult ?? new SAPAccountSearchResultsPaginated();
                     StateHasChanged();
                 }
+                else
+                {
+                    Result = new SAPAccountSearchResultsPaginated();
+                }
             }
             catch (Exception)
             {
