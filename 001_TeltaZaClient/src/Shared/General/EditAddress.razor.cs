@@ -654,7 +654,7 @@ public class EditAddressComponent : ComponentBase
     private async Task SaveAddress(Address address)
     {
         var response = await httpClient.PostAsJsonAsync<Address>($"/api/Address", address);
-        var saveResponse = await response.Content.ReadFromJsonAsync<ApiResponseResult<decimal>>();
+        var saveResponse = response.IsSuccessStatusCode ? await response.Content.ReadFromJsonAsync<ApiResponseResult<decimal>>() : null;
         // If the save fails or the response is null, the edit is not completed and no message is
         // shown.
         if (saveResponse != null && saveResponse.Success)
