@@ -154,8 +154,20 @@ namespace TeltaZa.Client.Shared.DynamicPage
                 if( container.Items.Count > 1 )
                     currentScrollIndex = (currentScrollIndex + 1) % container.Items.Count;
 
-                if( module != null )
-                    await module.InvokeAsync<Task>("SetIndicatorActive", heroScroll, currentScrollIndex);
+                IJSObjectReference? current = module;
+                if( current != null )
+                {
+                    try
+                    {
+                        await current.InvokeAsync<Task>("SetIndicatorActive", heroScroll, currentScrollIndex);
+                    }
+                    catch( ObjectDisposedException )
+                    {
+                    }
+                    catch( JSDisconnectedException )
+                    {
+                    }
+                }
             }
         }
 
@@ -172,12 +184,13 @@ namespace TeltaZa.Client.Shared.DynamicPage
 
         async ValueTask IAsyncDisposable.DisposeAsync()
         {
-            if( module != null )
-                await module.DisposeAsync();
-
-            // Timer disposal comes after the module is released, so a tick in between meets a
-            // disposed module.
+            // Stops further ticks; one already running ignores the disposed module.
             scrollTimer?.Dispose();
+
+            IJSObjectReference? current = module;
+            module = null;
+            if( current != null )
+                await current.DisposeAsync();
         }
     }
 
