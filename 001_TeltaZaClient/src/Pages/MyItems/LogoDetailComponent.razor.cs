@@ -27,7 +27,7 @@ namespace TeltaZa.Client.Pages.MyItems
         protected override async Task OnInitializedAsync()
         {
             
-            Logos = item.MaterialLogo.Logos.Count == 0
+            Logos = (item.MaterialLogo?.Logos.Count ?? 0) == 0
                 ? new List<LineLogo>()
                 : item.MaterialLogo.Logos.Select(x => new LineLogo
                 {
