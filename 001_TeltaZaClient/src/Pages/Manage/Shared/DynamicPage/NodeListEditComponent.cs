@@ -219,14 +219,23 @@ namespace TeltaZa.Client.Pages.Manage.Shared.DynamicPage {
         private async void EditCompleteHandler(global::TeltaZa.Shared.Models.DynamicPage.NodeList pageNode) {
             // A positive PageNodeID marks an existing node, which is posted; zero or less marks a
             // new one, which is put.
-            if (pageNode.PageNodeID > 0) {
-                await httpClient.PostAsJsonAsync("/api/pages/nodes", pageNode);
+            try {
+                global::System.Net.Http.HttpResponseMessage saveResponse;
+                if (pageNode.PageNodeID > 0) {
+                    saveResponse = await httpClient.PostAsJsonAsync("/api/pages/nodes", pageNode);
+                }
+                else {
+                    saveResponse = await httpClient.PutAsJsonAsync("/api/pages/nodes", pageNode);
+                }
+                if (!saveResponse.IsSuccessStatusCode) {
+                    await jsRuntime.InvokeVoidAsync("alert", "The list could not be saved.");
+                }
+                editingNode = null;
+                await LoadNodes();
             }
-            else {
-                await httpClient.PutAsJsonAsync("/api/pages/nodes", pageNode);
+            catch (global::System.Exception) {
+                await jsRuntime.InvokeVoidAsync("alert", "The list could not be saved or reloaded.");
             }
-            editingNode = null;
-            await LoadNodes();
         }
         private async System.Threading.Tasks.Task OpenModal() {
             var options = new Blazored.Modal.ModalOptions() {
