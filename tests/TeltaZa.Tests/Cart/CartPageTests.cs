@@ -199,6 +199,53 @@ public class CartPageTests
     }
 
     [Fact]
+    public async Task AnotherOrderStatusEmailTypedTheSameInBothFieldsIsSavedToTheCart()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Cart>();
+        var header = () => Stored(ctx, app).Header;
+        page.Until(() => Assert.Equal(("0000100100", "01"), (header().ShipTo, header().DistributionValue)));
+        page.Act(() => Button(page, "Add Another Email").Click());
+        // Typed, without leaving the fields.
+        page.Act(() => page.Find("label:contains('Email Addreess') + input").Input("buyer@example.com"));
+        page.Act(() => page.Find("label:contains('Veryify Email') + input").Input("buyer@example.com"));
+        page.Act(() => Button(page, "Save").Click());
+        // The e-mail's own header save is not awaited; the PO number's, awaited, writes the same header.
+        await page.ActAsync(() => page.Find("input[maxlength='20']").ChangeAsync(new() { Value = "CUST-PO-2" }));
+        Assert.EndsWith(";buyer@example.com", header().ConfirmationEmails);
+    }
+
+    [Fact]
+    public async Task WithTheShipToInPuertoRicoAChosenSuggestionForAUSAddressKeepsItsCountryAndCompletesTheEdit()
+    {
+        var (ctx, app) = await SignedInAsync(ServerFactory.Customer);
+        await using var _ = ctx;
+        var shipTo = ctx.Server.Get<CoreStore>().SAPAccounts.Single(a => a.SAPNumber == "0000100100");
+        (shipTo.City, shipTo.State, shipTo.PostalCode, shipTo.CountryCode) = ("San Juan", "PR", "00901", "PR");
+        // The focus enters the address card (Continue to Payment waits for the edit) and stays there while
+        // typing; the card is on screen, so the address is validated.
+        ctx.JSInterop.Setup<bool>("isChildFocused", _ => true).SetResult(true);
+        ctx.JSInterop.Setup<bool>("isElementVisible", _ => true).SetResult(true);
+        await app.CartState.SaveCartDisplay(new CartDisplay { Material = "MCD10010", Color = "BLK", NewQtyTable = { "MCD10010BLK_M_0010_5" } });
+        var page = await ToShippingStepAsync(ctx, app);
+        var field = (string label, int i) => page.FindAll($"#collapseStep3 .start-n15 label:contains('{label}') ~ *")[i];
+        page.Act(() => field("Country", 0).FocusIn());
+        page.Act(() => field("Country", 0).Input("US"));
+        page.Act(() => field("Country", 0).Change("US"));
+        page.Act(() => field("State", 0).Input("WA"));
+        // The street in the second line, the city in lower case: the suggestion is the same address.
+        page.Act(() => field("Address", 0).Change(""));
+        page.Act(() => field("Address", 1).Change("100 Harbor Way"));
+        page.Act(() => field("City", 0).Change("seattle"));
+        page.Act(() => field("Zip", 0).Change("98101"));
+        page.Act(() => field("Zip", 0).KeyUp(Key.Enter));
+        await page.ActAsync(() => page.FindAll(".address-suggestion")[1].ClickAsync(new()));
+
+        page.Until(() => Assert.Equal(("US", false), (Stored(ctx, app).Header.ShipCountry, page.Find("button:contains('Continue to Payment')").HasAttribute("disabled"))));
+    }
+
+    [Fact]
     public async Task SubmittingOnAccountPlacesTheOrderAndTheSummaryShowsItsLines()
     {
         var (ctx, app) = await SignedInAsync(ServerFactory.Customer);

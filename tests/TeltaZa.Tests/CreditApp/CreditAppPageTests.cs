@@ -124,6 +124,19 @@ public class CreditAppPageTests
     }
 
     [Fact]
+    public async Task TaxCertificateOverFiveMegabytesIsRefusedWithAMessage()
+    {
+        var (ctx, cut) = await OpenAsync(Complete());
+        await using var _ = ctx;
+        cut.Act(() => cut.FindAll("button.taxCertButtons")[1].Click());
+        cut.Act(() => cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[5 * 1024 * 1024 + 1], "Scan.PDF", contentType: "application/pdf")));
+
+        cut.Until(() => Assert.Contains("The file is larger than 5 MB.", cut.Markup));
+        Assert.True(cut.Find(".modal button.btn-cb-primary").HasAttribute("disabled"));
+        Assert.Empty(ctx.Server.Get<CreditAppStore>().TaxCerts);
+    }
+
+    [Fact]
     public async Task AdministratorsOptInDownloadListsTheSubmittedApplication()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);

@@ -149,12 +149,18 @@ public class IdeaBoardPageTests
         {
             page.FindAll(".modal input")[0].Change("Casey");
             page.FindAll(".modal input")[1].Change("casey@northwind.test");
-            page.FindAll(".modal input")[2].Change("a@x.test; b@x.test");
+            page.FindAll(".modal input")[2].Change(";");
             page.Find(".modal textarea").Change("Ideas for spring");
         });
-        page.Act(() => page.FindAll(".modal button").First(b => b.TextContent == "Send").Click());
-
+        // A recipient field with no address is refused by the server: the dialog stays open with an error.
+        await page.ActAsync(() => page.FindAll(".modal button").First(b => b.TextContent == "Send").ClickAsync(new()));
+        page.Until(() => Assert.Contains("The board could not be shared.", page.Markup));
         var store = ctx.Server.Get<IdeaBoardStore>();
+        Assert.Empty(store.Mails);
+        Assert.DoesNotContain("Idea board sent to", page.Markup);
+
+        page.Act(() => page.FindAll(".modal input")[2].Change("a@x.test; b@x.test"));
+        page.Act(() => page.FindAll(".modal button").First(b => b.TextContent == "Send").Click());
         page.Until(() => Assert.Single(store.Mails));
         var mail = store.Mails[0];
         Assert.Equal(new[] { "a@x.test", "b@x.test" }, mail.Recipients);

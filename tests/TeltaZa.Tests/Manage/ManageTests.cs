@@ -112,6 +112,8 @@ public class ManageTests
     public async Task OrderLookupByPoFindsTheOrdersAndShowsOneOrdersDetails()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        // As for every order placed through the cart, the order has no customer complete date.
+        ctx.Server.Get<OrderStore>().FindWebOrderByReference("WX1005")!.OrderHeader.CustomerCompleteDate = null;
         var page = ctx.RenderPage<OrderLookup>();
         page.Act(() => page.Find("select").Input("OriginatingOrderNo"));
         page.Act(() => page.Find("input").Input("nw-2105"));

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using TeltaZa.Client.Pages.Manage;
 using TeltaZa.Shared.Models.Menus;
 using TeltaZa.Tests.Client;
@@ -63,6 +64,41 @@ public class MenuEditorTests
         page.Until(() => Assert.Equal(new[] { "Products", "Become a Reseller", "My Account", "Manage" },
             page.FindAll(".menu-node-title").Select(s => s.TextContent)));
         Assert.DoesNotContain(ctx.Server.Get<ApiServer.Store.FrameStore>().Menus, m => m.NodeTitle == "Rep Tools");
+    }
+
+    [Fact]
+    public async Task ATitleChangedInTheEditDialogAndCancelledIsNotShownInTheTree()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
+
+        OpenNodeMenu(page, "Rep Tools", "Edit Node");
+        page.Act(() => page.Find(".modal form input.form-control").Change("Sales Tools"));
+        page.Act(() => page.Find(".modal button.btn-outline-secondary").Click());
+
+        page.Until(() => Assert.Empty(page.FindAll(".modal")));
+        page.Until(() => Assert.Equal(new[] { "Products", "Become a Reseller", "My Account", "Rep Tools", "Manage" },
+            page.FindAll(".menu-node-title").Select(s => s.TextContent)));
+    }
+
+    [Fact]
+    public async Task ALogoPickedOverTheSizeLimitIsIgnoredAndTheNodeIsStillSaved()
+    {
+        await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Admin);
+        // An exception an async void handler throws reaches the renderer's synchronization context only.
+        var unhandled = new List<string>();
+        ctx.Renderer.UnhandledSynchronizationException += (_, e) => unhandled.Add(((Exception)e.ExceptionObject).Message);
+        var page = ctx.RenderPage<TeltaZa.Client.Pages.Manage.MenuEditor>();
+
+        OpenNodeMenu(page, "Rep Tools", "Edit Node");
+        page.Act(() => page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[512001], "big.png", contentType: "image/png")));
+        page.Act(() => page.Find(".modal form input.form-control").Change("Sales Tools"));
+        page.Act(() => page.Find(".modal form").Submit());
+
+        page.Until(() => Assert.Contains(page.FindAll(".menu-node-title"), s => s.TextContent == "Sales Tools"));
+        var node = ctx.Server.Get<ApiServer.Store.FrameStore>().Menus.Single(m => m.NodeTitle == "Sales Tools");
+        Assert.True(string.IsNullOrEmpty(node.LogoUrl));
+        Assert.Empty(unhandled);
     }
 
     [Fact]

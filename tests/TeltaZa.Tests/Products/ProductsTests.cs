@@ -62,6 +62,8 @@ public class ProductsTests
         page.Until(() => Assert.Equal(new[] { "MRK01000", "MCD10010", "LCD10010", "MQK20020", "UOH40040", "MAJ30030" }, Styles(page)));
         // Each card keeps its own family's chosen colour and sale.
         Assert.Equal(new[] { "", "Navy", "", "", "", "" }, page.FindAll(".product-card .selected-color").Select(e => e.TextContent));
+        Assert.Equal("/product/MCD10010NVY/", polo().QuerySelector(".product-name a")!.GetAttribute("href"));
+        Assert.Contains("MCD10010_NVY", polo().QuerySelector("img.img")!.GetAttribute("src"));
         Assert.Equal(new[] { "", "", "", "$36.00", "", "" }, page.FindAll(".product-card").Select(c => c.QuerySelector(".sale-price")?.TextContent ?? ""));
         page.Act(() => page.Find(".sort-select").Change(nameof(SortType.PriceDescending)));
         page.Until(() => Assert.Equal("MAJ30030", Styles(page)[0]));
