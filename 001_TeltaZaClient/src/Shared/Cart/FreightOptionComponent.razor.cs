@@ -63,7 +63,7 @@ namespace TeltaZa.Client.Shared.Cart
 		/// Lists only shippers that have at least one THIRDPARTY option, and offers Purolator
 		/// ("PUR") only when the cart ships to CA.
 		/// </summary>
-		private List<Tuple<string, string>> filteredThirdPartyShipperOptions => shipperOptions.Where(x => freightOptions.Any(f => f.OptionType == "THIRDPARTY" && f.Company == x.Item1)).Where(x => x.Item1 != "PUR" || _appState.CartState.CartHeader.ShipCountry == "CA").ToList(); // Defect #194 - Purolator isn't going to be an option for US orders.
+		private List<Tuple<string, string>> filteredThirdPartyShipperOptions => shipperOptions.Where(x => freightOptions.Any(f => f.OptionType == "THIRDPARTY" && f.Company == x.Item1)).Where(x => x.Item1 != "PUR" || _appState.CartState.CartHeader.ShipCountry == "CA").ToList(); // Purolator isn't going to be an option for US orders.
 		public enum FreightStep { Selecting = 0, Editing = 1, Selected = 2 };
 
 		public FreightOptionRecord selectedPrePayOption;
