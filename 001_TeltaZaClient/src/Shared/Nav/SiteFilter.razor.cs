@@ -520,15 +520,14 @@ namespace TeltaZa.Client.Shared.Nav
             // The panel starts expanded, using the unanimated class so there is no collapse
             // animation on first load.
             collapseClass = "filters-unanimated-show";
-            var test = await localStorage.ContainKeyAsync("FilterOptions");
-            if (!test)
+            var hasStoredOptions = await localStorage.ContainKeyAsync("FilterOptions");
+            if (!hasStoredOptions)
             {
                 await LoadFilterOptions();
             }
             else
             {
-                var test2 = await localStorage.GetItemAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("FilterOptions");
-                filterOptions = test2;
+                filterOptions = await localStorage.GetItemAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("FilterOptions");
             }
             _searchParameters = appState.SearchState.GetSearchParameters();
             StateHasChanged();
@@ -619,8 +618,8 @@ namespace TeltaZa.Client.Shared.Nav
             var changedAccount = await localStorage.ContainKeyAsync("AcctChanged");
             if (changedAccount)
             {
-                var test = await localStorage.GetItemAsync<bool>("AcctChanged");
-                if (test)
+                var acctChanged = await localStorage.GetItemAsync<bool>("AcctChanged");
+                if (acctChanged)
                 {
                     appState.SearchState.UpdateSearchFromAccount();
                 }
@@ -698,8 +697,7 @@ namespace TeltaZa.Client.Shared.Nav
         }
         public async Task<TeltaZa.Shared.Models.Filter.FilterOptions> GetFilterOptions()
         {
-            var test2 = await httpClient.GetFromJsonAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("/apis/product/tag/filteroptions");
-            return test2;
+            return await httpClient.GetFromJsonAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("/apis/product/tag/filteroptions");
         }
         /// <summary>
         /// Loads options from the server and falls back to an empty FilterOptions when the response
@@ -708,8 +706,8 @@ namespace TeltaZa.Client.Shared.Nav
         /// </summary>
         public async Task LoadFilterOptions()
         {
-            var test2 = await httpClient.GetFromJsonAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("/apis/product/tag/filteroptions");
-            filterOptions = (test2 == null ? new TeltaZa.Shared.Models.Filter.FilterOptions() : test2);
+            var options = await httpClient.GetFromJsonAsync<TeltaZa.Shared.Models.Filter.FilterOptions>("/apis/product/tag/filteroptions");
+            filterOptions = (options == null ? new TeltaZa.Shared.Models.Filter.FilterOptions() : options);
             await appState.SearchState.SetFlatFilterOptions(filterOptions);
             StateHasChanged();
         }
