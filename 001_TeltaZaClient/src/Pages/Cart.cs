@@ -459,13 +459,13 @@ namespace TeltaZa.Client.Pages
 					}
 					// Only the first "role" claim is tested; a user whose first role claim is
 					// something else is not treated as Customer.
-					var TestRole = authStateInfo.User.Claims.FirstOrDefault(x => x.Type == "role")?.Value == "Customer";
+					var isCustomer = authStateInfo.User.Claims.FirstOrDefault(x => x.Type == "role")?.Value == "Customer";
 					var CurrentAccount = _appState.CustomerAccountState.GetCurrentCustomerAccount();
 					// For a Customer whose selected number starts with "00010", ship-tos are
 					// loaded for the current customer account's SAP number instead.
-					var SAPNumber = TestRole && CurrentSAPAccount.SAPNumber.StartsWith("00010") ? 
+					var SAPNumber = isCustomer && CurrentSAPAccount.SAPNumber.StartsWith("00010") ? 
 									CurrentAccount.SAPCustomerNumber : CurrentSAPAccount.SAPNumber;
-					ShipTos = await _appState.CartState.GetShipToForSoldTo(SAPNumber, TestRole);
+					ShipTos = await _appState.CartState.GetShipToForSoldTo(SAPNumber, isCustomer);
 					// The cart's existing ShipTo is kept when it appears in the list; otherwise
 					// the first ship-to is chosen. SetShipToAccountAsync ignores a null result.
 					if(!string.IsNullOrEmpty(cartHeader.ShipTo) && ShipTos != null && ShipTos.Any(x => x.ShipToNumber == cartHeader.ShipTo))
@@ -490,10 +490,10 @@ namespace TeltaZa.Client.Pages
 				_appState.CartState.CartHeader.ShipTo = ShipAccount.ShipToNumber;
 				// Shipping is cleared every time the ship-to actually changes.
 				await _appState.CartState.RemoveShipping();
-				var shipAddperhaps = await _httpClient.GetFromJsonAsync<ApiResponseResult<Address>>("/api/SAPAddress/"+ShipAccount.ShipToNumber);
-				if (shipAddperhaps != null && shipAddperhaps.Success && shipAddperhaps.Result != null)
+				var shipAddressResult = await _httpClient.GetFromJsonAsync<ApiResponseResult<Address>>("/api/SAPAddress/"+ShipAccount.ShipToNumber);
+				if (shipAddressResult != null && shipAddressResult.Success && shipAddressResult.Result != null)
 				{
-					ShipAddress = shipAddperhaps.Result;
+					ShipAddress = shipAddressResult.Result;
 					// isPRAddressAllowed is true only when the country is exactly "PR"; any other
 					// value, including null, sets it false.
 					_appState.CartState.isPRAddressAllowed = ShipAddress.Country == "PR";

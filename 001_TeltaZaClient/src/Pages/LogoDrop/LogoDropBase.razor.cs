@@ -591,11 +591,11 @@ namespace TeltaZa.Client.Pages.LogoDrop
             var response = await httpClient.SendAsync(customLogoHttpRequest);
             if (response.IsSuccessStatusCode)
             {
-                var texxt = await response.Content.ReadAsStringAsync();
+                var trustedFileName = await response.Content.ReadAsStringAsync();
                 // Deliberately not awaited. The upload result returns to the Upload component
                 // right away, while the preview image is fetched in the background.
                 // GetCustomLogoImage calls StateHasChanged itself when it finishes.
-                _ = GetCustomLogoImage(texxt, File.Name);
+                _ = GetCustomLogoImage(trustedFileName, File.Name);
             }
             var apiResponse = new TeltaZa.Shared.Models.General.ApiResponseResult<string>()
             {
