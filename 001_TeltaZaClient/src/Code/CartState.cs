@@ -1075,8 +1075,7 @@ namespace TeltaZa.Client.Code
 
         private async Task<Dictionary<string, int>> GetReOrderAvailabilities(List<OrderItemDetail> orderDetails)
         {
-            // Each order detail is cast to CartDisplay to read its material and color.
-            return (await Task.WhenAll(orderDetails.Select(x => GetOrderedAvailForPlant((x as CartDisplay).Material + (x as CartDisplay).Color, x.Plant))))
+            return (await Task.WhenAll(orderDetails.Select(x => GetOrderedAvailForPlant(x.Material + x.Color, x.Plant))))
                                 .SelectMany(x => x)
                                 .GroupBy(x => $"{x.Material}_{x.Size}_{x.Plant}")
                                 .ToDictionary(x => x.Key, x => x.Sum(a => (int)a.AvailableQty));

@@ -262,7 +262,7 @@ namespace TeltaZa.Client.Pages.Manage {
             if (!result.Cancelled) {
                 // Unlike add, edit posts what the modal returns. Data must be an OrderReason or
                 // null, since any other type makes the cast throw, and null posts nothing.
-                var orderReason = (OrderReason)result.Data ?? null;
+                var orderReason = (OrderReason)result.Data;
                 if (orderReason != null) {
                     await httpClient.PostAsJsonAsync<OrderReason>("/api/OrderReason", orderReason);
                     await LoadOrderReasons();

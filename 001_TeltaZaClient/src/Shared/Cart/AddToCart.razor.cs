@@ -802,7 +802,7 @@ namespace TeltaZa.Client.Shared.Cart
             var quantity = GetDisplayTotal();
             if (!cartDisplay.Material.IsBasicsStyle())
             {
-                total = quantity * (decimal)cartDisplay.Price;
+                total = quantity * cartDisplay.Price;
             }
 
             return total;
@@ -910,7 +910,7 @@ namespace TeltaZa.Client.Shared.Cart
                     else
                     {
                         toastService.ShowWarning($"Unable to merge all {total} {key} items into the Seattle warehouse. Adding the maximum available: {maxAvail}.");
-                        total = (int)maxAvail;
+                        total = maxAvail;
                     }
                 }
 

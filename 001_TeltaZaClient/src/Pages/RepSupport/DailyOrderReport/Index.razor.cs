@@ -200,7 +200,7 @@ namespace TeltaZa.Client.Pages.RepSupport.DailyOrderReport
                 builder.OpenElement(73, "div");
                 builder.AddMarkupContent(74, "<b>Total Shipped:</b> ");
                 // The cast to object selects the AddContent overload that accepts any value.
-                builder.AddContent(75, (object)orders.Sum(x => x.UnitsShipped));
+                builder.AddContent(75, orders.Sum(x => x.UnitsShipped));
                 builder.AddContent(76, " Units");
                 builder.CloseElement();
             }

@@ -44,7 +44,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts.Components
                     __builder2.AddAttribute(8, "style", $"padding:8px 16px;background-color:{GetColorClass(Log)};");
                     __builder2.AddContent(9, Log.ActorName);
                     __builder2.AddContent(10, " (");
-                    __builder2.AddContent(11, (object)Log.ActorAccountID);
+                    __builder2.AddContent(11, Log.ActorAccountID);
                     __builder2.AddContent(12, ")");
                     __builder2.CloseElement();
                     __builder2.AddMarkupContent(13, "\n");
