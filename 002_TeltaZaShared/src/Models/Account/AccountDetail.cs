@@ -60,7 +60,7 @@ namespace TeltaZa.Shared.Models.Account
         /// <summary>
         /// The account type ID number with the customer type of customer being the default value.
         /// </summary>
-        public int TypeID { get; set; } = 31; //Default to Customer account
+        public int TypeID { get; set; } = (int)UserType.Customer; //Default to Customer account
 
         /// <summary>
         /// Description for the account type
