@@ -999,9 +999,9 @@ namespace TeltaZa.Client.Code
 
         public async Task ReOrder(string orderNumber)
         {
-            var req = await _httpClient.GetAsync($"/apis/orderhistory/OrderDetails/{orderNumber}");
-            if (!req.IsSuccessStatusCode) return;
-            var orderResponse = await req.Content.ReadFromJsonAsync<DetailedOrder>();
+            var response = await _httpClient.GetAsync($"/apis/orderhistory/OrderDetails/{orderNumber}");
+            if (!response.IsSuccessStatusCode) return;
+            var orderResponse = await response.Content.ReadFromJsonAsync<DetailedOrder>();
             if (orderResponse is null) return;
             // The availability requests start here and run while the current displays load. They
             // are awaited only when first needed.

@@ -119,8 +119,8 @@ namespace TeltaZa.Client.Pages.CreditApp {
         private async Task Submit()
         {
             // A failed status leaves the modal open with no message shown.
-            var uploadRequest = await httpClient.PostAsync("/api/CreditApp/TaxCert", content);
-            if (uploadRequest.IsSuccessStatusCode)
+            var uploadResponse = await httpClient.PostAsync("/api/CreditApp/TaxCert", content);
+            if (uploadResponse.IsSuccessStatusCode)
                 await BlazoredModal.CloseAsync(ModalResult.Ok(fileName));
             else
                 // The sent form cannot be read again, so it is rebuilt from the same pick for a retry.

@@ -790,16 +790,16 @@ namespace TeltaZa.Client.Pages.Ideaboards
                 // The false path segment fetches live boards. RefreshArchiveBoards uses the same
                 // route with true. Page, size, sort, search and sales org come from the current
                 // page state.
-                var req = await _httpClient.GetAsync($"/apis/ideaboard/boards/{AccountId}/false?api-version=2.0&PageNumber={pageNum}&PageSize={pageSize}&Sort={sortBy}&Search={boardSearch}&salesOrg={UserAccount.SalesOrg}");
+                var response = await _httpClient.GetAsync($"/apis/ideaboard/boards/{AccountId}/false?api-version=2.0&PageNumber={pageNum}&PageSize={pageSize}&Sort={sortBy}&Search={boardSearch}&salesOrg={UserAccount.SalesOrg}");
                 // Any status other than 200 returns an empty list with no message to the user.
-                if (req.StatusCode == System.Net.HttpStatusCode.OK)
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    var jsonPayload = await req.Content.ReadAsStringAsync();
+                    var jsonPayload = await response.Content.ReadAsStringAsync();
                     boards = JsonSerializer.Deserialize<List<IdeaBoard>>(jsonPayload, new JsonSerializerOptions { PropertyNameCaseInsensitive = true }) ?? new();
                     // The board list is assigned before the header is parsed. If the x-pagination
                     // header is absent, GetValues throws, the catch swallows it, and the boards
                     // are still returned with the default paging info.
-                    pageInfo = JsonSerializer.Deserialize<PaginationInfo>(req.Headers.GetValues("x-pagination").FirstOrDefault() ?? string.Empty) ?? new();
+                    pageInfo = JsonSerializer.Deserialize<PaginationInfo>(response.Headers.GetValues("x-pagination").FirstOrDefault() ?? string.Empty) ?? new();
                 }
             }
             catch (Exception ex)
@@ -838,10 +838,10 @@ namespace TeltaZa.Client.Pages.Ideaboards
                     // Unlike RefreshMyBoards, the status code is not checked here. An error body
                     // that is not a board array makes Deserialize throw, which the catch turns
                     // into an empty list.
-                    var req = await _httpClient.GetAsync(reqURL);
-                    var jsonPayload = req.Content.ReadAsStringAsync().Result;
+                    var response = await _httpClient.GetAsync(reqURL);
+                    var jsonPayload = response.Content.ReadAsStringAsync().Result;
                     boards = JsonSerializer.Deserialize<List<IdeaBoard>>(jsonPayload, new JsonSerializerOptions { PropertyNameCaseInsensitive = true }) ?? new();
-                    pageInfo = JsonSerializer.Deserialize<PaginationInfo>(req.Headers.GetValues("x-pagination").FirstOrDefault() ?? string.Empty) ?? new();
+                    pageInfo = JsonSerializer.Deserialize<PaginationInfo>(response.Headers.GetValues("x-pagination").FirstOrDefault() ?? string.Empty) ?? new();
                 }
             }
             catch (Exception ex)

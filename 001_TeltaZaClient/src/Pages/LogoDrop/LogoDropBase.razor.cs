@@ -612,8 +612,8 @@ namespace TeltaZa.Client.Pages.LogoDrop
         /// </summary>
         private async Task GetCustomLogoImage(string trustedFileName, string userFileName)
         {
-            var logoImageHttpRequest = await httpClient.GetAsync("apis/logo/CustomLogo?LogoName=" + trustedFileName);
-            if (logoImageHttpRequest.IsSuccessStatusCode)
+            var logoImageHttpResponse = await httpClient.GetAsync("apis/logo/CustomLogo?LogoName=" + trustedFileName);
+            if (logoImageHttpResponse.IsSuccessStatusCode)
             {
                 // An uploaded logo gets the marker number. Its color-up state is cleared because
                 // color-ups are only fetched for on-file logos, so stale ones from a previous logo
@@ -623,7 +623,7 @@ namespace TeltaZa.Client.Pages.LogoDrop
                     MaterialDescription = userFileName,
                     MaterialNumber = _customLogoNumber
                 };
-                LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String(await logoImageHttpRequest.Content.ReadAsByteArrayAsync());
+                LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String(await logoImageHttpResponse.Content.ReadAsByteArrayAsync());
                 // The override resets here so a color-up chosen for a previous logo does not carry
                 // over to the upload.
                 LogoColorUpOverride = null;
@@ -643,10 +643,10 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 LogoImageIsLoading = true;
                 // Needs LogoForRender to be set. The thumbnail buttons that call this only render
                 // while a logo is shown.
-                var logoImageHttpRequest = await httpClient.GetAsync($"/apis/logo/GetColoredLogo?LogoNumber={LogoForRender.MaterialNumber}&ColorUpId={ColorUpId}");
-                if (logoImageHttpRequest.IsSuccessStatusCode)
+                var logoImageHttpResponse = await httpClient.GetAsync($"/apis/logo/GetColoredLogo?LogoNumber={LogoForRender.MaterialNumber}&ColorUpId={ColorUpId}");
+                if (logoImageHttpResponse.IsSuccessStatusCode)
                 {
-                    LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String(await logoImageHttpRequest.Content.ReadAsByteArrayAsync());
+                    LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String(await logoImageHttpResponse.Content.ReadAsByteArrayAsync());
                 }
             }
             catch (Exception)
@@ -750,8 +750,8 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 Func<Task<(int colorUpId, HttpResponseMessage httpResponse)>> requestTask = async () =>
                 {
                     var mapIdAndResponse = colorUp.Id;
-                    var logoImageHttpRequest = await httpClient.GetAsync($"apis/logo/GetColoredLogoThumbnail?LogoNumber={Logo.MaterialNumber}&ColorUpId={colorUp.Id}");
-                    return (mapIdAndResponse, logoImageHttpRequest);
+                    var logoImageHttpResponse = await httpClient.GetAsync($"apis/logo/GetColoredLogoThumbnail?LogoNumber={Logo.MaterialNumber}&ColorUpId={colorUp.Id}");
+                    return (mapIdAndResponse, logoImageHttpResponse);
                 };
                 logoImageTasks.Add(requestTask());
 
@@ -794,10 +794,10 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 // fails or throws, it stays empty and the caller skips the thumbnails.
                 PossibleColorUps = new();
                 StateHasChanged();
-                var logoColorUpsHttpRequest = await httpClient.GetAsync("/apis/logo/GetColorUps?LogoNumber=" + Logo.MaterialNumber + "&MaterialColor=" + MaterialColorForRender.MaterialNumber);
-                if (logoColorUpsHttpRequest.IsSuccessStatusCode)
+                var logoColorUpsHttpResponse = await httpClient.GetAsync("/apis/logo/GetColorUps?LogoNumber=" + Logo.MaterialNumber + "&MaterialColor=" + MaterialColorForRender.MaterialNumber);
+                if (logoColorUpsHttpResponse.IsSuccessStatusCode)
                 {
-                    var colorUps = await logoColorUpsHttpRequest.Content.ReadFromJsonAsync<LogoColorUps>();
+                    var colorUps = await logoColorUpsHttpResponse.Content.ReadFromJsonAsync<LogoColorUps>();
                     PossibleColorUps = colorUps;
                 }
             }
@@ -825,12 +825,12 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 ErrorOccuredForLogoImage = false;
                 LogoImageIsLoading = true;
                 LogoForRender = Logo;
-                var logoImageHttpRequest = await httpClient.GetAsync("/apis/logo/LogoImage?LogoNumber=" + Logo.MaterialNumber + "&ColorCode=" + ColorCode);
-                if (logoImageHttpRequest.IsSuccessStatusCode)
+                var logoImageHttpResponse = await httpClient.GetAsync("/apis/logo/LogoImage?LogoNumber=" + Logo.MaterialNumber + "&ColorCode=" + ColorCode);
+                if (logoImageHttpResponse.IsSuccessStatusCode)
                 {
                     // On failure LogoImageBase64 is left as it was. The error flag keeps that old
                     // image from being displayed.
-                    LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String((logoImageHttpRequest.Content.ReadAsStream() as MemoryStream).ToArray());
+                    LogoImageBase64 = "data:image/png;base64, " + Convert.ToBase64String((logoImageHttpResponse.Content.ReadAsStream() as MemoryStream).ToArray());
                 }
                 else
                 {
