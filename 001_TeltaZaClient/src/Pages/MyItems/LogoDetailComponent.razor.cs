@@ -9,7 +9,7 @@ namespace TeltaZa.Client.Pages.MyItems
     public partial class LogoDetailComponent
     {
         private List<LineLogo> Logos = new();
-        [CascadingParameter] public BlazoredModalInstance blaozredModal { get; set; } = default!;
+        [CascadingParameter] public BlazoredModalInstance blazoredModal { get; set; } = default!;
         
         [Parameter, EditorRequired] 
         public TeltaZa.Shared.Models.MyItems.MyItem item { get; set; } 

@@ -16,7 +16,7 @@ namespace TeltaZa.Client.Pages.RepSupport.CustomerSalesReport
 {
     public partial class DetailedGraphModal : ComponentBase, IAsyncDisposable
     {
-        [CascadingParameter] public BlazoredModalInstance thisModal { get; set; }
+        [CascadingParameter] public BlazoredModalInstance blazoredModal { get; set; }
 
         [Parameter]
         public SAPExtranetsFullAccountAccessList SAPAccount { get; set; }

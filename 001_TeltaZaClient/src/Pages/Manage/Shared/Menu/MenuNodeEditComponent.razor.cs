@@ -18,7 +18,7 @@ public partial class MenuNodeEditComponent
 	[Inject] private HttpClient httpClient { get; set; }
 	[CascadingParameter] public BlazoredModalInstance blazoredModal { get; set; }
 
-	[CascadingParameter] public IModalService aModal { get; set; }
+	[CascadingParameter] public IModalService Modal { get; set; }
 
 	#region Parameters
 
@@ -58,7 +58,7 @@ public partial class MenuNodeEditComponent
 		};
 
 
-		var resultAddEdit = await this.aModal.Show<PermLibraryComponent>("Permissions Library", options).Result;
+		var resultAddEdit = await this.Modal.Show<PermLibraryComponent>("Permissions Library", options).Result;
 
 		if (resultAddEdit.Cancelled || resultAddEdit.Data == null)
 		{
