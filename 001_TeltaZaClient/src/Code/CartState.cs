@@ -1124,8 +1124,7 @@ namespace TeltaZa.Client.Code
                 var response = await _httpClient.PostAsJsonAsync($"/apis/cart/cart/pricing/{CartID.Value}/{CartDisplayID}", CartDisplayDTO, cancelToken);
                 if (response.IsSuccessStatusCode)
                 {
-                    var pricing = await response.Content.ReadFromJsonAsync<Pricing>(cancellationToken: cancelToken);
-                    return pricing;
+                    return await response.Content.ReadFromJsonAsync<Pricing>(cancellationToken: cancelToken);
                 }
                 throw new Exception();
             }

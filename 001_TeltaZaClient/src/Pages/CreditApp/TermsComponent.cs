@@ -76,8 +76,7 @@ namespace TeltaZa.Client.Pages.CreditApp
         /// </summary>
         protected override async Task OnParametersSetAsync()
         {
-            string tempString = await _httpClient.GetStringAsync(File ?? "");
-            termsText = tempString;
+            termsText = await _httpClient.GetStringAsync(File ?? "");
         }
 
         async Task AgreeToTerms()

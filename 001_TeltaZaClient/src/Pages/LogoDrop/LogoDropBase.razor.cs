@@ -797,8 +797,7 @@ namespace TeltaZa.Client.Pages.LogoDrop
                 var logoColorUpsHttpResponse = await httpClient.GetAsync("/apis/logo/GetColorUps?LogoNumber=" + Logo.MaterialNumber + "&MaterialColor=" + MaterialColorForRender.MaterialNumber);
                 if (logoColorUpsHttpResponse.IsSuccessStatusCode)
                 {
-                    var colorUps = await logoColorUpsHttpResponse.Content.ReadFromJsonAsync<LogoColorUps>();
-                    PossibleColorUps = colorUps;
+                    PossibleColorUps = await logoColorUpsHttpResponse.Content.ReadFromJsonAsync<LogoColorUps>();
                 }
             }
             catch (Exception)
@@ -898,8 +897,7 @@ namespace TeltaZa.Client.Pages.LogoDrop
             AccountId = appState.CustomerAccountState.AccountID;
             // The page's script module is loaded once per component instance and disposed in
             // DisposeAsync.
-            var module = await this.JSRuntime.InvokeAsync<IJSObjectReference>("import", "./Pages/LogoDrop/LogoDropBase.razor.js");
-            _logoDropModule = module;
+            _logoDropModule = await this.JSRuntime.InvokeAsync<IJSObjectReference>("import", "./Pages/LogoDrop/LogoDropBase.razor.js");
         }
         /// <summary>
         /// The style picker reference exists only after the first render. The route's Material is

@@ -680,8 +680,7 @@ namespace TeltaZa.Client.Shared.Cart
             var colorResponse = await _httpClient.GetAsync($"/apis/product/ProductColors/{baseProduct}?Logo={logoMaterial}&Plants={plantsToQuery}");
             if (colorResponse.IsSuccessStatusCode)
             {
-                var productColorResponse = await colorResponse.Content.ReadFromJsonAsync<List<ProductColor>>();
-                colors = productColorResponse;
+                colors = await colorResponse.Content.ReadFromJsonAsync<List<ProductColor>>();
             }
         }
         protected override async Task OnAfterRenderAsync(bool firstRender)

@@ -215,8 +215,7 @@ namespace TeltaZa.Client.Shared.Cart
 			// The account email always goes first, followed by the extra addresses, all separated
 			// by ';'. For example, a@x with extras b@y,c@z gives "a@x;b@y;c@z". With no extras it
 			// gives "a@x;", and an empty account email gives a leading ';'.
-			string emails = AccountEmail + ";" + String.Join(';', this.OCEmails.ToArray());
-			this._appState.CartState.CartHeader.ConfirmationEmails = emails;
+			this._appState.CartState.CartHeader.ConfirmationEmails = AccountEmail + ";" + String.Join(';', this.OCEmails.ToArray());
 			this._appState.CartState.UpdateCartHeader();
 		}
 

@@ -15,8 +15,7 @@ namespace TeltaZa.Shared.Models.Account
         {
             get
             {
-                double pages = Math.Ceiling((double)NumberOfResults / (double)RowsPerPage);
-                return (int)pages;
+                return (int)Math.Ceiling((double)NumberOfResults / RowsPerPage);
             }
         }
     }

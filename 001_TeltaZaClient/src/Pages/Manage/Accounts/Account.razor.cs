@@ -265,8 +265,7 @@ namespace TeltaZa.Client.Pages.Manage.Accounts
             var response = await httpClient.GetAsync($"account/{AccountID}?UserPageType={EditingUserType}");
             if(response.IsSuccessStatusCode)
             {
-                var acc = await response.Content.ReadFromJsonAsync<AccountDetail>();
-                AccountDetails = acc;
+                AccountDetails = await response.Content.ReadFromJsonAsync<AccountDetail>();
                 AccountForm = AccountDetails?.Clone();
             }
             if (AccountDetails != null) { await GetCartValidationAsync(); }

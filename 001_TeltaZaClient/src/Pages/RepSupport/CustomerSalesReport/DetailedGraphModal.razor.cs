@@ -178,8 +178,7 @@ namespace TeltaZa.Client.Pages.RepSupport.CustomerSalesReport
 
             // The JS module is kept for the chart SVG export and saveAsFile, and it is released in
             // DisposeAsync.
-            IJSObjectReference module = await JSRuntime.InvokeAsync<IJSObjectReference>("import", "./Pages/RepSupport/CustomerSalesReport/DetailedGraphModal.razor.js");
-            _graphModule = module;
+            _graphModule = await JSRuntime.InvokeAsync<IJSObjectReference>("import", "./Pages/RepSupport/CustomerSalesReport/DetailedGraphModal.razor.js");
 
             InitializeYearlySales(SAPAccount);
             InitializeQuarterlySales(SAPAccount);

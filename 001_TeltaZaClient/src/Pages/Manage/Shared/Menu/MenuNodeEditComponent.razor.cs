@@ -121,8 +121,7 @@ public partial class MenuNodeEditComponent
 			return;
 		}
 		// The response body is taken as the logo URL without checking the status code.
-		var newLogoUrl = await response.Content.ReadAsStringAsync();
-		menuNode.LogoUrl = newLogoUrl;
+		menuNode.LogoUrl = await response.Content.ReadAsStringAsync();
 		StateHasChanged();
 	}
 
