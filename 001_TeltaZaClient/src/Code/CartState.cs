@@ -396,11 +396,11 @@ namespace TeltaZa.Client.Code
             {
                 // A merge returns null when availability is missing or too low. Such displays are
                 // left out of the bulk update instead of failing the whole call.
-                var forSImerge = (await Task.WhenAll(toSeattle.Select(MergeToSeattle))).Where(c => c is not null);
+                var mergedToSeattle = (await Task.WhenAll(toSeattle.Select(MergeToSeattle))).Where(c => c is not null);
 
-                if (forSImerge.Any())
+                if (mergedToSeattle.Any())
                 {
-                    await UpdateCartDisplays(forSImerge);
+                    await UpdateCartDisplays(mergedToSeattle);
                 }
             }
             finally
@@ -861,8 +861,8 @@ namespace TeltaZa.Client.Code
             if (_cartID == null) return false;
             var custAcct = _appState.CustomerAccountState.GetCurrentCustomerAccount();
             // Share-ship needs the "VG" ship-via among the cart's freight options.
-            var sharShipAvail = _freightOptions.Any(x => x.SAPShipVia == "VG");
-            if (!sharShipAvail) return false;
+            var shareShipAvailable = _freightOptions.Any(x => x.SAPShipVia == "VG");
+            if (!shareShipAvailable) return false;
             var sapAcct = await GetCartSAPAcctInfo();
 
             int shipCustGrp;

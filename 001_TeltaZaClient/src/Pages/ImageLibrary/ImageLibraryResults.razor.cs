@@ -53,7 +53,7 @@ namespace TeltaZa.Client.Pages.ImageLibrary
                 "data:" + fileTypes.GetValueOrDefault(type)![0] + ";base64," + content);
         }
 
-        private async Task VeiwImage(string AssetName, DnldType type)
+        private async Task ViewImage(string AssetName, DnldType type)
         {
             string isUrlEncoded = ImageUrl(AssetName, type);
             await js.InvokeVoidAsync("open", isUrlEncoded, "_blank");

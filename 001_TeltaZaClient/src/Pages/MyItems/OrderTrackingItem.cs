@@ -32,7 +32,7 @@ namespace TeltaZa.Client.Pages.MyItems
         public string? Tracker;
 
         public string EncodedThumbnailImage;
-        public string EndcodedFullSizedImage;
+        public string EncodedFullSizedImage;
         public string EDTStatus;
         public string CSREmail;
         public string CSRepName;
@@ -71,7 +71,7 @@ namespace TeltaZa.Client.Pages.MyItems
             DeliveryBlock = orderItemDetail.DelBlk;
             LogoDescriptions = new Dictionary<string, string>();
             EncodedThumbnailImage = string.Empty;
-            EndcodedFullSizedImage = string.Empty;
+            EncodedFullSizedImage = string.Empty;
             LogoPath = string.Empty;
             EDTStatus = orderItemDetail.EDTStatus;
             LogosWithImages = new List<OrderDetailLogo>();

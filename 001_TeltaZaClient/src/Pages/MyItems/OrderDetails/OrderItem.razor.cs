@@ -111,7 +111,7 @@ namespace TeltaZa.Client.Pages.MyItems.OrderDetails {
             builder.OpenElement(37, "a");
             // The lambda reads Item when it is clicked, so it picks up the full-size image that is
             // set after the first render.
-            builder.AddAttribute(38, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenPreview(Item.EndcodedFullSizedImage, Item.GetStyleNumber())));
+            builder.AddAttribute(38, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenPreview(Item.EncodedFullSizedImage, Item.GetStyleNumber())));
             builder.AddAttribute(39, "class", "button cb-primary cb-link text-decoration-none");
             builder.OpenElement(40, "img");
             builder.AddAttribute(41, "style", "max-width: 150px");
@@ -264,10 +264,10 @@ namespace TeltaZa.Client.Pages.MyItems.OrderDetails {
                     // requests.
                     if (string.IsNullOrEmpty(Item.Image)) {
                         Item.EncodedThumbnailImage = "/images/coming_soon_thumbnail.png";
-                        Item.EndcodedFullSizedImage = "/images/coming_soon.png";
+                        Item.EncodedFullSizedImage = "/images/coming_soon.png";
                     } else {
                         Item.EncodedThumbnailImage = await GetThumbnailImage(Item);
-                        Item.EndcodedFullSizedImage = await GetFullSizeImage(Item);
+                        Item.EncodedFullSizedImage = await GetFullSizeImage(Item);
                     }
 
                     foreach (LineLogo logo in Item.Logos) {
@@ -304,10 +304,10 @@ namespace TeltaZa.Client.Pages.MyItems.OrderDetails {
             else {
                 if (string.IsNullOrEmpty(Item.Image)) {
                     Item.EncodedThumbnailImage = "/images/coming_soon_thumbnail.png";
-                    Item.EndcodedFullSizedImage = "/images/coming_soon.png";
+                    Item.EncodedFullSizedImage = "/images/coming_soon.png";
                 } else {
                     Item.EncodedThumbnailImage = "http://s7d4.scene7.com/is/image/TorteNia/" + Item.Image + "?$thumbnail$";
-                    Item.EndcodedFullSizedImage = "http://s7d4.scene7.com/is/image/TorteNia/" + Item.Image;
+                    Item.EncodedFullSizedImage = "http://s7d4.scene7.com/is/image/TorteNia/" + Item.Image;
                 }
             }
 
