@@ -463,11 +463,10 @@ namespace TeltaZa.Client.Pages.MyItems.OrderDetails {
         }
 
         /// <summary>
-        /// The first parameter is the image string, not the order item. It is passed to the modal
-        /// as orderTrackingItem.
+        /// The image string is passed to the modal as its imageSource.
         /// </summary>
-        private async void OpenPreview(string Item, string name) {
-            var Show = Item.ToLower().Contains("image not ready yet");
+        private async void OpenPreview(string imageSource, string name) {
+            var Show = imageSource.ToLower().Contains("image not ready yet");
             var options = new ModalOptions() {
                 Size = ModalSize.Custom,
                 SizeCustomClass = "modal-seventy-five",
@@ -477,8 +476,8 @@ namespace TeltaZa.Client.Pages.MyItems.OrderDetails {
             };
 
             var parameters = new ModalParameters();
-            parameters.Add(nameof(PreviewModalComponent.orderTrackingItem), Item);
-            parameters.Add(nameof(PreviewModalComponent.orderTrackingItemName), name);
+            parameters.Add(nameof(PreviewModalComponent.imageSource), imageSource);
+            parameters.Add(nameof(PreviewModalComponent.itemName), name);
             var result = await Modal.Show<PreviewModalComponent>("Preview", parameters, options).Result;
             StateHasChanged();
         }
