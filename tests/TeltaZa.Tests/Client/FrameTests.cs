@@ -33,7 +33,8 @@ public class FrameTests
         var page = ctx.RenderPage<Home>();
 
         page.Until(() => Assert.Contains("Northwind Screen Works", page.Find(".customer-account").TextContent));
-        Assert.Equal(new[] { "Products", "My Account" }, page.FindAll(".site-menu > li > a").Select(a => a.TextContent));
+        // The menu loads after the account.
+        page.Until(() => Assert.Equal(new[] { "Products", "My Account" }, page.FindAll(".site-menu > li > a").Select(a => a.TextContent)));
         Assert.Contains(page.FindAll(".site-menu a.dropdown-item"), a => a.GetAttribute("href") == "/IdeaBoards");
         Assert.Contains("Casey Customer", page.Find(".user-name").TextContent);
         Assert.NotNull(page.Find("a[href='/bff/logout']"));

@@ -73,14 +73,18 @@ public class IdeaBoardPageTests
     public async Task CopyOfASuggestedBoardKeepsItsItems()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
-        var page = RenderBoards(ctx);
+        // The page's first load fills the list with My Boards whichever tab is open by then, so
+        // the tab is changed only once that load shows.
+        await CreateBoard(ctx, "Team Picks");
+        var page = RenderBoards(ctx, "Team Picks");
         page.Act(() => page.FindAll("nav button").First(b => b.TextContent.Contains("Suggested Boards")).Click());
         page.Until(() => Assert.Equal(new[] { "Spring Team Polos" }, Titles(page)));
 
         CreateFromDialog(page, "My Spring Polos", ".card button[title='Copy']");
 
-        page.Until(() => Assert.Equal(new[] { "My Spring Polos" }, Titles(page)));
-        var copy = ctx.Server.Get<IdeaBoardStore>().Boards.Single(b => b.CreatedBy == 1003);
+        page.Until(() => Assert.Contains("My Spring Polos", Titles(page)));
+        var copy = ctx.Server.Get<IdeaBoardStore>().Boards.Single(b => b.BoardTitle == "My Spring Polos");
+        Assert.Equal(1003, copy.CreatedBy);
         Assert.Equal(new[] { "MCD10010NVY", "LCD10010WHT" }, copy.Items.Select(i => i.Style + i.ColorCode));
         Assert.False(copy.Suggested);
     }
