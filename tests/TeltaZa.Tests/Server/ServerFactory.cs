@@ -1,5 +1,6 @@
 using System.Net;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.Mvc.Testing.Handlers;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace TeltaZa.Tests.Server;
@@ -16,7 +17,22 @@ public class ServerFactory : WebApplicationFactory<Program>
 
     /// <summary>A signed-out client that keeps cookies and does not follow redirects.</summary>
     public HttpClient SignedOutClient() =>
-        CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false, HandleCookies = true });
+        CreateDefaultClient(new Uri("http://localhost"), new LikeTheBrowsersFetch(), new CookieContainerHandler());
+
+    /// <summary>
+    /// Sends a page's call as the browser's fetch does: off the renderer's thread (the cookie
+    /// handler, the in-process server and the reading of the answer would otherwise run on it and
+    /// take its context for their own continuations), and never answered within the work of the
+    /// render that made it.
+    /// </summary>
+    private sealed class LikeTheBrowsersFetch : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            await Task.Yield();
+            return await Task.Run(() => base.SendAsync(request, cancellationToken), cancellationToken).ConfigureAwait(false);
+        }
+    }
 
     /// <summary>A client carrying the sign-in cookie of a seeded login (see Data/seed.json).</summary>
     public async Task<HttpClient> SignedInClientAsync(string login)
