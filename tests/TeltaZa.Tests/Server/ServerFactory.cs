@@ -20,10 +20,10 @@ public class ServerFactory : WebApplicationFactory<Program>
         CreateDefaultClient(new Uri("http://localhost"), new LikeTheBrowsersFetch(), new CookieContainerHandler());
 
     /// <summary>
-    /// Sends a page's call as the browser's fetch does: off the renderer's thread (the cookie
-    /// handler, the in-process server and the reading of the answer would otherwise run on it and
-    /// take its context for their own continuations), and never answered within the work of the
-    /// render that made it.
+    /// Sends a page's call as the browser's fetch does: never answered within the work of the
+    /// render that made it, and handled off the renderer's thread (else the cookie handler and the
+    /// in-process server's client handler take the renderer's context for their continuations,
+    /// and the answer is read on it).
     /// </summary>
     private sealed class LikeTheBrowsersFetch : DelegatingHandler
     {
