@@ -103,6 +103,9 @@ public class LogoDropTests
         var (ctx, page) = await OpenAsync(ServerFactory.Customer);
         await using var _ = ctx;
         ChooseStyle(page, "MCD10010", "MCD10010RED");
+        // The style's first logo is drawn before the upload: its picture, answered later, would
+        // take the upload's place.
+        page.Until(() => page.Find("#material-and-logo-choices .p-1 img"));
         page.Act(() => page.Find("#upload-radio").Input("on"));
         page.WaitForElement("#logo-upload-file", PageSteps.Wait);
 
