@@ -42,16 +42,20 @@ public class IdeaBoardPageTests
     public async Task CreatedBoardOpensAndAppearsInMyBoards()
     {
         await using var ctx = await ClientHarness.CreateAsync(ServerFactory.Customer);
-        var page = RenderBoards(ctx);
+        // The page's first load is waited for: answered late, it would replace the list shown
+        // after the create.
+        await CreateBoard(ctx, "Old Picks");
+        var page = RenderBoards(ctx, "Old Picks");
 
         CreateFromDialog(page, "Team Picks");
 
         var store = ctx.Server.Get<IdeaBoardStore>();
-        page.Until(() => Assert.Single(store.Boards, b => b.CreatedBy == 1003));
-        var id = store.Boards.Single(b => b.CreatedBy == 1003).BoardId;
+        page.Until(() => Assert.Single(store.Boards, b => b.BoardTitle == "Team Picks"));
+        var created = store.Boards.Single(b => b.BoardTitle == "Team Picks");
+        Assert.Equal(1003, created.CreatedBy);
         var navigation = ctx.Services.GetRequiredService<NavigationManager>();
-        page.Until(() => Assert.EndsWith($"/IdeaBoard/{id}", navigation.Uri));
-        page.Until(() => Assert.Equal(new[] { "Team Picks" }, Titles(page)));
+        page.Until(() => Assert.EndsWith($"/IdeaBoard/{created.BoardId}", navigation.Uri));
+        page.Until(() => Assert.Contains("Team Picks", Titles(page)));
     }
 
     [Fact]
