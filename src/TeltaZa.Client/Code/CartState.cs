@@ -548,10 +548,10 @@ namespace TeltaZa.Client.Code
         {
             List<string> ErrorMessages = new List<string>();
             // The steps add up: step 3 also runs the checks for steps 1 and 2, and only step 3
-            // asks the server to validate first.
+            // asks the server to validate first; the server's errors lead the messages.
             if (Step == 3)
             {
-                await ValidateCart();
+                ErrorMessages.AddRange((await ValidateCart()).Select(x => x.Message));
             }
             if (Step > 0)
             {

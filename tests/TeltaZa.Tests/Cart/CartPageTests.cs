@@ -44,14 +44,14 @@ public class CartPageTests
         return page;
     }
 
-    /// <summary>Pre-paid UPS Ground, confirmed, then on to the payment step.</summary>
-    private static async Task ToPaymentStepAsync(IRenderedComponent<CascadingBlazoredModal> page)
+    /// <summary>Pre-paid UPS Ground, confirmed, then on to the payment step (when the cart passes its checks).</summary>
+    private static async Task ToPaymentStepAsync(IRenderedComponent<CascadingBlazoredModal> page, bool passes = true)
     {
         page.Act(() => page.Find("#pre-pay-freight").Click());
         page.Act(() => page.Find(".card:contains('Freight Options') select").Change("2"));
         await page.ActAsync(() => Button(page, "Confirm").ClickAsync(new()));
         await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
-        page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
+        if (passes) page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
     }
 
     [Fact]
@@ -255,7 +255,15 @@ public class CartPageTests
         var page = await ToShippingStepAsync(ctx, app);
         // The customer's order types.
         page.Until(() => Assert.Equal(new[] { "001 Standard Order" }, page.FindAll("#collapseStep3 select.form-control option").Select(o => o.TextContent)));
-        await ToPaymentStepAsync(page);
+        // Cincinnati has sold all but one L meanwhile: the server's check holds the cart at the shipping step.
+        var cincinnati = ctx.Server.Get<CatalogStore>().FindStyle("MCD10010")!.Colors[0].Stock["0020"];
+        cincinnati[2] = 1;
+        await ToPaymentStepAsync(page, passes: false);
+        page.Until(() => Assert.Contains("MCD10010BLK size L: 3 ordered, 1 available at Cincinnati, OH.", page.Markup));
+        Assert.DoesNotContain("show", page.Find("#collapseStep4").ClassName);
+        cincinnati[2] = 96;
+        await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
+        page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
         await page.ActAsync(() => page.Find("#on-account-payment").ChangeAsync(new()));
         await page.ActAsync(() => Button(page, "Submit").ClickAsync(new()));
 
