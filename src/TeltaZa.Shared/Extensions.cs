@@ -268,7 +268,7 @@ namespace TeltaZa.Shared
 		}
 
 		/// <summary>
-		/// Values 1 to 6 are named. Anything else, including 0 and negatives, reads as Shipped.
+		/// Values 1 to 7 are named. Anything else, including 0 and negatives, reads as Shipped.
 		/// </summary>
 		public static string ToTrackerStatus(this int trackerInt)
 		{
@@ -292,6 +292,9 @@ namespace TeltaZa.Shared
 					break;
 				case 6:
 					trackerString = "Shipped";
+					break;
+				case 7:
+					trackerString = "Ready for Pickup";
 					break;
 				default:
 					trackerString = "Shipped";

@@ -117,6 +117,7 @@ public class SharedRuleTests
     [InlineData(4, "In Production")]
     [InlineData(5, "Partially Shipped")]
     [InlineData(6, "Shipped")]
+    [InlineData(7, "Ready for Pickup")]
     [InlineData(0, "Shipped")]
     public void ToTrackerStatus_names_the_legacy_number(int tracker, string text) => Assert.Equal(text, tracker.ToTrackerStatus());
 

@@ -44,7 +44,7 @@ namespace TeltaZa.Shared.OrderDetails.Models
         public bool? IsDecorated { get; set; }
 		/// <summary>
 		/// Nullable here, while ToTrackerStatus takes an int, so handle null before calling it.
-		/// Values outside 1 to 6 show as Shipped.
+		/// Values outside 1 to 7 show as Shipped.
 		/// </summary>
 		public int? TrackerStatus { get; set; }
 	}

@@ -74,7 +74,7 @@ namespace TeltaZa.Shared.OrderDetails.Models
 		/// </summary>
         public int TrackerStatus { get; set; }
         /// <summary>
-        /// Stored alongside TrackerStatus; ToTrackerStatus reads only values 1 to 6.
+        /// Stored alongside TrackerStatus; ToTrackerStatus reads only values 1 to 7.
         /// </summary>
         public int Tracker2 { get; set; }
         public string PT { get; set; }
