@@ -308,15 +308,14 @@ namespace TeltaZa.Client.Shared.Cart.Logo
     private LineLogo? PrevLogo { get; set; }
 
     /// <summary>
-    /// In edit mode the logo list is loaded before the edit context is built. Field changes are
-    /// then passed straight to the parent.
+    /// In edit mode the edit context is built before the logo list is loaded, so the form has it
+    /// in the render made while the list is pending. Field changes are passed straight to the
+    /// parent.
     /// </summary>
     protected override async Task OnInitializedAsync()
     {
         if (Edit)
         {
-            await ShowEdit();
-
             // Validation runs against LogoAdditionForm.AccountBoundLogo, not Form, so the rules
             // come from that model.
             FormContext = new EditContext(LogoAdditionForm.AccountBoundLogo);
@@ -328,6 +327,8 @@ namespace TeltaZa.Client.Shared.Cart.Logo
             {
                 PropagateStateUpdate?.Invoke();
             };
+
+            await ShowEdit();
         }
     }
 
