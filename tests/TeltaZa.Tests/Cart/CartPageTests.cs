@@ -257,11 +257,12 @@ public class CartPageTests
         page.Until(() => Assert.Equal(new[] { "001 Standard Order" }, page.FindAll("#collapseStep3 select.form-control option").Select(o => o.TextContent)));
         // Cincinnati has sold all but one L meanwhile: the server's check holds the cart at the shipping step.
         var cincinnati = ctx.Server.Get<CatalogStore>().FindStyle("MCD10010")!.Colors[0].Stock["0020"];
+        var seeded = cincinnati[2];
         cincinnati[2] = 1;
         await ToPaymentStepAsync(page, passes: false);
         page.Until(() => Assert.Contains("MCD10010BLK size L: 3 ordered, 1 available at Cincinnati, OH.", page.Markup));
         Assert.DoesNotContain("show", page.Find("#collapseStep4").ClassName);
-        cincinnati[2] = 96;
+        cincinnati[2] = seeded;
         await page.ActAsync(() => Button(page, "Continue to Payment").ClickAsync(new()));
         page.Until(() => Assert.Contains("show", page.Find("#collapseStep4").ClassName));
         await page.ActAsync(() => page.Find("#on-account-payment").ChangeAsync(new()));
